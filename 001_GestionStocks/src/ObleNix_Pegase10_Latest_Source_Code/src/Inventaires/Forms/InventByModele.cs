@@ -1,0 +1,346 @@
+using AvForm;
+using AvTextBox;
+using FicheStock;
+using IOLicence;
+using LienSGBDM;
+using Listes;
+using LoadResources;
+using Parametre;
+using RepCommon;
+using RepGestionSQL;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using TemplateObjet;
+using TemplateObjet.API;
+using VegaControl;
+
+
+namespace Inventaires
+{
+	public class InventByModele : AvForm.FormFlottante.TabForm
+	{
+		private enum ListViewLinesType
+		{
+			[Description("Quantité en stock")]
+			StockOrdi,
+			[Description("Quantité inventoriée")]
+			StockManuel,
+			[Description("Différence")]
+			StockDiff,
+			[Description("Valeur du stock")]
+			ValeurOrdi,
+			[Description("Valeur inventoriée")]
+			ValeurManuel,
+			[Description("Différence")]
+			ValeurDiff,
+			[Description("Décôte moyenne")]
+			Decote
+		}
+
+		private string _noCritmod = "";
+
+		private string _cacheRef = "";
+
+		private string _No_Magasin = "";
+
+		private bool _AllMag;
+
+		public IModele infoModele1;
+
+		private IContainer components = null;
+
+		private VPanel vPanel1;
+
+		private ListeAvecBouton listeAvecBouton1;
+
+		private BStyle bStyle2;
+
+		private BStyle bStyle1;
+
+		public InventByModele()
+		{
+			InitializeComponent();
+			infoModele1 = new IModele();
+			vPanel1.Visible = false;
+			vPanel1.Controls.Add(infoModele1);
+			vPanel1.Height = infoModele1.Height + 4;
+			infoModele1.Dock = DockStyle.Top;
+			listeAvecBouton1.ThreadStart = _UpdateData;
+		}
+
+		private void CurrentMagasin_DataChanged(object sender, EventArgs e)
+		{
+			_AllMag = (sender as AvMagasin).Checked;
+			if (!_AllMag)
+			{
+				_No_Magasin = (sender as AvMagasin).Choix;
+			}
+			if (base.Visible)
+			{
+				listeAvecBouton1.GeneListe();
+			}
+		}
+
+		public override void ContextControlChanged(Control ContextControl, bool IsVisible)
+		{
+			if (ContextControl is TabFicheStock)
+			{
+				TabFicheStock tabFicheStock = ContextControl as TabFicheStock;
+				AvMagasin currentMagasin = tabFicheStock.CurrentMagasin;
+				if (_No_Magasin == "")
+				{
+					currentMagasin.DataChanged += CurrentMagasin_DataChanged;
+					tabFicheStock.EvEventInfo += delegate(object sender, TabFicheStock.EventInfo e)
+					{
+						infoModele1.ModifInfo(e.InfoCurrentModele);
+					};
+				}
+				_No_Magasin = "0";
+				_AllMag = currentMagasin.Checked;
+				if (!_AllMag)
+				{
+					_No_Magasin = currentMagasin.Choix;
+				}
+				if (IsVisible)
+				{
+					infoModele1.BrowseRef = tabFicheStock.BrowseCritmod;
+					listeAvecBouton1.Text = infoModele1.NomDuModele();
+					_noCritmod = StringSQL.GenerationIN(tabFicheStock.GetNoCritmods());
+					if (_No_Magasin + "/" + _noCritmod != _cacheRef)
+					{
+						_cacheRef = _No_Magasin + "/" + _noCritmod;
+						listeAvecBouton1.GeneListe();
+					}
+				}
+			}
+			base.ContextControlChanged(ContextControl, IsVisible);
+		}
+
+		private void Transfert_EventEncrage(object sender, EventArgs e)
+		{
+			vPanel1.Visible = false;
+		}
+
+		private void Transfert_EventFlottant(object sender, EventArgs e)
+		{
+			vPanel1.Visible = true;
+		}
+
+		private void _UpdateData(ref BListViewItem SelectedItem, BListViewItemCollection ItemsList)
+		{
+			string text = $"SELECT lt.ordre, i.no_invent, i.libelle, mon.symbole, SUM(ia.qsr), SUM(ia.qsi), SUM(ia.qsr * ia.pamp), SUM(ia.qsi * ia.pamp), AVG(ia.decote) FROM invnewarticle AS ia LEFT JOIN invmagasin AS im USING(no_invmagasin) LEFT JOIN invent AS i ON (i.no_invent = im.no_invent) LEFT JOIN article AS art ON (art.no_article = ia.no_article) LEFT JOIN libtaille AS lt ON (lt.no_libtaille = art.no_libtaille) LEFT JOIN monnaies AS mon ON (mon.no_monnaies = i.no_monnaies) WHERE art.no_critmod IN({_noCritmod})  and i.quarantaine = 0 ";
+			if (!_AllMag)
+			{
+				text += $"AND im.no_magasin = '{(_No_Magasin ?? "").Replace("\\", "\\\\").Replace("'", "''")}' ";
+			}
+			SQLReader sQLReader = new SQLReader(new SQLQuery(0, $"SELECT DISTINCT lt.ordre, lt.libelle FROM libtaille AS lt LEFT JOIN modele AS m ON (m.No_Grille_Taille = lt.No_Grille_Taille) LEFT JOIN critmod AS c ON (c.no_modele = m.no_modele) WHERE c.no_critmod IN({_noCritmod}) ORDER BY lt.ordre"), new SQLQuery(1, text + "GROUP BY lt.ordre, i.no_invent, i.libelle, mon.symbole ORDER BY i.no_invent"));
+			sQLReader.DatasReady += readData_DatasReady;
+			sQLReader.BeginExecute(FindForm(), ItemsList, new Dictionary<int, int>());
+		}
+
+		private void readData_DatasReady(SQLReader Reader, SQLReaderResult SqlDataResult)
+		{
+			BListViewItemCollection bListViewItemCollection = (BListViewItemCollection)(Reader.ContextData as object[])[0];
+			Dictionary<int, int> dictionary = (Dictionary<int, int>)(Reader.ContextData as object[])[1];
+			switch (SqlDataResult.Query.UID)
+			{
+			case 0:
+			{
+				listeAvecBouton1.Columns.Clear();
+				BColumnHeader bColumnHeader3 = new BColumnHeader();
+				bColumnHeader3.Width = 200;
+				bColumnHeader3.Text = LoadPack.Translate("Inventaire / Informations");
+				bColumnHeader3.ColAlign = ContentAlignment.MiddleLeft;
+				listeAvecBouton1.Columns.Add(bColumnHeader3);
+				listeAvecBouton1.TreeColumn = bColumnHeader3;
+				while (SqlDataResult.DataReader.Read())
+				{
+					Reader.CancelCheck();
+					int num = SqlDataResult.DataReader.GetInt32(0);
+					BColumnHeader bColumnHeader2 = new BColumnHeader();
+					bColumnHeader2.Width = 40;
+					bColumnHeader2.Text = SqlDataResult.DataReader.GetString(1).ToUpper();
+					bColumnHeader2.ColAlign = ContentAlignment.MiddleRight;
+					int value = listeAvecBouton1.Columns.Add(bColumnHeader2);
+					dictionary.Add(num, value);
+				}
+				break;
+			}
+			case 1:
+			{
+				int[] array = new int[7];
+				BListViewItem bListViewItem = null;
+				string text = "";
+				bool flag = SGBDM.Replicateur.CurrentRights.ContainsAll(CSTRights.STOCK_INFORMATION);
+				while (SqlDataResult.DataReader.Read())
+				{
+					Reader.CancelCheck();
+					if (listeAvecBouton1.Sortie)
+					{
+						break;
+					}
+					int @int = SqlDataResult.DataReader.GetInt32(0);
+					int key = dictionary[@int];
+					string @string = SqlDataResult.DataReader.GetString(1);
+					if (@string != text)
+					{
+						BListViewItem bListViewItem2 = new BListViewItem(listeAvecBouton1.Columns.Count);
+						bListViewItem2.data[0].donnee = FormatString.Style(SqlDataResult.DataReader.GetString(2));
+						bListViewItemCollection.AddTree(bListViewItem2, null);
+						bListViewItem = bListViewItem2;
+						text = @string;
+						Array values = Enum.GetValues(typeof(ListViewLinesType));
+						foreach (ListViewLinesType item in values)
+						{
+							if ((item != ListViewLinesType.ValeurDiff && item != ListViewLinesType.ValeurManuel && item != ListViewLinesType.ValeurOrdi) || flag)
+							{
+								bListViewItem2 = new BListViewItem(listeAvecBouton1.Columns.Count);
+								bListViewItem2.data[0].donnee = EnumDescription.ReturnDescription(item);
+								array[Convert.ToInt32(item)] = bListViewItemCollection.AddTree(bListViewItem2, bListViewItem);
+							}
+						}
+					}
+					string string2 = SqlDataResult.DataReader.GetString(3);
+					int int2 = SqlDataResult.DataReader.GetInt32(4);
+					int int3 = SqlDataResult.DataReader.GetInt32(5);
+					decimal @decimal = SqlDataResult.DataReader.GetDecimal(6);
+					decimal decimal2 = SqlDataResult.DataReader.GetDecimal(7);
+					decimal decimal3 = SqlDataResult.DataReader.GetDecimal(8);
+					if (int2 != 0)
+					{
+						bListViewItemCollection[array[Convert.ToInt32(ListViewLinesType.StockOrdi)]].data[key].donnee = int2.ToString();
+					}
+					if (int3 != 0)
+					{
+						bListViewItemCollection[array[Convert.ToInt32(ListViewLinesType.StockManuel)]].data[key].donnee = int3.ToString();
+					}
+					if (int2 - int3 != 0)
+					{
+						bListViewItemCollection[array[Convert.ToInt32(ListViewLinesType.StockDiff)]].data[key].donnee = (int2 - int3).ToString();
+					}
+					if (flag)
+					{
+						if (@decimal != 0m)
+						{
+							bListViewItemCollection[array[Convert.ToInt32(ListViewLinesType.ValeurOrdi)]].data[key].donnee = ProcedureFormatage.PPrix(CurrentUser.Params, null, @decimal, string2);
+						}
+						if (decimal2 != 0m)
+						{
+							bListViewItemCollection[array[Convert.ToInt32(ListViewLinesType.ValeurManuel)]].data[key].donnee = ProcedureFormatage.PPrix(CurrentUser.Params, null, decimal2, string2);
+						}
+						if (@decimal - decimal2 != 0m)
+						{
+							bListViewItemCollection[array[Convert.ToInt32(ListViewLinesType.ValeurDiff)]].data[key].donnee = ProcedureFormatage.PPrix(CurrentUser.Params, null, @decimal - decimal2, string2);
+						}
+					}
+					if (decimal3 != 0m)
+					{
+						bListViewItemCollection[array[Convert.ToInt32(ListViewLinesType.Decote)]].data[key].donnee = $"{decimal3:p2}";
+					}
+				}
+				break;
+			}
+			}
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && components != null)
+			{
+				components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
+		private void InitializeComponent()
+		{
+			this.vPanel1 = new VegaControl.VPanel();
+			this.bStyle1 = new Listes.BStyle();
+			this.bStyle2 = new Listes.BStyle();
+			this.listeAvecBouton1 = new Listes.ListeAvecBouton();
+			base.SuspendLayout();
+			this.vPanel1.BackColor = SystemColors.Control;
+			this.vPanel1.Dock = DockStyle.Top;
+			this.vPanel1.Location = new Point(0, 0);
+			this.vPanel1.Name = "vPanel1";
+			this.vPanel1.Size = new Size(932, 25);
+			this.vPanel1.TabIndex = 0;
+			this.vToolTip.SetToolTip(this.vPanel1, "");
+			this.listeAvecBouton1.ActiveLecture = false;
+			this.listeAvecBouton1.BackColor_ligne1 = Color.FromArgb(220, 232, 255);
+			this.listeAvecBouton1.BackColor_ligne2 = SystemColors.Window;
+			this.listeAvecBouton1.BClone = null;
+			this.listeAvecBouton1.BCreer = null;
+			this.listeAvecBouton1.BModifier = null;
+			this.listeAvecBouton1.BSelect = null;
+			this.listeAvecBouton1.BSupprimer = null;
+			this.listeAvecBouton1.ColorDisable = SystemColors.GrayText;
+			this.listeAvecBouton1.ColorFondTotal = SystemColors.Window;
+			this.listeAvecBouton1.ColorGrille = Color.LightGray;
+			this.listeAvecBouton1.ColorPreSelectFond = Color.FromArgb(233, 242, 250);
+			this.listeAvecBouton1.ColorSelectContour = SystemColors.Highlight;
+			this.listeAvecBouton1.ColorSelectFond = Color.FromArgb(189, 219, 248);
+			this.listeAvecBouton1.ColorTotal = SystemColors.WindowText;
+			this.listeAvecBouton1.Dock = DockStyle.Fill;
+			this.listeAvecBouton1.EnteteTreeView = true;
+			this.listeAvecBouton1.ForeColor_ligne1 = SystemColors.WindowText;
+			this.listeAvecBouton1.ForeColor_ligne2 = SystemColors.WindowText;
+			this.listeAvecBouton1.HeaderCliquable = false;
+			this.listeAvecBouton1.Location = new Point(0, 25);
+			this.listeAvecBouton1.Metro = false;
+			this.listeAvecBouton1.Name = "listeAvecBouton1";
+			this.listeAvecBouton1.SelectNiveauTree = 0;
+			this.listeAvecBouton1.Size = new Size(932, 288);
+			this.listeAvecBouton1.TabIndex = 4;
+			this.listeAvecBouton1.TailleHeader = 6;
+			this.listeAvecBouton1.Tailleligne = 4;
+			this.listeAvecBouton1.TailleSupHeader = 6;
+			this.listeAvecBouton1.Text = "listeAvecBouton1";
+			this.vToolTip.SetToolTip(this.listeAvecBouton1, "");
+			this.listeAvecBouton1.TreeColumn = null;
+			this.listeAvecBouton1.TypeFormSaisie = "";
+			this.bStyle2.BackColor = Color.White;
+			this.bStyle2.CadreColor = Color.Black;
+			this.bStyle2.EcritureStyleDefaut = false;
+			this.bStyle2.FixFont = true;
+			this.bStyle2.Font = new Font("Arial", 8.25f, FontStyle.Italic, GraphicsUnit.Point, 0);
+			this.bStyle2.ForeColor = SystemColors.ControlDarkDark;
+			this.bStyle2.IconPackImg = null;
+			this.bStyle2.IconSize = 32;
+			this.bStyle2.SelectBackColor = SystemColors.Highlight;
+			this.bStyle2.SelectFont = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Italic, GraphicsUnit.Point, 0);
+			this.bStyle2.SelectForeColor = SystemColors.ControlText;
+			this.bStyle1.BackColor = Color.White;
+			this.bStyle1.Bordure = AnchorStyles.Top;
+			this.bStyle1.CadreColor = SystemColors.ControlDarkDark;
+			this.bStyle1.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
+			this.bStyle1.ForeColor = SystemColors.ControlText;
+			this.bStyle1.IconPackImg = null;
+			this.bStyle1.IconSize = 32;
+			this.bStyle1.SelectBackColor = SystemColors.Highlight;
+			this.bStyle1.SelectFont = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
+			this.bStyle1.SelectForeColor = SystemColors.ControlText;
+			base.AutoScaleDimensions = new SizeF(6f, 13f);
+			base.AutoScaleMode = AutoScaleMode.Font;
+			this.AutoScroll = true;
+			base.AutoScrollMinSize = new Size(200, 200);
+			this.BackColor = SystemColors.Control;
+			base.Controls.Add(this.listeAvecBouton1);
+			base.Controls.Add(this.vPanel1);
+			base.FormHeight = 300;
+			base.FormMinimumSize = new Size(624, 300);
+			base.FormSize = new Size(624, 300);
+			base.FormWidth = 624;
+			base.Name = "InventByModele";
+			base.Size = new Size(932, 313);
+			base.Titre = "Inventaires";
+			this.vToolTip.SetToolTip(this, "");
+			base.EventEncrage += Transfert_EventEncrage;
+			base.EventFlottant += Transfert_EventFlottant;
+			base.ResumeLayout(false);
+		}
+	}
+}
