@@ -523,7 +523,7 @@ public void Debug(string logTxt)
                 });
                 _LogProcessStackCache = LastDo;
             }
-            return LastDo.Stack[LastDo.Depth];
+            return LastDo.Depth > 0 ? LastDo.Stack[LastDo.Depth - 1] : null;
         }
 
         public ULogStep DoStep(string step)

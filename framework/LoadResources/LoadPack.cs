@@ -1,0 +1,29 @@
+using System;
+
+namespace LoadResources
+{
+    /// <summary>
+    /// Textes de l'application : traduction et formatage
+    /// </summary>
+    public static class LoadPack
+    {
+        /// <summary>
+        /// Traduit un texte (le pack de langue livré est le français : le texte reste tel quel)
+        /// </summary>
+        public static string Translate(string text)
+        {
+            return text;
+        }
+
+        /// <summary>
+        /// Traduit puis formate un texte ; sans argument, le texte n'est pas formaté (il peut contenir des accolades)
+        /// </summary>
+        public static string StringFormat(string format, params object[] args)
+        {
+            string text = Translate(format);
+            if (args == null || args.Length == 0)
+                return text;
+            return String.Format(text, args);
+        }
+    }
+}

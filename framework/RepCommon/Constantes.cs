@@ -1,0 +1,9 @@
+namespace RepCommon
+{
+    /// <summary>
+    /// Constantes communes aux applications et au réplicateur
+    /// </summary>
+    public static class Constantes
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace RepCommon.Utilitaires
+{
+    /// <summary>
+    /// Utilitaires communs
+    /// </summary>
+    public static class Utilitaires
+    {
+    }
+}

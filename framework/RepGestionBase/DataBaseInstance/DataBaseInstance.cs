@@ -1,0 +1,9 @@
+namespace RepGestionBase.DataBaseInstance
+{
+    /// <summary>
+    /// Instance de base de données
+    /// </summary>
+    public class DataBaseInstance
+    {
+    }
+}
