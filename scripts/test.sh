@@ -3,6 +3,7 @@
 set -e
 cd "$(dirname "$0")/.."
 sh scripts/setup.sh
+sh scripts/pg.sh
 dotnet build Polaris.sln -c Release -nologo -v q
 RUNNER="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 OUT=tests/bin/Release/net48/results.txt

@@ -1,9 +1,17 @@
+using System.Data.Common;
+
 namespace RepGestionSQL
 {
     /// <summary>
-    /// Résultat d'une lecture SQL directe
+    /// Ligne courante d'une lecture SQL
     /// </summary>
     public class SQLReaderResult
     {
+        public readonly DbDataReader DataReader;
+
+        public SQLReaderResult(DbDataReader dataReader)
+        {
+            DataReader = dataReader;
+        }
     }
 }

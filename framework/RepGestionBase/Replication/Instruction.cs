@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using Npgsql;
+
+namespace RepGestionBase.Replication
+{
+    /// <summary>
+    /// Instruction d'un message du réplicateur (ajout, modification, suppression), appliquée dans la transaction du message
+    /// </summary>
+    public abstract class Instruction
+    {
+        public abstract void Execute(NpgsqlConnection cnx);
+    }
+
+    /// <summary>
+    /// Message du réplicateur : ses instructions, appliquées ensemble ou pas du tout
+    /// </summary>
+    public class RepJob
+    {
+        public readonly List<Instruction> Instructions;
+
+        public RepJob(params Instruction[] instructions)
+        {
+            Instructions = new List<Instruction>(instructions);
+        }
+    }
+}
