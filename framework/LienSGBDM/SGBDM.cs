@@ -114,7 +114,7 @@ namespace LienSGBDM
             var thread = new Thread(() =>
             {
                 var resu = tache.Execute(ctx, args.Args);
-                using (var cnx = ctx.GetNewConnexion())
+                using (var cnx = ctx.OpenConnexion())
                 {
                     var cmd = new NpgsqlCommand(@"INSERT INTO crontache (tache, plugin, derniere_execution, resultat, erreur) VALUES (@t, @p, now(), @r, @e)
                         ON CONFLICT (tache) DO UPDATE SET derniere_execution = now(), resultat = @r, erreur = @e", cnx);

@@ -5,5 +5,27 @@ namespace RepCommon
     /// </summary>
     public static class Constantes
     {
+        /// <summary>
+        /// Priorités des messages du réplicateur
+        /// </summary>
+        public enum RepPriorities
+        {
+            Realtime,
+            repPrioHaute,
+            User,
+            MsgInfo,
+            Normal
+        }
+
+        /// <summary>
+        /// Types des messages du réplicateur
+        /// </summary>
+        public enum JobTypes
+        {
+            Admin,
+            DELETE,
+            jobInformation,
+            Calcul
+        }
     }
 }

@@ -1,14 +1,21 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using LienSGBDM;
 using logger;
 using Npgsql;
+using RepClient;
+using RepGestionBase.Replication;
 using RepGestionSQL;
+using static RepCommon.Constantes;
 
 namespace RepGestionBase
 {
     /// <summary>
     /// Contexte d'exécution : son journal et l'accès à la base de données
     /// </summary>
-    public abstract class Contexte
+    public abstract partial class Contexte
     {
         public ULog Logs { get; private set; }
 
@@ -46,7 +53,7 @@ namespace RepGestionBase
             }
         }
 
-        public NpgsqlConnection GetNewConnexion()
+        public NpgsqlConnection OpenConnexion()
         {
             var cnx = new NpgsqlConnection(ConnectionString);
             cnx.Open();
@@ -58,7 +65,7 @@ namespace RepGestionBase
         /// </summary>
         public object SQLReader(string sql)
         {
-            using (var cnx = GetNewConnexion())
+            using (var cnx = OpenConnexion())
             using (var cmd = new NpgsqlCommand(sql, cnx))
             {
                 var resu = cmd.ExecuteScalar();
@@ -71,7 +78,7 @@ namespace RepGestionBase
         /// </summary>
         public void SQLReader(string sql, Action<SQLReaderResult> traitment)
         {
-            using (var cnx = GetNewConnexion())
+            using (var cnx = OpenConnexion())
             using (var cmd = new NpgsqlCommand(sql, cnx))
             using (var reader = cmd.ExecuteReader())
             {
@@ -80,12 +87,69 @@ namespace RepGestionBase
                     traitment(result);
             }
         }
+
+        /// <summary>
+        /// Première colonne de chaque ligne
+        /// </summary>
+        public List<T> SqlQueryList<T>(string sql)
+        {
+            var resu = new List<T>();
+            SQLReader(sql, r => resu.Add(r.DataReader.IsDBNull(0) ? default(T) : (T)Convert.ChangeType(r.DataReader.GetValue(0), typeof(T))));
+            return resu;
+        }
+
+        public List<long> SqlQueryListInt64(string sql)
+        {
+            return SqlQueryList<long>(sql);
+        }
+
+        public List<string> SqlQueryListString(string sql)
+        {
+            return SqlQueryList<string>(sql);
+        }
+
+        public T SqlQueryScalar<T>(string sql)
+        {
+            var resu = SQLReader(sql);
+            return resu == null ? default(T) : (T)Convert.ChangeType(resu, typeof(T));
+        }
+
+        public string GetTempFilename()
+        {
+            return Path.GetTempFileName();
+        }
+
+        /// <summary>
+        /// Envoie des instructions au réplicateur, par messages de nbParMessage instructions
+        /// </summary>
+        public RepMessage SendToReplicateur(int nbParMessage, IEnumerable<Instruction> instructions, RepPriorities priority, JobTypes jobType, string[] magasins)
+        {
+            var resu = new RepMessage(Codes.OK);
+            var liste = instructions.ToList();
+            for (int i = 0; i < liste.Count && resu.AnswerCode == Codes.OK; i += nbParMessage)
+                resu = SendToReplicateur(liste.Skip(i).Take(nbParMessage), priority, jobType);
+            return resu;
+        }
+
+        public RepMessage SendToReplicateur(Instruction instruction, RepPriorities priority, JobTypes jobType, string[] magasins = null, bool attente = true)
+        {
+            return SendToReplicateur(new[] { instruction }, priority, jobType);
+        }
+
+        private RepMessage SendToReplicateur(IEnumerable<Instruction> instructions, RepPriorities priority, JobTypes jobType)
+        {
+            var job = new RepJob(instructions.ToArray()) { Priority = priority, JobType = jobType };
+            var resu = SGBDM.Replicateur.Send(job);
+            if (resu.AnswerCode != Codes.OK)
+                throw new RepException(resu);
+            return resu;
+        }
     }
 
     /// <summary>
     /// Contexte d'une tâche exécutée par le réplicateur
     /// </summary>
-    public class ContexteReplicateur : Contexte
+    public partial class ContexteReplicateur : Contexte
     {
         public readonly IOLicence.Licence IOLicence;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Npgsql;
+using static RepCommon.Constantes;
 
 namespace RepGestionBase.Replication
 {
@@ -17,6 +18,8 @@ namespace RepGestionBase.Replication
     public class RepJob
     {
         public readonly List<Instruction> Instructions;
+        public RepPriorities Priority = RepPriorities.Normal;
+        public JobTypes JobType = JobTypes.Admin;
 
         public RepJob(params Instruction[] instructions)
         {
