@@ -1,7 +1,6 @@
 using System;
-using System.IO;
-using System.Xml.Serialization;
 using RepGestionBase;
+using TemplateObjet;
 
 namespace ralrifen_Systeme.Utilitaire
 {
@@ -53,14 +52,13 @@ namespace ralrifen_Systeme.Utilitaire
     /// <summary>
     /// Tâche planifiée dont les paramètres sont un objet sérialisé en XML
     /// </summary>
-    public abstract class CronTacheWithArgs<T> : CronTache where T : class
+    public abstract class CronTacheWithArgs<T> : CronTache where T : SerializableXml<T>
     {
         protected T _Configuration;
 
         protected override void LoadArgs(string args)
         {
-            using (var reader = new StringReader(args))
-                _Configuration = (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+            _Configuration = SerializableXml<T>.LoadFromXML(args);
         }
     }
 }
