@@ -12,7 +12,7 @@ if [ "$(id -u)" -eq 0 ]; then RUN="runuser -u postgres --"; fi
 mkdir -p "$DATA"
 [ -n "$RUN" ] && chown postgres "$DATA"
 [ -f "$DATA/PG_VERSION" ] || $RUN "$BIN/initdb" -D "$DATA" -U postgres -A trust -E UTF8 --locale=C.UTF-8 >/dev/null
-if ! $RUN "$BIN/pg_ctl" -D "$DATA" status >/dev/null 2>&1; then
+if ! "$BIN/pg_isready" -q -h 127.0.0.1 -p "$PORT"; then
     $RUN "$BIN/pg_ctl" -D "$DATA" -l "$DATA/server.log" -w -o "-p $PORT -c listen_addresses=127.0.0.1 -k /tmp" start >/dev/null
 fi
 PSQL="$BIN/psql -h 127.0.0.1 -p $PORT -U postgres -v ON_ERROR_STOP=1 -q"
