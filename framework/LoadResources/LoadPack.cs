@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 
 namespace LoadResources
 {
@@ -7,6 +8,24 @@ namespace LoadResources
     /// </summary>
     public static class LoadPack
     {
+        /// <summary>
+        /// Nom et version du produit, pris dans les paramètres du programme
+        /// </summary>
+        public static string ProductName
+        {
+            get { return ConfigurationManager.AppSettings["ProductName"] ?? "Polaris"; }
+        }
+
+        public static Version ProductVersion
+        {
+            get { return new Version(ConfigurationManager.AppSettings["ProductVersion"] ?? "10.0"); }
+        }
+
+        public static string ProductVersionToString()
+        {
+            return ProductVersion.ToString();
+        }
+
         /// <summary>
         /// Traduit un texte (le pack de langue livré est le français : le texte reste tel quel)
         /// </summary>

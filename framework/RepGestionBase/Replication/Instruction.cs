@@ -9,6 +9,11 @@ namespace RepGestionBase.Replication
     /// </summary>
     public abstract class Instruction
     {
+        /// <summary>
+        /// Marque DNRAM de l'instruction ; le réplicateur du programme, seul serveur, n'en tient pas compte
+        /// </summary>
+        public bool DNRAM { get; set; }
+
         public abstract void Execute(NpgsqlConnection cnx);
     }
 

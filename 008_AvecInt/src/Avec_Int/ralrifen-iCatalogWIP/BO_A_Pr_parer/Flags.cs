@@ -21,6 +21,10 @@ namespace sydaZo
             PrestaShop = 1 << 1,
 
             WebCatalog = 1 << 2,
+
+            Wordpress = 1 << 3,
+
+            Presta = PrestaShop,
         }
 
         /// <summary>

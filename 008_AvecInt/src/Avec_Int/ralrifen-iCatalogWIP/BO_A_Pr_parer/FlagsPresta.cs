@@ -122,6 +122,13 @@ namespace sydaZo
             /// Concatener les niveaux 1 et 2 pour le nom des catégories car il existe plusieurs N2 avec le même nom
             /// </summary>
             ConcatenateLevelsInName = 1 << 23,
+            /// <summary>
+            /// Nouveau client Internet : créer une nouvelle adresse
+            /// </summary>
+            NewInternetCustomerCreateNewAdress = 1 << 24,
+            SyncPurchasingAmountHT = PAHT,
+            DoNotSyncPrice = DontManagePrice,
+            DoNotSyncStock = NoStockSync,
         }
     }
 }

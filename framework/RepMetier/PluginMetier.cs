@@ -1,0 +1,45 @@
+using System;
+using RepGestionBase;
+using RepGestionBase.Replication;
+
+namespace RepMetier
+{
+    /// <summary>
+    /// Plug-in métier : tables ajoutées aux lignes d'une table parente, lues et enregistrées avec elles
+    /// </summary>
+    public abstract class PluginMetier
+    {
+        private readonly TRefTable _RefParent;
+
+        protected TClassTable _Parent;
+
+        public event EventHandler EvApresLoad;
+        public event EventHandler EvAvantSauvegarde;
+        public event EventHandler EvApresSauvegarde;
+
+        protected abstract TPluginTable PluginTable { get; }
+
+        protected PluginMetier(string parentTableName)
+        {
+            _RefParent = new TRefTable(parentTableName);
+            _RefParent.EvConstruction += (sender, e) => PluginTable.EvConstruction(sender, e);
+        }
+
+        /// <summary>
+        /// Lit la ligne no de la table parente et les lignes des tables du plug-in
+        /// </summary>
+        public void Load(ContexteMetier ctx, long no)
+        {
+            _Parent = new TClassTable(_RefParent, false);
+            _Parent.Load(ctx, no);
+            EvApresLoad?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Sauvegarde(ContexteMetier ctx)
+        {
+            EvAvantSauvegarde?.Invoke(this, EventArgs.Empty);
+            _Parent.SauvegardeTables(ctx);
+            EvApresSauvegarde?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RepGestionBase;
+using RepGestionBase.Replication;
+using TemplateObjet.API;
+using static RepCommon.Constantes;
+
+namespace ralrifen_Ventes
+{
+    public enum TAction
+    {
+        aRien
+    }
+
+    /// <summary>
+    /// Vente (ligvte) d'une journée : ses détails (detvte) et ses règlements (regvte)
+    /// </summary>
+    public class MetierDebit
+    {
+        public class DetVte
+        {
+            public decimal Taxe1 = 1;
+            public decimal PVT;
+            internal long? NoSousFamille;
+            internal long? NoCritmod;
+            internal long? NoLibTaille;
+            internal string Code;
+            internal int Qte;
+            internal decimal PV;
+        }
+
+        public class ModReg
+        {
+            public string TransacId;
+            public decimal Rg;
+            internal long NoReglement;
+            internal decimal? Devise;
+            internal long? NoBon;
+
+            public void SetDevise(decimal otherCurrencyAmount, decimal amount)
+            {
+                Devise = otherCurrencyAmount;
+                Rg = amount;
+            }
+        }
+
+        private long? _NoLigVte;
+        private readonly MetierJourneeVente _JourneeVente;
+        private readonly Dictionary<string, object> _LigVte = new Dictionary<string, object>();
+        private readonly List<DetVte> _DetVtes = new List<DetVte>();
+        private readonly List<ModReg> _ModRegs = new List<ModReg>();
+
+        internal MetierDebit(MetierJourneeVente journeeVente, long noVendeur)
+        {
+            _JourneeVente = journeeVente;
+            _LigVte["no_vendeur"] = noVendeur;
+        }
+
+        private MetierDebit(long noLigVte)
+        {
+            _NoLigVte = noLigVte;
+        }
+
+        /// <summary>
+        /// Ventes enregistrées qui portent ce tag
+        /// </summary>
+        public static List<MetierDebit> LoadTag(ContexteMetier ctx, string tag, bool details, bool reglements)
+        {
+            return ctx.SqlQueryListInt64(string.Format("SELECT no_ligvte FROM ligvte WHERE tag = '{0}'", FormatString.SqlEscape(tag))).Select(no => new MetierDebit(no)).ToList();
+        }
+
+        public void SetLigVteLibelle(string libelle) { _LigVte["libelle"] = libelle; }
+        public void SetLigVteTag(string tag) { _LigVte["tag"] = tag; }
+        public void SetVenteInternet(bool internet) { _LigVte["internet"] = internet; }
+        public void SetNomLogiciel(string nomLogiciel) { _LigVte["nom_logiciel"] = nomLogiciel; }
+
+        /// <summary>
+        /// Rattache la vente au membre et à sa dernière carte de client, s'il en a une
+        /// </summary>
+        public void AddCarte(ContexteMetier ctx, string noCarte, long? noMembre)
+        {
+            _LigVte["no_membre"] = noMembre;
+            _LigVte["no_carteclient"] = ctx.SqlQueryListInt64(string.Format("SELECT no_carteclient FROM carteclient WHERE no_membre = {0} AND quarantaine = 0 ORDER BY date_emit DESC", noMembre ?? 0))
+                .Cast<long?>().FirstOrDefault();
+        }
+
+        public bool IsCarte()
+        {
+            return _LigVte.TryGetValue("no_carteclient", out object no) && no != null;
+        }
+
+        /// <summary>
+        /// Détail sur une famille (sous_famille) sans article
+        /// </summary>
+        public DetVte AddDetail(ContexteMetier ctx, long noSousFamille, int qty, decimal price)
+        {
+            return AddDetail(new DetVte { NoSousFamille = noSousFamille, Qte = qty, PV = price, PVT = qty * price });
+        }
+
+        /// <summary>
+        /// Détail de l'article qui porte ce code (référence ou EAN) ; un code inconnu reste sur le détail sans article
+        /// </summary>
+        public DetVte AddDetail(ContexteMetier ctx, string code, TAction action, int qty, decimal price)
+        {
+            var det = new DetVte { Code = code, Qte = qty, PV = price, PVT = qty * price };
+            ctx.SQLReader(string.Format("SELECT cc.no_critmod, cc.no_libtaille FROM code AS c JOIN critcode AS cc ON (cc.no_code = c.no_code) WHERE TRIM(c.code) = '{0}' LIMIT 1", FormatString.SqlEscape(code.Trim())), r =>
+            {
+                det.NoCritmod = r.DataReader.GetInt64(0);
+                det.NoLibTaille = r.DataReader.GetInt64(1);
+            });
+            return AddDetail(det);
+        }
+
+        private DetVte AddDetail(DetVte det)
+        {
+            _DetVtes.Add(det);
+            return det;
+        }
+
+        public ModReg AddModReg(long noReglement, decimal amount)
+        {
+            var mod = new ModReg { NoReglement = noReglement, Rg = amount };
+            _ModRegs.Add(mod);
+            return mod;
+        }
+
+        /// <summary>
+        /// Règlement par le bon d'achat qui porte ce code (type de règlement RB), ou null si le bon est inconnu ou déjà repris
+        /// </summary>
+        public ModReg AddBonModReg(ContexteMetier ctx, string code)
+        {
+            ModReg mod = null;
+            ctx.SQLReader(string.Format(@"SELECT b.no_bon, b.montant, (SELECT no_reglement FROM reglement WHERE type_reg = 'RB') FROM bon AS b JOIN code AS c ON (c.no_code = b.no_code)
+                WHERE TRIM(c.code) = '{0}' AND b.quarantaine = 0 AND b.date_retour IS NULL", FormatString.SqlEscape(code.Trim())), r =>
+            {
+                mod = AddModReg(r.DataReader.GetInt64(2), r.DataReader.GetDecimal(1));
+                mod.NoBon = r.DataReader.GetInt64(0);
+            });
+            return mod;
+        }
+
+        /// <summary>
+        /// Enregistre la vente, ses détails, ses règlements et la reprise des bons en un message
+        /// </summary>
+        public void Sauvegarde(ContexteMetier ctx, bool replication)
+        {
+            Func<long> nouveauNo = () => ctx.SqlQueryScalar<long>("SELECT nextval('no_seq')");
+            _NoLigVte = _NoLigVte ?? nouveauNo();
+            _LigVte["no_entvte"] = _JourneeVente.NoEntVte;
+            var instructions = new List<Instruction> { new InsUpdateMagic("ligvte", _LigVte.Select(c => new Field(c.Key, c.Value)).ToArray(), _NoLigVte) };
+            foreach (var det in _DetVtes)
+                instructions.Add(new InsUpdateMagic("detvte", new[] { new Field("no_ligvte", _NoLigVte), new Field("no_sous_famille", det.NoSousFamille), new Field("no_critmod", det.NoCritmod),
+                    new Field("no_libtaille", det.NoLibTaille), new Field("code", det.Code), new Field("qte", det.Qte), new Field("pv", det.PV), new Field("taxe1", det.Taxe1), new Field("pvt", det.PVT) }, nouveauNo()));
+            foreach (var mod in _ModRegs)
+            {
+                instructions.Add(new InsUpdateMagic("regvte", new[] { new Field("no_ligvte", _NoLigVte), new Field("no_reglement", mod.NoReglement), new Field("rg", mod.Rg),
+                    new Field("transac_id", mod.TransacId), new Field("devise", mod.Devise), new Field("no_bon", mod.NoBon) }, nouveauNo()));
+                if (mod.NoBon != null)
+                    instructions.Add(new InsUpdateMagic("bon", new[] { new Field("n_retour", 1), new Field("date_retour", _JourneeVente.GetEntVteDateVte()) }, mod.NoBon));
+            }
+            ctx.SendToReplicateur(int.MaxValue, instructions, RepPriorities.Normal, JobTypes.Admin, null);
+            _DetVtes.Clear();
+            _ModRegs.Clear();
+        }
+    }
+}
