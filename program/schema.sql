@@ -26,3 +26,178 @@ CREATE TABLE crontache (
     resultat text,
     erreur boolean
 );
+
+-- Numéros des nouvelles lignes
+CREATE SEQUENCE no_seq START 1000000;
+
+-- Sites Internet (008) : configuration et points de synchronisation
+CREATE TABLE si_site (
+    no_si_site bigint PRIMARY KEY,
+    site_type integer NOT NULL DEFAULT 2,
+    params text,
+    no_vendeur bigint,
+    no_magasin bigint,
+    caisse integer NOT NULL DEFAULT 99,
+    no_typecarte bigint,
+    stock_method integer NOT NULL DEFAULT 0,
+    checkpoint text,
+    quarantaine integer NOT NULL DEFAULT 0
+);
+CREATE TABLE si_magasin (no_si_magasin bigint PRIMARY KEY, no_si_site bigint, no_magasin bigint, published integer NOT NULL DEFAULT 0);
+
+-- Magasins, pays, monnaies, vendeurs
+CREATE TABLE pays (no_pays bigint PRIMARY KEY, pays varchar(60), iso_3166a2 char(2));
+CREATE TABLE monnaies (no_monnaies bigint PRIMARY KEY, nom varchar(40), symbole varchar(5), code_int varchar(3));
+CREATE TABLE magasin (
+    no_magasin bigint PRIMARY KEY, code_magasin integer NOT NULL, nom varchar(60), no_societe bigint, no_pays bigint, no_monnaies bigint,
+    adresse1 varchar(60), adresse2 varchar(60), code_postal varchar(10), ville varchar(60), tel1 varchar(20), tel2 varchar(20),
+    quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+CREATE TABLE vendeur (no_vendeur bigint PRIMARY KEY, code_vendeur integer NOT NULL, nom varchar(60));
+INSERT INTO pays VALUES (16384, 'France', 'FR');
+INSERT INTO monnaies VALUES (16384, 'Euro', '€', 'EUR');
+
+-- Taxes, familles fiscales (RFS), types de règlements
+CREATE TABLE taxe (no_taxe bigint PRIMARY KEY, no_pays bigint, no_groupe_taxe bigint, ordre integer NOT NULL DEFAULT 1, quarantaine integer NOT NULL DEFAULT 0);
+CREATE TABLE tauxtaxe (no_tauxtaxe bigint PRIMARY KEY, no_taxe bigint, taux numeric(8,4) NOT NULL, date_debut timestamp, date_fin timestamp, quarantaine integer NOT NULL DEFAULT 0);
+CREATE TABLE sous_famille (no_sous_famille bigint PRIMARY KEY, code_rfs varchar(20), libelle varchar(60), no_groupe_taxe bigint);
+CREATE TABLE reglement (no_reglement bigint PRIMARY KEY, type_reg varchar(4) NOT NULL, libelle varchar(60));
+INSERT INTO reglement VALUES (16384, 'RG', 'Règlement'), (32768, 'CH', 'Chèque'), (49152, 'CB', 'Carte bancaire'),
+    (65536, 'DE', 'Détaxe'), (81920, 'RE', 'Remise'), (98304, 'RB', 'Bon d''achat');
+
+-- Clients : familles, membres, adresses, cartes, listes de diffusion, bons d'achat
+CREATE TABLE familleclient (
+    no_familleclient bigint PRIMARY KEY, no_magasin bigint, no_typecarte bigint, date_create timestamp DEFAULT now(),
+    quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+CREATE TABLE membre (
+    no_membre bigint PRIMARY KEY, no_familleclient bigint, chef boolean NOT NULL DEFAULT false, ident varchar(20), nom varchar(60), prenom varchar(60),
+    mail varchar(120), tel1 varchar(20), tel2 varchar(20), sexe integer, memo text, jj1 integer, mm1 integer, aa1 integer,
+    quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+CREATE TABLE adresses (no_adresses bigint PRIMARY KEY, no_membre bigint, no_pays bigint);
+CREATE TABLE carteclient (no_carteclient bigint PRIMARY KEY, no_membre bigint, no_typecarte bigint, date_emit timestamp, quarantaine integer NOT NULL DEFAULT 0);
+CREATE TABLE clidiffusionlien (no_clidiffusionlien bigint PRIMARY KEY, no_clidiffusion bigint NOT NULL, no_membre bigint NOT NULL);
+CREATE TABLE bon (
+    no_bon bigint PRIMARY KEY, no_code bigint, no_membre bigint, no_monnaies bigint, type_bon integer NOT NULL DEFAULT 0, libelle varchar(60),
+    date_emis timestamp, date_validite timestamp, montant numeric(12,2) NOT NULL DEFAULT 0, pourcentage numeric(6,4),
+    n_retour integer NOT NULL DEFAULT 0, date_retour timestamp, quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+
+-- Ventes : journées (entvte), ventes (ligvte), détails, règlements
+CREATE TABLE entvte (no_entvte bigint PRIMARY KEY, date_vte date NOT NULL, no_magasin bigint, caisse smallint);
+CREATE TABLE ligvte (
+    no_ligvte bigint PRIMARY KEY, no_entvte bigint NOT NULL, no_vendeur bigint, no_membre bigint, no_carteclient bigint,
+    libelle varchar(120), tag varchar(120), internet boolean NOT NULL DEFAULT false, nom_logiciel varchar(60)
+);
+CREATE TABLE detvte (
+    no_detvte bigint PRIMARY KEY, no_ligvte bigint NOT NULL, no_sous_famille bigint, no_critmod bigint, no_libtaille bigint, code varchar(40),
+    qte integer NOT NULL, pv numeric(12,2), taxe1 numeric(8,4), pvt numeric(12,2)
+);
+CREATE TABLE regvte (
+    no_regvte bigint PRIMARY KEY, no_ligvte bigint NOT NULL, no_reglement bigint NOT NULL, rg numeric(12,2) NOT NULL,
+    transac_id varchar(60), devise numeric(12,2), no_bon bigint
+);
+
+-- Articles : modèles, critères (critmod), tailles, codes, stocks et prix par magasin
+CREATE TABLE grille_taille (no_grille_taille bigint PRIMARY KEY, libelle varchar(60));
+CREATE TABLE libtaille (
+    no_libtaille bigint PRIMARY KEY, no_grille_taille bigint, libelle varchar(20) NOT NULL, ordre integer NOT NULL DEFAULT 0,
+    quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+CREATE TABLE modele (
+    no_modele bigint PRIMARY KEY, code_modele varchar(40), libelle varchar(120), no_marque bigint DEFAULT 16384,
+    no_categorie1 bigint DEFAULT 16384, no_categorie2 bigint DEFAULT 16384, no_categorie3 bigint DEFAULT 16384, no_categorie4 bigint DEFAULT 16384,
+    no_classification bigint DEFAULT 16384, no_groupe_taxe bigint, flag integer NOT NULL DEFAULT 0, poids integer, volume integer[], ecotaxeht numeric(12,5),
+    zonage varchar(40), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+CREATE TABLE critmod (
+    no_critmod bigint PRIMARY KEY, no_modele bigint, no_niveau1 bigint DEFAULT 16384, no_niveau2 bigint DEFAULT 16384, no_niveau3 bigint DEFAULT 16384,
+    no_niveau4 bigint DEFAULT 16384, no_collection bigint DEFAULT 16384, no_saison bigint DEFAULT 16384, no_sequencephoto bigint, zonage varchar(40),
+    premiere_date_liv timestamp, quarantaine integer NOT NULL DEFAULT 0, t_lastmaj timestamp DEFAULT localtimestamp
+);
+CREATE TABLE code (no_code bigint PRIMARY KEY, type smallint NOT NULL, code varchar(40) NOT NULL);
+CREATE TABLE critcode (no_critcode bigint PRIMARY KEY, no_code bigint, no_critmod bigint, no_libtaille bigint);
+CREATE TABLE article (
+    no_article bigint PRIMARY KEY, no_critmod bigint, no_libtaille bigint, no_magasin bigint, stock integer NOT NULL DEFAULT 0, qrev integer NOT NULL DEFAULT 0,
+    pva numeric(12,2) NOT NULL DEFAULT 0, pa numeric(12,5) NOT NULL DEFAULT 0, quarantaine integer NOT NULL DEFAULT 0,
+    t_dateinsert timestamp DEFAULT (now() at time zone 'utc'), t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+CREATE TABLE soldeentete (
+    no_soldeentete bigint PRIMARY KEY, libelle varchar(60), promotion boolean NOT NULL DEFAULT false, ndemarque integer NOT NULL DEFAULT 1,
+    internet boolean NOT NULL DEFAULT true, code varchar(20) NOT NULL DEFAULT '', quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+CREATE TABLE soldemagasin (
+    no_soldemagasin bigint PRIMARY KEY, no_soldeentete bigint, no_magasin bigint, date1 timestamp, date2 timestamp, date3 timestamp, date4 timestamp,
+    date5 timestamp, date6 timestamp, date_fin timestamp, quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+CREATE TABLE soldeprix (
+    no_soldeprix bigint PRIMARY KEY, no_soldemagasin bigint, no_article bigint, p1 numeric(6,4), p2 numeric(6,4), p3 numeric(6,4), p4 numeric(6,4),
+    p5 numeric(6,4), p6 numeric(6,4), pvs1 numeric(12,2), pvs2 numeric(12,2), pvs3 numeric(12,2), pvs4 numeric(12,2), pvs5 numeric(12,2), pvs6 numeric(12,2),
+    quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+
+-- Classements des articles (16384 : « toutes séries », la ligne par défaut)
+CREATE TABLE marque (no_marque bigint PRIMARY KEY, nom varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE collection (no_collection bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE saison (no_saison bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE classification (
+    no_classification bigint PRIMARY KEY, no_classificationlien bigint, libelle varchar(60), t_niveau integer NOT NULL DEFAULT 0,
+    quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+CREATE TABLE groupetheme (no_groupetheme bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0);
+CREATE TABLE theme (no_theme bigint PRIMARY KEY, no_groupetheme bigint, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0);
+CREATE TABLE thememodele (no_thememodele bigint PRIMARY KEY, no_modele bigint, no_theme bigint);
+INSERT INTO marque (no_marque, nom) VALUES (16384, '');
+INSERT INTO collection (no_collection, libelle) VALUES (16384, '');
+INSERT INTO saison (no_saison, libelle) VALUES (16384, '');
+INSERT INTO classification (no_classification, libelle) VALUES (16384, '');
+CREATE TABLE niveau1 (no_niveau1 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE niveau2 (no_niveau2 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE niveau3 (no_niveau3 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE niveau4 (no_niveau4 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE categorie1 (no_categorie1 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE categorie2 (no_categorie2 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE categorie3 (no_categorie3 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE categorie4 (no_categorie4 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+INSERT INTO niveau1 (no_niveau1, libelle) VALUES (16384, ''); INSERT INTO niveau2 (no_niveau2, libelle) VALUES (16384, '');
+INSERT INTO niveau3 (no_niveau3, libelle) VALUES (16384, ''); INSERT INTO niveau4 (no_niveau4, libelle) VALUES (16384, '');
+INSERT INTO categorie1 (no_categorie1, libelle) VALUES (16384, ''); INSERT INTO categorie2 (no_categorie2, libelle) VALUES (16384, '');
+INSERT INTO categorie3 (no_categorie3, libelle) VALUES (16384, ''); INSERT INTO categorie4 (no_categorie4, libelle) VALUES (16384, '');
+
+-- Données propres à chaque site Internet
+CREATE TABLE si_critmod (
+    no_si_critmod bigint PRIMARY KEY, no_critmod bigint, no_si_site bigint, published integer NOT NULL DEFAULT 0, flags integer NOT NULL DEFAULT 0,
+    new_until timestamp, date_first_publish timestamp, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+CREATE TABLE si_niveau1 (no_si_niveau1 bigint PRIMARY KEY, no_niveau1 bigint, no_si_site bigint, libelle varchar(60), generic_name varchar(60), code_couleur varchar(7), t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE si_niveau2 (no_si_niveau2 bigint PRIMARY KEY, no_niveau2 bigint, no_si_site bigint, libelle varchar(60), generic_name varchar(60), code_couleur varchar(7), t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE si_niveau3 (no_si_niveau3 bigint PRIMARY KEY, no_niveau3 bigint, no_si_site bigint, libelle varchar(60), generic_name varchar(60), code_couleur varchar(7), t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE si_niveau4 (no_si_niveau4 bigint PRIMARY KEY, no_niveau4 bigint, no_si_site bigint, libelle varchar(60), generic_name varchar(60), code_couleur varchar(7), t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE si_categorie1 (
+    no_si_categorie1 bigint PRIMARY KEY, no_categorie1 bigint, no_si_site bigint, libelle varchar(60) DEFAULT '', smart_url varchar(120) DEFAULT '',
+    description text DEFAULT '', summary text DEFAULT '', no_sequencephoto bigint, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+CREATE TABLE si_categorie2 (
+    no_si_categorie2 bigint PRIMARY KEY, no_categorie2 bigint, no_si_site bigint, libelle varchar(60) DEFAULT '', smart_url varchar(120) DEFAULT '',
+    description text DEFAULT '', summary text DEFAULT '', no_sequencephoto bigint, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+CREATE TABLE si_categorie3 (
+    no_si_categorie3 bigint PRIMARY KEY, no_categorie3 bigint, no_si_site bigint, libelle varchar(60) DEFAULT '', smart_url varchar(120) DEFAULT '',
+    description text DEFAULT '', summary text DEFAULT '', no_sequencephoto bigint, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+CREATE TABLE si_categorie4 (
+    no_si_categorie4 bigint PRIMARY KEY, no_categorie4 bigint, no_si_site bigint, libelle varchar(60) DEFAULT '', smart_url varchar(120) DEFAULT '',
+    description text DEFAULT '', summary text DEFAULT '', no_sequencephoto bigint, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);
+CREATE TABLE si_modele (no_si_modele bigint PRIMARY KEY, no_modele bigint, no_si_site bigint, libelle varchar(120), summary text, description text, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE si_marque (no_si_marque bigint PRIMARY KEY, no_marque bigint, no_si_site bigint, libelle varchar(60), description text, no_sequencephoto bigint, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE si_classification (no_si_classification bigint PRIMARY KEY, no_classification bigint, no_si_site bigint, libelle varchar(60), description text, no_sequencephoto bigint, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE si_theme (no_si_theme bigint PRIMARY KEY, no_theme bigint, no_si_site bigint, libelle varchar(60));
+
+-- Photos : séquences et contenu
+CREATE TABLE sequencephoto (no_sequencephoto bigint PRIMARY KEY, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE photo (no_photo bigint PRIMARY KEY, md5 char(32), size integer, data bytea, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
+CREATE TABLE listesequencephoto (
+    no_listesequencephoto bigint PRIMARY KEY, no_sequencephoto bigint, no_photo bigint, index integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
+);

@@ -30,12 +30,5 @@ namespace NetworkLayer.Utilitaires
         public override long Seek(long offset, SeekOrigin origin) => _Inner.Seek(offset, origin);
         public override void SetLength(long value) => _Inner.SetLength(value);
         public override void Write(byte[] buffer, int offset, int count) => _Inner.Write(buffer, offset, count);
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-                _Inner.Flush();
-            base.Dispose(disposing);
-        }
     }
 }

@@ -252,11 +252,11 @@ namespace sydaZo.PrestaShop
 
                 foreach (var s in tab)
                 {
-                    var ts = s.Trim().ToLower().Split('=');
+                    var ts = s.Trim().Split('=');
 
                     if (ts.Length == 2)
                     {
-                        dic[ts[0].Trim()] = new KeyValuePair<string, long>(ts[1], ctx.SqlQueryScalar<long>($"SELECT no_reglement FROM reglement WHERE type_reg = '{FormatString.SqlEscape(ts[1])}'", 0));
+                        dic[ts[0].Trim().ToLower()] = new KeyValuePair<string, long>(ts[1], ctx.SqlQueryScalar<long>($"SELECT no_reglement FROM reglement WHERE type_reg = '{FormatString.SqlEscape(ts[1])}'", 0));
                     }
                 }
 

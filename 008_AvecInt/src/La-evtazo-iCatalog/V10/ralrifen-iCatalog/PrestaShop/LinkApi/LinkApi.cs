@@ -2516,8 +2516,8 @@ namespace sydaZo.PrestaShop.LinkApi
                     PrepareCatalogAddProductIf(args.ctx, toDo, syncManager.SyncInfo, @"SELECT c.no_modele FROM critmod AS c WHERE c.no_niveau3 IN ({0})", "niveau3");
                     PrepareCatalogAddProductIf(args.ctx, toDo, syncManager.SyncInfo, @"SELECT c.no_modele FROM critmod AS c WHERE c.no_niveau4 IN ({0})", "niveau4");
                     PrepareCatalogAddProductIf(args.ctx, toDo, syncManager.SyncInfo, @"SELECT c.no_modele FROM critmod AS c WHERE c.no_critmod IN ({0})", "critmod", true, "t_lastmaj", "t_lastmodif");
-                    PrepareCatalogAddProductIf(args.ctx, toDo, syncManager.SyncInfo, @"SELECT c.no_modele FROM critmod AS c WHERE c.no_critmod IN ({0})", "article", false, "t_dateinsert", "t_lastmodif");
-                    PrepareCatalogAddProductIf(args.ctx, toDo, syncManager.SyncInfo, @"SELECT c.no_modele FROM critmod AS c WHERE c.no_critmod IN ({0})", "collection", false);
+                    PrepareCatalogAddProductIf(args.ctx, toDo, syncManager.SyncInfo, @"SELECT c.no_modele FROM article AS a LEFT JOIN critmod AS c ON (c.no_critmod = a.no_critmod) WHERE a.no_article IN ({0})", "article", false, "t_dateinsert", "t_lastmodif");
+                    PrepareCatalogAddProductIf(args.ctx, toDo, syncManager.SyncInfo, @"SELECT c.no_modele FROM critmod AS c WHERE c.no_collection IN ({0})", "collection", false);
                     PrepareCatalogAddProductIf(args.ctx, toDo, syncManager.SyncInfo, "{0}", "modele");
 
                     foreach (var id in args.ctx.SqlQueryListInt64(string.Format(
