@@ -89,11 +89,10 @@ namespace Tests.UpdateTools
 
         static string Lancer(string commande)
         {
-            var psi = new ProcessStartInfo("/bin/sh", "-c \"" + commande.Replace("\"", "\\\"") + "\"")
+            string args = "-c \"" + commande.Replace("\"", "\\\"") + "\"";
+            bool root = Environment.UserName == "root";
+            var psi = new ProcessStartInfo(root ? "runuser" : "/bin/sh", root ? "-u postgres -- /bin/sh " + args : args)
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, StandardOutputEncoding = System.Text.Encoding.UTF8 };
-            if (Environment.UserName == "root")
-                psi = new ProcessStartInfo("runuser", "-u postgres -- " + psi.FileName + " " + psi.Arguments)
-                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, StandardOutputEncoding = System.Text.Encoding.UTF8 };
             using (var p = Process.Start(psi))
             {
                 string sortie = p.StandardOutput.ReadToEnd(), erreurs = p.StandardError.ReadToEnd();
@@ -134,6 +133,7 @@ namespace Tests.UpdateTools
                 Process.Start("chown", "postgres " + racine).WaitForExit();
             File.WriteAllText(Path.Combine(racine, "mdp"), "s3cret'");
             int portAncien = PortLibre(), portNouveau = PortLibre();
+            while (portNouveau == portAncien) portNouveau = PortLibre();
             string ancien = null, nouveau = null;
             try
             {
