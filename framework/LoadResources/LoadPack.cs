@@ -25,5 +25,16 @@ namespace LoadResources
                 return text;
             return String.Format(text, args);
         }
+
+        /// <summary>
+        /// Traduit puis formate un texte dans la culture donnée ; sans argument, le texte n'est pas formaté
+        /// </summary>
+        public static string StringLangFormat(System.Globalization.CultureInfo culture, string format, params object[] args)
+        {
+            string text = Translate(format);
+            if (args == null || args.Length == 0)
+                return text;
+            return String.Format(culture, text, args);
+        }
     }
 }

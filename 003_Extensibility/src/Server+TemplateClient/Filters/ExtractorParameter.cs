@@ -2,7 +2,7 @@ using System;
 using RepGestionSQL;
 using RepCommon;
 using System.Xml.Serialization;
-using Logger;
+using logger;
 using Filters.Extractor;
 using TemplateObjet;
 

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Xml.Serialization;
 using RepCommon;
-using Logger;
+using logger;
 using TemplateObjet;
 
 namespace Filters.Extractor

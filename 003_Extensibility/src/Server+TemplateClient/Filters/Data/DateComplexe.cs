@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Text;
 using System.Xml.Serialization;
 using RepCommon;
-using Logger;
+using logger;
 using Filters.Extractor;
 using TemplateObjet.API;
 

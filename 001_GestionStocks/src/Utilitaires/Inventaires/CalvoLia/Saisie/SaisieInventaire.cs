@@ -10,7 +10,7 @@ using AvSaisie.Lieur;
 using Browse;
 using DesignProgress;
 using ExtractionWindow;
-using Filters.Extractor.Filters;
+using static Filters.Extractor.Filters;
 using LectureCodeBarres;
 using Listes;
 using LoadResources;

@@ -14,6 +14,7 @@ namespace Filters.Extractor
             Yes,
             [System.ComponentModel.Description("Seulement les données en quarantaine")]
             Only,
+            OnlyValid = No, Standard = No, Default = No, Included = Yes,
         };
         public QuarantineState QuarantineMethod;
 
