@@ -82,7 +82,7 @@ namespace Filters.Data
                         myDate = myDate.AddYears(AnneeX);
                         DateTime debutSemaine = DebutDeLaSemaine(myDate);
                         DateTime curDate = dateJour.AddYears(-AnneeX);
-                        dateDebut = debutSemaine.AddDays((int)curDate.DayOfWeek - (int)this.PremierJourDeLaSemaine);
+                        dateDebut = debutSemaine.AddDays((7 + (int)curDate.DayOfWeek - (int)this.PremierJourDeLaSemaine) % 7);
                     }
                     break;
                 case FilterDateData.CurrentWeek:
@@ -153,14 +153,12 @@ namespace Filters.Data
                         int iSafetDay = 4;
                         //On calcul la date des safety de la semaine
                         DateTime safetyCurrentDate =
-                        lastJour.AddDays(iSafetDay -
-                        (int)DateTime.Now.DayOfWeek
-                        - 1);
+                        CentrageDateWeek(lastJour.AddDays(-1));
                         safetyCurrentDate = safetyCurrentDate.AddYears(AnneeX);
                         DateTime debutSemaine = DebutDeLaSemaine(safetyCurrentDate);
                         DateTime curDate = dateJour.AddDays(-1);
                         curDate = curDate.AddYears(-AnneeX);
-                        dateDebut = debutSemaine.AddDays((int)curDate.DayOfWeek - (int)this.PremierJourDeLaSemaine);
+                        dateDebut = debutSemaine.AddDays((7 + (int)curDate.DayOfWeek - (int)this.PremierJourDeLaSemaine) % 7);
                     }
                     break;
                 case FilterDateData.LastMonth:
@@ -191,7 +189,7 @@ namespace Filters.Data
                         dateJour = CentrageDateWeek(DateTime.Now);
                         dateJour = dateJour.AddYears(AnneeX);
                         DateTime dateDebutSemaine = DebutDeLaSemaine(dateJour);
-                        dateDebut = dateDebutSemaine.AddDays(14);
+                        dateDebut = dateDebutSemaine.AddDays(7);
                     }
                     break;
                 case FilterDateData.NextMonth: dateDebut = dateJour; break;
@@ -232,7 +230,7 @@ namespace Filters.Data
                         myDate = myDate.AddYears(AnneeX);
                         DateTime debutSemaine = DebutDeLaSemaine(myDate);
                         DateTime curDate = dateJour.AddYears(-AnneeX);
-                        dateFin = debutSemaine.AddDays((int)curDate.DayOfWeek - (int)this.PremierJourDeLaSemaine);
+                        dateFin = debutSemaine.AddDays((7 + (int)curDate.DayOfWeek - (int)this.PremierJourDeLaSemaine) % 7);
                     }
                     break;
                 case FilterDateData.CurrentWeek:
@@ -274,14 +272,12 @@ namespace Filters.Data
                         int iSafetDay = 4;
                         //On calcul la date des safety de la semaine
                         DateTime safetyCurrentDate =
-                        lastJour.AddDays(iSafetDay -
-                        (int)DateTime.Now.DayOfWeek
-                        - 1);
+                        CentrageDateWeek(lastJour.AddDays(-1));
                         safetyCurrentDate = safetyCurrentDate.AddYears(AnneeX);
                         DateTime debutSemaine = DebutDeLaSemaine(safetyCurrentDate);
                         DateTime curDate = dateJour.AddDays(-1);
                         curDate = curDate.AddYears(-AnneeX);
-                        dateFin = debutSemaine.AddDays((int)curDate.DayOfWeek - (int)this.PremierJourDeLaSemaine);
+                        dateFin = debutSemaine.AddDays((7 + (int)curDate.DayOfWeek - (int)this.PremierJourDeLaSemaine) % 7);
 
                     }
                     break;
@@ -373,14 +369,7 @@ namespace Filters.Data
         /// <returns>Date centrée dans la semaine.</returns>
         DateTime CentrageDateWeek(DateTime date)
         {
-            if (DateTime.Now.DayOfWeek < this.PremierJourDeLaSemaine)
-            {
-                return date.Date.AddDays(-4 - (int)DateTime.Now.DayOfWeek);
-            }
-            else
-            {
-                return date.Date.AddDays(4 - (int)DateTime.Now.DayOfWeek);
-            }
+            return date.Date.AddDays((11 - (int)this.PremierJourDeLaSemaine) % 7 - (7 + (int)date.DayOfWeek - (int)this.PremierJourDeLaSemaine) % 7);
         }
 
         public void CalculFiltreSQL(string champSQL, StringBuilder resultat)
