@@ -26,3 +26,16 @@ CREATE TABLE crontache (
     resultat text,
     erreur boolean
 );
+
+-- Passages des compteurs des magasins, par heure et capteur : entrées positives, sorties négatives
+CREATE TABLE compterpassage (
+    no_magasin bigint NOT NULL,
+    idmachine integer NOT NULL,
+    idcapteur integer NOT NULL,
+    date date NOT NULL,
+    heure timestamp NOT NULL,
+    passage integer NOT NULL,
+    sens integer NOT NULL,
+    quarantaine integer NOT NULL DEFAULT 0,
+    PRIMARY KEY (no_magasin, idmachine, idcapteur, heure)
+);

@@ -11,6 +11,11 @@ namespace IOLicence
             get { return null; }
         }
 
+        public string Name
+        {
+            get { return null; }
+        }
+
         public int GetOptionNb(IOLicenceOptions option)
         {
             return 0;

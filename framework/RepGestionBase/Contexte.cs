@@ -155,6 +155,16 @@ namespace RepGestionBase
 
         public readonly ReplicateurDaemon Daemon;
 
+        public readonly ProgressTraitment ProgressTraitment = new ProgressTraitment();
+
+        /// <summary>
+        /// Environnement de la tâche : le réplicateur et son service
+        /// </summary>
+        public ContexteReplicateur RepEnvironment
+        {
+            get { return this; }
+        }
+
         public ContexteReplicateur(string connectionString, ULog logs, IOLicence.Licence licence, ReplicateurDaemon daemon)
             : base(connectionString, logs)
         {
@@ -168,6 +178,18 @@ namespace RepGestionBase
     /// </summary>
     public class ReplicateurDaemon
     {
+        public readonly ReplicateurConfig Config = new ReplicateurConfig();
+
+        public readonly IOLicence.Licence Licence = new IOLicence.Licence();
+
+        /// <summary>
+        /// Chemin neuf dans le dossier temporaire (rien n'y est créé)
+        /// </summary>
+        public string GetNewTmpFilename()
+        {
+            return Path.Combine(Path.GetTempPath(), "polaris-" + Guid.NewGuid().ToString("N"));
+        }
+
         public bool IsTLR
         {
             get { return true; }
@@ -182,5 +204,13 @@ namespace RepGestionBase
         {
             get { return false; }
         }
+    }
+
+    /// <summary>
+    /// Réglages du service : le proxy des connexions sortantes (null : connexion directe)
+    /// </summary>
+    public class ReplicateurConfig
+    {
+        public System.Net.IWebProxy Proxy;
     }
 }

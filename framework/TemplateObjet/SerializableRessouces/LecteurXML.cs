@@ -29,6 +29,11 @@ namespace TemplateObjet.SerializableRessouces
 
         public event EventHandler EvDoublon;
 
+        public Dictionary<string, T> DicDonnee
+        {
+            get { return this; }
+        }
+
         protected virtual void AddOK(T Donnee)
         {
         }

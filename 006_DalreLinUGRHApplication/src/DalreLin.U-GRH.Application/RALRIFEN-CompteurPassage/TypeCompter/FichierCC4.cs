@@ -46,7 +46,7 @@ namespace melnoZo.TypeCompter
 					Compter.Date = new DateTime(Convert.ToInt32(Date.Substring(6,4)), Convert.ToInt32(Date.Substring(3,2)), Convert.ToInt32(Date.Substring(0,2)));
 					Compter.Heure = new DateTime(Compter.Date.Year, Compter.Date.Month, Compter.Date.Day, Convert.ToInt32(hour.Substring(0,2)), Convert.ToInt32(hour.Substring(3,2)), 0, 0);
 					Compter.IdCapteur = i;
-					Compter.IdMachine = _OptionCompter.NbCapteur;
+					Compter.IdMachine = _OptionCompter.IdMachine;
 					Compter.Mo_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
 					Compter.Passage = Convert.ToInt32(Compters[i]);
 					if(_OptionCompter.OptionsCapteurs.Count > i)
@@ -120,7 +120,7 @@ namespace melnoZo.TypeCompter
 					Compter.Date = new DateTime(Convert.ToInt32(Date.Substring(6,4)), Convert.ToInt32(Date.Substring(3,2)), Convert.ToInt32(Date.Substring(0,2)));
 					Compter.Heure = new DateTime(Compter.Date.Year, Compter.Date.Month, Compter.Date.Day, Convert.ToInt32(hour.Substring(0,2)), Convert.ToInt32(hour.Substring(3,2)), 0, 0);
 					Compter.IdCapteur = i;
-					Compter.IdMachine = _OptionCompter.NbCapteur;
+					Compter.IdMachine = _OptionCompter.IdMachine;
 					Compter.Mo_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
 					Compter.Passage = Convert.ToInt32(Compters[i]);
 					Compter.Sens = norteRo.Metier.MetierCompteurPassage.TSens.Entree_Sortie;
