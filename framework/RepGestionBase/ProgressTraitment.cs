@@ -3,18 +3,26 @@ using System.Threading;
 namespace RepGestionBase
 {
     /// <summary>
-    /// Suivi d'un traitement : son annulation
+    /// Progression d'un traitement : son annulation, vérifiée aux étapes et pendant les attentes
     /// </summary>
     public class ProgressTraitment
     {
         private readonly CancellationTokenSource _Annulation = new CancellationTokenSource();
 
-        /// <summary>
-        /// Arrête le traitement (OperationCanceledException) s'il a été annulé
-        /// </summary>
+        public CancellationToken CreateCancelToken()
+        {
+            return _Annulation.Token;
+        }
+
         public void CancelCheck()
         {
             _Annulation.Token.ThrowIfCancellationRequested();
+        }
+
+        public void CancelableSleep(int ms)
+        {
+            _Annulation.Token.WaitHandle.WaitOne(ms);
+            CancelCheck();
         }
     }
 }
