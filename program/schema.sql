@@ -27,8 +27,194 @@ CREATE TABLE crontache (
     erreur boolean
 );
 
+-- Passages des compteurs des magasins, par heure et capteur : entrées positives, sorties négatives
+CREATE TABLE compterpassage (
+    no_magasin bigint NOT NULL,
+    idmachine integer NOT NULL,
+    idcapteur integer NOT NULL,
+    date date NOT NULL,
+    heure timestamp NOT NULL,
+    passage integer NOT NULL,
+    sens integer NOT NULL,
+    quarantaine integer NOT NULL DEFAULT 0,
+    PRIMARY KEY (no_magasin, idmachine, idcapteur, heure)
+);
+
+-- Exercices clôturés (date de fin d'exercice de référence du PA temporel)
+CREATE TABLE exercice (
+    no_exercice bigint PRIMARY KEY,
+    date_fin date NOT NULL
+);
+
+-- Magasins, collections, modèles et articles (un article par modèle, taille et magasin)
+CREATE TABLE magasin (
+    no_magasin bigint PRIMARY KEY,
+    code_magasin integer NOT NULL
+);
+CREATE TABLE collection (
+    no_collection bigint PRIMARY KEY,
+    libelle varchar(60) NOT NULL
+);
+CREATE TABLE niveau1 (no_niveau1 bigint PRIMARY KEY, libelle varchar(60) NOT NULL);
+CREATE TABLE niveau2 (no_niveau2 bigint PRIMARY KEY, libelle varchar(60) NOT NULL);
+CREATE TABLE niveau3 (no_niveau3 bigint PRIMARY KEY, libelle varchar(60) NOT NULL);
+CREATE TABLE niveau4 (no_niveau4 bigint PRIMARY KEY, libelle varchar(60) NOT NULL);
+CREATE TABLE modele (
+    no_modele bigint PRIMARY KEY,
+    code_modele varchar(30) NOT NULL
+);
+CREATE TABLE critmod (
+    no_critmod bigint PRIMARY KEY,
+    no_modele bigint NOT NULL,
+    no_niveau1 bigint,
+    no_niveau2 bigint,
+    no_niveau3 bigint,
+    no_niveau4 bigint
+);
+CREATE TABLE libtaille (
+    no_libtaille bigint PRIMARY KEY,
+    libelle varchar(30) NOT NULL
+);
+CREATE TABLE article (
+    no_article bigint PRIMARY KEY,
+    no_critmod bigint NOT NULL,
+    no_libtaille bigint NOT NULL,
+    no_magasin bigint NOT NULL,
+    pa numeric NOT NULL DEFAULT 0,
+    pa_hc numeric NOT NULL DEFAULT 0,
+    pamp numeric NOT NULL DEFAULT 0,
+    stock integer NOT NULL DEFAULT 0
+);
+
+-- Mouvements de stock et bons de réception (flag_type jusqu'à 127 : mouvements, de 128 à 255 : réceptions)
+CREATE TABLE entmvt (
+    no_entmvt bigint PRIMARY KEY,
+    code_ent bigint NOT NULL,
+    flag_type integer NOT NULL,
+    no_magasin bigint NOT NULL,
+    no_collection bigint,
+    date_ent date NOT NULL,
+    keytlr bigint NOT NULL DEFAULT 0,
+    maj integer NOT NULL DEFAULT 0,
+    annulation boolean NOT NULL DEFAULT false
+);
+CREATE TABLE ligmvt (
+    no_ligmvt bigint PRIMARY KEY,
+    no_entmvt bigint NOT NULL
+);
+CREATE TABLE detmvt (
+    no_detmvt bigint PRIMARY KEY,
+    no_ligmvt bigint NOT NULL,
+    no_article bigint NOT NULL,
+    pa numeric NOT NULL DEFAULT 0,
+    pa_hc numeric NOT NULL DEFAULT 0,
+    qt_liv integer NOT NULL DEFAULT 0,
+    t_flag_type integer NOT NULL,
+    t_maj integer NOT NULL DEFAULT 0,
+    t_datevaleur date,
+    t_lastmodif timestamp NOT NULL DEFAULT now()
+);
+
+-- Ventes
+CREATE TABLE entvte (
+    no_entvte bigint PRIMARY KEY,
+    no_magasin bigint NOT NULL,
+    caisse integer NOT NULL,
+    date_vte date NOT NULL
+);
+CREATE TABLE ligvte (
+    no_ligvte bigint PRIMARY KEY,
+    no_entvte bigint NOT NULL,
+    keytlr bigint NOT NULL DEFAULT 0
+);
+CREATE TABLE detvte (
+    no_detvte bigint PRIMARY KEY,
+    no_ligvte bigint NOT NULL,
+    no_article bigint NOT NULL,
+    qt_vte integer NOT NULL,
+    pamp numeric NOT NULL DEFAULT 0,
+    maj integer NOT NULL DEFAULT 0,
+    date_vte date,
+    t_lastmodif timestamp NOT NULL DEFAULT now()
+);
+
+-- Transferts entre magasins : l'entête commun (mvtent), la part de chaque magasin (mvtmagasin), ses lignes et détails
+CREATE TABLE mvtent (
+    no_mvtent bigint PRIMARY KEY,
+    politiqueprixcession integer NOT NULL DEFAULT 0
+);
+CREATE TABLE mvtmagasin (
+    no_mvtmagasin bigint PRIMARY KEY,
+    no_mvtent bigint NOT NULL,
+    code_ent bigint NOT NULL,
+    no_magasin bigint NOT NULL,
+    no_magasinlien bigint,
+    no_collection bigint,
+    typeent integer NOT NULL,
+    soustype integer NOT NULL DEFAULT 0,
+    datevaleur date NOT NULL,
+    keytlr bigint NOT NULL DEFAULT 0,
+    maj integer NOT NULL DEFAULT 0,
+    annulation boolean NOT NULL DEFAULT false,
+    coef_pa numeric NOT NULL DEFAULT 1
+);
+CREATE TABLE mvtlig (
+    no_mvtlig bigint PRIMARY KEY,
+    no_mvtmagasin bigint NOT NULL,
+    no_critmod bigint NOT NULL
+);
+CREATE TABLE mvtdet (
+    no_mvtdet bigint PRIMARY KEY,
+    no_mvtlig bigint NOT NULL,
+    no_article bigint NOT NULL,
+    qt_mvt integer NOT NULL,
+    t_sens integer NOT NULL,
+    paht numeric NOT NULL DEFAULT 0,
+    pcf numeric NOT NULL DEFAULT 0,
+    pvht numeric NOT NULL DEFAULT 0,
+    manuel integer NOT NULL DEFAULT 0,
+    t_typeent integer NOT NULL,
+    t_soustype integer NOT NULL DEFAULT 0,
+    t_maj integer NOT NULL DEFAULT 0,
+    t_datevaleur date,
+    t_lastmodif timestamp NOT NULL DEFAULT now()
+);
+CREATE TABLE facture (
+    no_facture bigint PRIMARY KEY,
+    t_annulation boolean NOT NULL DEFAULT false
+);
+CREATE TABLE mvtmagasinfacture (
+    no_mvtmagasin bigint NOT NULL,
+    no_facture bigint NOT NULL
+);
+
 -- Numéros des nouvelles lignes
 CREATE SEQUENCE no_seq START 1000000;
+
+-- Colonnes que la synchronisation PrestaShop (008) lit ou écrit dans les tables communes
+ALTER TABLE magasin ADD COLUMN nom varchar(60), ADD COLUMN no_societe bigint, ADD COLUMN no_pays bigint, ADD COLUMN no_monnaies bigint,
+    ADD COLUMN adresse1 varchar(60), ADD COLUMN adresse2 varchar(60), ADD COLUMN code_postal varchar(10), ADD COLUMN ville varchar(60),
+    ADD COLUMN tel1 varchar(20), ADD COLUMN tel2 varchar(20), ADD COLUMN quarantaine integer NOT NULL DEFAULT 0, ADD COLUMN t_lastmodif timestamp DEFAULT (now() at time zone 'utc');
+ALTER TABLE collection ADD COLUMN quarantaine integer NOT NULL DEFAULT 0, ADD COLUMN t_lastmodif timestamp DEFAULT (now() at time zone 'utc');
+ALTER TABLE niveau1 ADD COLUMN quarantaine integer NOT NULL DEFAULT 0, ADD COLUMN t_lastmodif timestamp DEFAULT (now() at time zone 'utc');
+ALTER TABLE niveau2 ADD COLUMN quarantaine integer NOT NULL DEFAULT 0, ADD COLUMN t_lastmodif timestamp DEFAULT (now() at time zone 'utc');
+ALTER TABLE niveau3 ADD COLUMN quarantaine integer NOT NULL DEFAULT 0, ADD COLUMN t_lastmodif timestamp DEFAULT (now() at time zone 'utc');
+ALTER TABLE niveau4 ADD COLUMN quarantaine integer NOT NULL DEFAULT 0, ADD COLUMN t_lastmodif timestamp DEFAULT (now() at time zone 'utc');
+ALTER TABLE modele ADD COLUMN libelle varchar(120), ADD COLUMN no_marque bigint DEFAULT 16384, ADD COLUMN no_categorie1 bigint DEFAULT 16384,
+    ADD COLUMN no_categorie2 bigint DEFAULT 16384, ADD COLUMN no_categorie3 bigint DEFAULT 16384, ADD COLUMN no_categorie4 bigint DEFAULT 16384,
+    ADD COLUMN no_classification bigint DEFAULT 16384, ADD COLUMN no_groupe_taxe bigint, ADD COLUMN flag integer NOT NULL DEFAULT 0, ADD COLUMN poids integer,
+    ADD COLUMN volume integer[], ADD COLUMN ecotaxeht numeric(12,5), ADD COLUMN zonage varchar(40), ADD COLUMN quarantaine integer NOT NULL DEFAULT 0, ADD COLUMN t_lastmodif timestamp DEFAULT (now() at time zone 'utc');
+ALTER TABLE critmod ALTER COLUMN no_niveau1 SET DEFAULT 16384, ALTER COLUMN no_niveau2 SET DEFAULT 16384, ALTER COLUMN no_niveau3 SET DEFAULT 16384,
+    ALTER COLUMN no_niveau4 SET DEFAULT 16384, ADD COLUMN no_collection bigint DEFAULT 16384, ADD COLUMN no_saison bigint DEFAULT 16384,
+    ADD COLUMN no_sequencephoto bigint, ADD COLUMN zonage varchar(40), ADD COLUMN premiere_date_liv timestamp, ADD COLUMN quarantaine integer NOT NULL DEFAULT 0,
+    ADD COLUMN t_lastmaj timestamp DEFAULT localtimestamp;
+ALTER TABLE libtaille ADD COLUMN no_grille_taille bigint, ADD COLUMN ordre integer NOT NULL DEFAULT 0, ADD COLUMN quarantaine integer NOT NULL DEFAULT 0, ADD COLUMN t_lastmodif timestamp DEFAULT (now() at time zone 'utc');
+ALTER TABLE article ADD COLUMN qrev integer NOT NULL DEFAULT 0, ADD COLUMN pva numeric(12,2) NOT NULL DEFAULT 0, ADD COLUMN quarantaine integer NOT NULL DEFAULT 0,
+    ADD COLUMN t_dateinsert timestamp DEFAULT (now() at time zone 'utc'), ADD COLUMN t_lastmodif timestamp DEFAULT (now() at time zone 'utc');
+ALTER TABLE ligvte ADD COLUMN no_vendeur bigint, ADD COLUMN no_membre bigint, ADD COLUMN no_carteclient bigint, ADD COLUMN libelle varchar(120),
+    ADD COLUMN tag varchar(120), ADD COLUMN internet boolean NOT NULL DEFAULT false, ADD COLUMN nom_logiciel varchar(60);
+ALTER TABLE detvte ALTER COLUMN no_article DROP NOT NULL, ADD COLUMN no_sous_famille bigint, ADD COLUMN code varchar(40), ADD COLUMN pv numeric(12,2),
+    ADD COLUMN taxe1 numeric(8,4), ADD COLUMN pvt numeric(12,2);
 
 -- Sites Internet (008) : configuration et points de synchronisation
 CREATE TABLE si_site (
@@ -48,11 +234,6 @@ CREATE TABLE si_magasin (no_si_magasin bigint PRIMARY KEY, no_si_site bigint, no
 -- Magasins, pays, monnaies, vendeurs
 CREATE TABLE pays (no_pays bigint PRIMARY KEY, pays varchar(60), iso_3166a2 char(2));
 CREATE TABLE monnaies (no_monnaies bigint PRIMARY KEY, nom varchar(40), symbole varchar(5), code_int varchar(3));
-CREATE TABLE magasin (
-    no_magasin bigint PRIMARY KEY, code_magasin integer NOT NULL, nom varchar(60), no_societe bigint, no_pays bigint, no_monnaies bigint,
-    adresse1 varchar(60), adresse2 varchar(60), code_postal varchar(10), ville varchar(60), tel1 varchar(20), tel2 varchar(20),
-    quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
-);
 CREATE TABLE vendeur (no_vendeur bigint PRIMARY KEY, code_vendeur integer NOT NULL, nom varchar(60));
 INSERT INTO pays VALUES (16384, 'France', 'FR');
 INSERT INTO monnaies VALUES (16384, 'Euro', '€', 'EUR');
@@ -84,45 +265,16 @@ CREATE TABLE bon (
     n_retour integer NOT NULL DEFAULT 0, date_retour timestamp, quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
 );
 
--- Ventes : journées (entvte), ventes (ligvte), détails, règlements
-CREATE TABLE entvte (no_entvte bigint PRIMARY KEY, date_vte date NOT NULL, no_magasin bigint, caisse smallint);
-CREATE TABLE ligvte (
-    no_ligvte bigint PRIMARY KEY, no_entvte bigint NOT NULL, no_vendeur bigint, no_membre bigint, no_carteclient bigint,
-    libelle varchar(120), tag varchar(120), internet boolean NOT NULL DEFAULT false, nom_logiciel varchar(60)
-);
-CREATE TABLE detvte (
-    no_detvte bigint PRIMARY KEY, no_ligvte bigint NOT NULL, no_sous_famille bigint, no_critmod bigint, no_libtaille bigint, code varchar(40),
-    qte integer NOT NULL, pv numeric(12,2), taxe1 numeric(8,4), pvt numeric(12,2)
-);
+-- Règlements des ventes
 CREATE TABLE regvte (
     no_regvte bigint PRIMARY KEY, no_ligvte bigint NOT NULL, no_reglement bigint NOT NULL, rg numeric(12,2) NOT NULL,
     transac_id varchar(60), devise numeric(12,2), no_bon bigint
 );
 
--- Articles : modèles, critères (critmod), tailles, codes, stocks et prix par magasin
+-- Grilles de tailles, codes des articles, soldes et promotions
 CREATE TABLE grille_taille (no_grille_taille bigint PRIMARY KEY, libelle varchar(60));
-CREATE TABLE libtaille (
-    no_libtaille bigint PRIMARY KEY, no_grille_taille bigint, libelle varchar(20) NOT NULL, ordre integer NOT NULL DEFAULT 0,
-    quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
-);
-CREATE TABLE modele (
-    no_modele bigint PRIMARY KEY, code_modele varchar(40), libelle varchar(120), no_marque bigint DEFAULT 16384,
-    no_categorie1 bigint DEFAULT 16384, no_categorie2 bigint DEFAULT 16384, no_categorie3 bigint DEFAULT 16384, no_categorie4 bigint DEFAULT 16384,
-    no_classification bigint DEFAULT 16384, no_groupe_taxe bigint, flag integer NOT NULL DEFAULT 0, poids integer, volume integer[], ecotaxeht numeric(12,5),
-    zonage varchar(40), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
-);
-CREATE TABLE critmod (
-    no_critmod bigint PRIMARY KEY, no_modele bigint, no_niveau1 bigint DEFAULT 16384, no_niveau2 bigint DEFAULT 16384, no_niveau3 bigint DEFAULT 16384,
-    no_niveau4 bigint DEFAULT 16384, no_collection bigint DEFAULT 16384, no_saison bigint DEFAULT 16384, no_sequencephoto bigint, zonage varchar(40),
-    premiere_date_liv timestamp, quarantaine integer NOT NULL DEFAULT 0, t_lastmaj timestamp DEFAULT localtimestamp
-);
 CREATE TABLE code (no_code bigint PRIMARY KEY, type smallint NOT NULL, code varchar(40) NOT NULL);
 CREATE TABLE critcode (no_critcode bigint PRIMARY KEY, no_code bigint, no_critmod bigint, no_libtaille bigint);
-CREATE TABLE article (
-    no_article bigint PRIMARY KEY, no_critmod bigint, no_libtaille bigint, no_magasin bigint, stock integer NOT NULL DEFAULT 0, qrev integer NOT NULL DEFAULT 0,
-    pva numeric(12,2) NOT NULL DEFAULT 0, pa numeric(12,5) NOT NULL DEFAULT 0, quarantaine integer NOT NULL DEFAULT 0,
-    t_dateinsert timestamp DEFAULT (now() at time zone 'utc'), t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
-);
 CREATE TABLE soldeentete (
     no_soldeentete bigint PRIMARY KEY, libelle varchar(60), promotion boolean NOT NULL DEFAULT false, ndemarque integer NOT NULL DEFAULT 1,
     internet boolean NOT NULL DEFAULT true, code varchar(20) NOT NULL DEFAULT '', quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
@@ -139,7 +291,6 @@ CREATE TABLE soldeprix (
 
 -- Classements des articles (16384 : « toutes séries », la ligne par défaut)
 CREATE TABLE marque (no_marque bigint PRIMARY KEY, nom varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
-CREATE TABLE collection (no_collection bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
 CREATE TABLE saison (no_saison bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
 CREATE TABLE classification (
     no_classification bigint PRIMARY KEY, no_classificationlien bigint, libelle varchar(60), t_niveau integer NOT NULL DEFAULT 0,
@@ -152,10 +303,6 @@ INSERT INTO marque (no_marque, nom) VALUES (16384, '');
 INSERT INTO collection (no_collection, libelle) VALUES (16384, '');
 INSERT INTO saison (no_saison, libelle) VALUES (16384, '');
 INSERT INTO classification (no_classification, libelle) VALUES (16384, '');
-CREATE TABLE niveau1 (no_niveau1 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
-CREATE TABLE niveau2 (no_niveau2 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
-CREATE TABLE niveau3 (no_niveau3 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
-CREATE TABLE niveau4 (no_niveau4 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
 CREATE TABLE categorie1 (no_categorie1 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
 CREATE TABLE categorie2 (no_categorie2 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));
 CREATE TABLE categorie3 (no_categorie3 bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc'));

@@ -1,3 +1,5 @@
+using TemplateObjet.ParamsControl;
+
 namespace Parametre
 {
     /// <summary>
@@ -10,9 +12,11 @@ namespace Parametre
         public static readonly ParamsSet ParamsList = new ParamsSet();
     }
 
-    public class UserParams
+    public class UserParams : IParamsValues
     {
         public string Username;
+
+        public LocalComportement LocalComportement { get; } = new LocalComportement();
     }
 
     /// <summary>

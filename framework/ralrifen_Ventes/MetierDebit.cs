@@ -23,8 +23,7 @@ namespace ralrifen_Ventes
             public decimal Taxe1 = 1;
             public decimal PVT;
             internal long? NoSousFamille;
-            internal long? NoCritmod;
-            internal long? NoLibTaille;
+            internal long? NoArticle;
             internal string Code;
             internal int Qte;
             internal decimal PV;
@@ -99,17 +98,14 @@ namespace ralrifen_Ventes
         }
 
         /// <summary>
-        /// Détail de l'article qui porte ce code (référence ou EAN) ; un code inconnu reste sur le détail sans article
+        /// Détail de l'article du magasin qui porte ce code (référence ou EAN) ; un code inconnu reste sur le détail sans article
         /// </summary>
         public DetVte AddDetail(ContexteMetier ctx, string code, TAction action, int qty, decimal price)
         {
-            var det = new DetVte { Code = code, Qte = qty, PV = price, PVT = qty * price };
-            ctx.SQLReader(string.Format("SELECT cc.no_critmod, cc.no_libtaille FROM code AS c JOIN critcode AS cc ON (cc.no_code = c.no_code) WHERE TRIM(c.code) = '{0}' LIMIT 1", FormatString.SqlEscape(code.Trim())), r =>
-            {
-                det.NoCritmod = r.DataReader.GetInt64(0);
-                det.NoLibTaille = r.DataReader.GetInt64(1);
-            });
-            return AddDetail(det);
+            var articles = ctx.SqlQueryListInt64(string.Format(@"SELECT a.no_article FROM code AS c JOIN critcode AS cc ON (cc.no_code = c.no_code)
+                JOIN article AS a ON (a.no_critmod = cc.no_critmod AND a.no_libtaille = cc.no_libtaille) WHERE TRIM(c.code) = '{0}' AND a.no_magasin = {1}",
+                FormatString.SqlEscape(code.Trim()), _JourneeVente.NoMagasin));
+            return AddDetail(new DetVte { Code = code, NoArticle = articles.Cast<long?>().FirstOrDefault(), Qte = qty, PV = price, PVT = qty * price });
         }
 
         private DetVte AddDetail(DetVte det)
@@ -150,8 +146,8 @@ namespace ralrifen_Ventes
             _LigVte["no_entvte"] = _JourneeVente.NoEntVte;
             var instructions = new List<Instruction> { new InsUpdateMagic("ligvte", _LigVte.Select(c => new Field(c.Key, c.Value)).ToArray(), _NoLigVte) };
             foreach (var det in _DetVtes)
-                instructions.Add(new InsUpdateMagic("detvte", new[] { new Field("no_ligvte", _NoLigVte), new Field("no_sous_famille", det.NoSousFamille), new Field("no_critmod", det.NoCritmod),
-                    new Field("no_libtaille", det.NoLibTaille), new Field("code", det.Code), new Field("qte", det.Qte), new Field("pv", det.PV), new Field("taxe1", det.Taxe1), new Field("pvt", det.PVT) }, nouveauNo()));
+                instructions.Add(new InsUpdateMagic("detvte", new[] { new Field("no_ligvte", _NoLigVte), new Field("no_sous_famille", det.NoSousFamille), new Field("no_article", det.NoArticle),
+                    new Field("date_vte", _JourneeVente.GetEntVteDateVte()), new Field("code", det.Code), new Field("qt_vte", det.Qte), new Field("pv", det.PV), new Field("taxe1", det.Taxe1), new Field("pvt", det.PVT) }, nouveauNo()));
             foreach (var mod in _ModRegs)
             {
                 instructions.Add(new InsUpdateMagic("regvte", new[] { new Field("no_ligvte", _NoLigVte), new Field("no_reglement", mod.NoReglement), new Field("rg", mod.Rg),

@@ -21,6 +21,11 @@ namespace ralrifen_Ventes
             get { return _NoEntVte.Value; }
         }
 
+        internal long NoMagasin
+        {
+            get { return _NoMagasin; }
+        }
+
         /// <summary>
         /// Journée de ce jour pour le magasin et la caisse, lue ou nouvelle
         /// </summary>

@@ -50,7 +50,7 @@ namespace Tests.PrestaShop
 
                 Assert.Equal(new[] { "prestashop:1.0/12-REF12" }, b.Ctx.SqlQueryListString("SELECT tag FROM ligvte WHERE internet").ToArray());
                 Assert.Equal("Durand", b.Ctx.SqlQueryScalar<string>("SELECT m.nom FROM ligvte JOIN membre AS m USING (no_membre) JOIN carteclient USING (no_carteclient)"));
-                Assert.Equal(new[] { "110:60.00", ":5.00" }, b.Ctx.SqlQueryListString("SELECT CONCAT(no_critmod, ':', pvt) FROM detvte ORDER BY pvt DESC").ToArray());
+                Assert.Equal(new[] { "130:60.00", ":5.00" }, b.Ctx.SqlQueryListString("SELECT CONCAT(no_article, ':', pvt) FROM detvte ORDER BY pvt DESC").ToArray());
                 Assert.Equal(65m, b.Ctx.SqlQueryScalar<decimal>("SELECT SUM(rg) FROM regvte JOIN reglement USING (no_reglement) WHERE type_reg = 'CH'"));
                 Assert.Equal(1L, b.Ctx.SqlQueryScalar<long>("SELECT COUNT(*) FROM clidiffusionlien WHERE no_clidiffusion = 32768"));
             }

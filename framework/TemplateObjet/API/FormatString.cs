@@ -5,10 +5,26 @@ using System.Linq;
 namespace TemplateObjet.API
 {
     /// <summary>
-    /// Mises en forme des textes
+    /// Mise en forme des textes
     /// </summary>
     public static class FormatString
     {
+        /// <summary>
+        /// Joint par une espace les textes qui ne sont pas vides
+        /// </summary>
+        public static string SansChaineVide(params string[] textes)
+        {
+            return String.Join(" ", textes.Where(t => !String.IsNullOrEmpty(t)));
+        }
+
+        /// <summary>
+        /// Le texte est un nombre (point décimal)
+        /// </summary>
+        public static bool IsNumeric(string text)
+        {
+            return decimal.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out _);
+        }
+
         /// <summary>
         /// Texte placé entre apostrophes dans le SQL
         /// </summary>
