@@ -1,7 +1,7 @@
 #!/bin/sh
-# Installe les paquets Debian dont Polaris a besoin (une fois) : Mono, WinForms, Xvfb, PostgreSQL
+# Installe les paquets Debian dont Polaris a besoin (une fois) : Mono, WinForms, Xvfb, PostgreSQL, Python (boutique de remplacement)
 set -e
-PKGS="mono-devel libmono-system-windows-forms4.0-cil xvfb xauth postgresql"
+PKGS="mono-devel libmono-system-windows-forms4.0-cil xvfb xauth postgresql python3"
 MISSING=""
 for p in $PKGS; do
     dpkg -s "$p" >/dev/null 2>&1 || MISSING="$MISSING $p"
