@@ -9,7 +9,7 @@ namespace RepPlugIns
     /// </summary>
     public class PluginCronTache : PluginEntry
     {
-        public readonly string Titre;
+        public string Titre { get; }
         public readonly Type TacheType;
         public readonly string ConfControlTypeName;
 

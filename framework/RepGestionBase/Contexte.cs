@@ -91,10 +91,10 @@ namespace RepGestionBase
         /// <summary>
         /// Première colonne de chaque ligne
         /// </summary>
-        public List<T> SqlQueryList<T>(string sql)
+        public List<T> SqlQueryList<T>(string sql, int column = 0)
         {
             var resu = new List<T>();
-            SQLReader(sql, r => resu.Add(r.DataReader.IsDBNull(0) ? default(T) : (T)Convert.ChangeType(r.DataReader.GetValue(0), typeof(T))));
+            SQLReader(sql, r => resu.Add(r.DataReader.IsDBNull(column) ? default(T) : (T)Convert.ChangeType(r.DataReader.GetValue(column), typeof(T))));
             return resu;
         }
 
@@ -108,10 +108,9 @@ namespace RepGestionBase
             return SqlQueryList<string>(sql);
         }
 
-        public T SqlQueryScalar<T>(string sql)
+        public T SqlQueryScalar<T>(string sql, int column = 0)
         {
-            var resu = SQLReader(sql);
-            return resu == null ? default(T) : (T)Convert.ChangeType(resu, typeof(T));
+            return SqlQueryList<T>(sql, column).FirstOrDefault();
         }
 
         public string GetTempFilename()
@@ -147,15 +146,27 @@ namespace RepGestionBase
     }
 
     /// <summary>
-    /// Contexte d'une tâche exécutée par le réplicateur
+    /// Contexte des traitements métier : la licence et la progression du traitement
     /// </summary>
-    public partial class ContexteReplicateur : Contexte
+    public abstract partial class ContexteMetier : Contexte
     {
         public readonly IOLicence.Licence IOLicence;
 
-        public readonly ReplicateurDaemon Daemon;
-
         public readonly ProgressTraitment ProgressTraitment = new ProgressTraitment();
+
+        protected ContexteMetier(string connectionString, ULog logs, IOLicence.Licence licence)
+            : base(connectionString, logs)
+        {
+            IOLicence = licence;
+        }
+    }
+
+    /// <summary>
+    /// Contexte d'une tâche exécutée par le réplicateur
+    /// </summary>
+    public partial class ContexteReplicateur : ContexteMetier
+    {
+        public readonly ReplicateurDaemon Daemon;
 
         /// <summary>
         /// Environnement de la tâche : le réplicateur et son service
@@ -166,9 +177,8 @@ namespace RepGestionBase
         }
 
         public ContexteReplicateur(string connectionString, ULog logs, IOLicence.Licence licence, ReplicateurDaemon daemon)
-            : base(connectionString, logs)
+            : base(connectionString, logs, licence)
         {
-            IOLicence = licence;
             Daemon = daemon;
         }
     }

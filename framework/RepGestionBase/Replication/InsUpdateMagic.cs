@@ -23,6 +23,10 @@ namespace RepGestionBase.Replication
     {
     }
 
+    public class Instructions : List<Instruction>
+    {
+    }
+
     /// <summary>
     /// Modifie les colonnes de la ligne no_&lt;table&gt; = No, ou l'ajoute si elle n'existe pas
     /// </summary>

@@ -17,5 +17,10 @@ namespace TemplateObjet.ParamsControl
         /// Premier jour de la semaine : 1 lundi ... 7 dimanche
         /// </summary>
         public int JourDebutSemaine = 1;
+
+        /// <summary>
+        /// Nombre de décimales des montants
+        /// </summary>
+        public int TailleDecimal = 2;
     }
 }

@@ -79,6 +79,8 @@ namespace norteRo.Utilitaire
         public Int32 _ReCalCul(ContexteMetier ContexteMetier, ParametrePATemporel ParametrePATemporel, List<Int64> noaticles, DateTime dateexercice, int boucle = 1)
         {
             int cptmodif = 0;
+            if (noaticles.Count == 0)
+                return cptmodif;
             StringBuilder sql = new StringBuilder();
             //détail
             sql.Append("SELECT type, no, paht, qte, datevaleur, keytlr, no_magasin, no_article, pamp, isfacture, iscloture, no_mvtdetc, coef_pa, manuel ," +
@@ -119,7 +121,7 @@ namespace norteRo.Utilitaire
             sql.Append(" UNION ALL ");
             sql.AppendFormat("SELECT 4 as type, d.no_mvtdet as no, d.paht as paht, d.qt_mvt * d.t_sens as qte, e.datevaleur as datevaleur," +
                 " e.keytlr as keytlr, e.no_magasin, d.no_article, 0 as pamp, (SELECT count(*) FROM mvtmagasinfacture as mf LEFT JOIN facture as f USING(no_facture) WHERE mf.no_mvtmagasin = e.no_mvtmagasin and t_annulation = false) != 0 as isfacture," +
-                " e.maj = 2 as iscloture, d2.no_mvtdet as no_mvtdetc, e.coef_pa, d.manuel, me.politiqueprixcession, 0 as pcf, " +
+                " e.maj = 2 as iscloture, coalesce(d2.no_mvtdet, 0) as no_mvtdetc, e.coef_pa, d.manuel, me.politiqueprixcession, 0 as pcf, " +
                 " d.t_soustype as isavoir" +
                 "\r\nFROM mvtdet as d " +
                 "\r\nLEFT JOIN article as a USING(no_article)" +
@@ -404,12 +406,14 @@ ORDER BY e.date_ent, e.code_ent
                                             case TypeUniversalMvt.ReceptionRet:
                                                 ins.Add(new InsUpdateMagic("mvtdet", new Field[] { new Field("pcf", det.Pcf), new Field("paht", det.NewPA) },
                                                     det.No));
+                                                if (det.No_MvtDetC != 0)
                                                 ins.Add(new InsUpdateMagic("mvtdet", new Field[] { new Field("pvht", det.NewPA) },
                                                     det.No_MvtDetC));
                                                 break;
                                             default:
                                                 ins.Add(new InsUpdateMagic("mvtdet", new Field[] { new Field("pcf", det.Pcf), new Field("paht", det.NewPA), new Field("pvht", Math.Round(det.NewPA * det.CoefPa, ContexteMetier.UserParams.LocalComportement.TailleDecimal)) },
                                                     det.No));
+                                                if (det.No_MvtDetC != 0)
                                                 ins.Add(new InsUpdateMagic("mvtdet", new Field[] { new Field("pcf", det.Pcf), new Field("paht", Math.Round(det.NewPA * det.CoefPa, ContexteMetier.UserParams.LocalComportement.TailleDecimal)) },
                                                     det.No_MvtDetC));
                                                 break;
@@ -665,7 +669,7 @@ WHERE a.no_article IN({no_article})
             foreach (Infos det in detenplus)
             {
                 decimal dump = 0;
-                Infos det2 = _DefMiseJour(ContexteMetier, detmodif, det.Qte, det.OldPA, det.No, det.Type, ref qtetotal, ref valeurtotal, ref dernierpa, ref dump, no_mvtdetc, isfacturation, IsCloture, coef_pa, ps, politiqueprixcession, pcf, dateValeur, det.DateValeur, sousType);
+                Infos det2 = _DefMiseJour(ContexteMetier, detmodif, det.Qte, det.OldPA, det.No, det.Type, ref qtetotal, ref valeurtotal, ref dernierpa, ref dump, det.No_MvtDetC, det.IsFacturation, det.IsCloture, det.CoefPa, det.Ps, det.PolitiquePrixCession, det.Pcf, dateValeur, det.DateValeur, det.SousType);
                 if (det2 == null)
                     break;
                 lstsupp.Add(det);
