@@ -16,6 +16,11 @@ namespace RepCommon
     public static class ProcedureFormatage
     {
         /// <summary>
+        /// Texte affiché d'une cellule à partir de ses données brutes
+        /// </summary>
+        public delegate string PTransform(IParamsValues UserParams, IDonneeTransform IDonneeTransform, object[] data);
+
+        /// <summary>
         /// Code d'un document
         /// </summary>
         public static string PCode(IParamsValues UserParams, IDonneeTransform IDonneeTransform, params object[] data)

@@ -20,7 +20,7 @@ namespace Tests.Fonctions
         {
             Database.Execute(Database.Create(), @"INSERT INTO magasin VALUES (1, 1), (2, 2); INSERT INTO collection VALUES (1, 'Été');
                 INSERT INTO niveau1 VALUES (1, 'Femme'); INSERT INTO niveau2 VALUES (1, 'Robe'); INSERT INTO niveau3 VALUES (1, 'Longue'); INSERT INTO niveau4 VALUES (1, 'Coton');
-                INSERT INTO modele VALUES (1, 'm1'); INSERT INTO critmod VALUES (1, 1, 1, 1, 1, 1); INSERT INTO libtaille VALUES (1, 'T38');
+                INSERT INTO modele VALUES (1, 'm1'); INSERT INTO critmod VALUES (1, 1, 1, 1, 1, 1); INSERT INTO libtaille (no_libtaille, libelle) VALUES (1, 'T38');
                 INSERT INTO article (no_article, no_critmod, no_libtaille, no_magasin, pa, pamp) VALUES (10, 1, 1, 1, 10, 12), (20, 1, 1, 2, 0, 0);" + mouvements);
         }
 
@@ -33,8 +33,8 @@ namespace Tests.Fonctions
 
         static string Vente(int no, int qte, decimal pamp, string date)
         {
-            return $@"INSERT INTO entvte VALUES ({no}, 1, 1, '{date}'); INSERT INTO ligvte VALUES ({no}, {no}, 0);
-                INSERT INTO detvte (no_detvte, no_ligvte, no_article, qt_vte, pamp, maj, date_vte) VALUES ({no}, {no}, 10, {qte}, {pamp}, 2, '{date}');";
+            return $@"INSERT INTO entvte VALUES ({no}, '{date}', 1, 1); INSERT INTO ligvte (no_ligvte, no_entvte) VALUES ({no}, {no});
+                INSERT INTO detvte (no_detvte, no_ligvte, no_article, qte, qt_vte, pamp, maj, date_vte) VALUES ({no}, {no}, 10, {qte}, {qte}, {pamp}, 2, '{date}');";
         }
 
         /// <summary>Transfert de 5 articles 10 du magasin 1 vers le magasin 2 (coefficient 1.1), reçu ou non (détail 2)</summary>
