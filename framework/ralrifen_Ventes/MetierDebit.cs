@@ -147,7 +147,7 @@ namespace ralrifen_Ventes
             var instructions = new List<Instruction> { new InsUpdateMagic("ligvte", _LigVte.Select(c => new Field(c.Key, c.Value)).ToArray(), _NoLigVte) };
             foreach (var det in _DetVtes)
                 instructions.Add(new InsUpdateMagic("detvte", new[] { new Field("no_ligvte", _NoLigVte), new Field("no_sous_famille", det.NoSousFamille), new Field("no_article", det.NoArticle),
-                    new Field("date_vte", _JourneeVente.GetEntVteDateVte()), new Field("code", det.Code), new Field("qt_vte", det.Qte), new Field("pv", det.PV), new Field("taxe1", det.Taxe1), new Field("pvt", det.PVT) }, nouveauNo()));
+                    new Field("date_vte", _JourneeVente.GetEntVteDateVte()), new Field("code", det.Code), new Field("qte", det.Qte), new Field("qt_vte", det.Qte), new Field("pv", det.PV), new Field("taxe1", det.Taxe1), new Field("pvt", det.PVT) }, nouveauNo()));
             foreach (var mod in _ModRegs)
             {
                 instructions.Add(new InsUpdateMagic("regvte", new[] { new Field("no_ligvte", _NoLigVte), new Field("no_reglement", mod.NoReglement), new Field("rg", mod.Rg),
