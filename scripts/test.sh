@@ -8,7 +8,8 @@ dotnet build Polaris.sln -c Release -nologo -v q
 RUNNER="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 OUT=tests/bin/Release/net48/results.txt
 set +e
-mono "$RUNNER" tests/bin/Release/net48/Tests.dll -parallel none 2>&1 | tee "$OUT"
+XVFB=""; [ -z "$DISPLAY" ] && XVFB="xvfb-run -a"
+$XVFB mono "$RUNNER" tests/bin/Release/net48/Tests.dll -parallel none 2>&1 | tee "$OUT"
 set -e
 TOTAL=$(sed -n 's/.*Total: \([0-9]*\).*/\1/p' "$OUT" | tail -1)
 FAILED=$(sed -n 's/.*Errors: \([0-9]*\), Failed: \([0-9]*\).*/\1 \2/p' "$OUT" | tail -1)

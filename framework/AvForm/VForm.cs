@@ -13,6 +13,11 @@ namespace AvForm
 
         public event EventHandler ApresParentReactive;
 
+        /// <summary>
+        /// Nom sous lequel la fenêtre enregistre sa disposition
+        /// </summary>
+        public string NomDeSauveGarde { get; set; }
+
         public void ShowOwned()
         {
             ShowOwned(Owner);

@@ -55,8 +55,8 @@ namespace Inventaires
 			decimal p100 = this.vNumericUpDown1.Value;
 
 			Traitment t = new Traitment();
-			t.OnDo += (Source, Stats) => this.Inventaire.SaisieDecode(new ContexteFrontEnd(Source), xmlfilter, p100);
-			t.OnEnd += (Traitment Source, Exception Error, ref bool ExceptionHandled) => { if (Error == null) { this.Close(); } };
+			t.OnDo((Source, Stats) => this.Inventaire.SaisieDecode(new ContexteFrontEnd(Source), xmlfilter, p100));
+			t.OnEnd((Traitment Source, Exception Error, ref bool ExceptionHandled) => { if (Error == null) { this.Close(); } });
 			t.BeginExecute(this);
 
 		}
