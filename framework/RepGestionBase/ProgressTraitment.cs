@@ -19,6 +19,14 @@ namespace RepGestionBase
             _Annulation.Token.ThrowIfCancellationRequested();
         }
 
+        /// <summary>
+        /// Demande l'arrêt du traitement
+        /// </summary>
+        public void Annuler()
+        {
+            _Annulation.Cancel();
+        }
+
         public void CancelableSleep(int ms)
         {
             _Annulation.Token.WaitHandle.WaitOne(ms);
