@@ -306,3 +306,32 @@ CREATE TABLE photo (no_photo bigint PRIMARY KEY, md5 char(32), size integer, dat
 CREATE TABLE listesequencephoto (
     no_listesequencephoto bigint PRIMARY KEY, no_sequencephoto bigint, no_photo bigint, index integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
 );
+
+-- Inventaires (001) : entête, magasins (et mouvement de leurs ajustements), lignes par article, modèles, fichiers de codes barres ;
+-- invarticle garde les lignes des inventaires de l'ancien format, à convertir
+ALTER TABLE profil ADD COLUMN lecture boolean NOT NULL DEFAULT false;
+ALTER TABLE modele ADD COLUMN no_grille_taille bigint;
+ALTER TABLE magasin ADD COLUMN t_nomsociete varchar(60);
+CREATE AGGREGATE array_accum(anycompatible) (sfunc = array_append, stype = anycompatiblearray, initcond = '{}');
+CREATE TABLE invent (
+    no_invent bigint PRIMARY KEY, libelle varchar(127), date date, state integer NOT NULL DEFAULT 0, percentprepa integer NOT NULL DEFAULT 0,
+    date_derniere_prepa varchar(20), newformat boolean NOT NULL DEFAULT true, priv integer NOT NULL DEFAULT 0, no_monnaies bigint, xmlfilter text,
+    t_tqsr integer NOT NULL DEFAULT 0, t_tqsi integer NOT NULL DEFAULT 0, t_tpqsr numeric NOT NULL DEFAULT 0, t_tpqsi numeric NOT NULL DEFAULT 0,
+    quarantaine integer NOT NULL DEFAULT 0
+);
+CREATE TABLE invmagasin (no_invmagasin bigint PRIMARY KEY, no_invent bigint NOT NULL, no_magasin bigint NOT NULL, no_entmvt bigint);
+CREATE TABLE invnewarticle (
+    no_invmagasin bigint NOT NULL, no_article bigint NOT NULL, qsr integer NOT NULL DEFAULT 0, qsi integer NOT NULL DEFAULT 0, qsa integer NOT NULL DEFAULT 0,
+    qtransit integer NOT NULL DEFAULT 0, pamp numeric NOT NULL DEFAULT 0, decote numeric NOT NULL DEFAULT 0, PRIMARY KEY (no_invmagasin, no_article)
+);
+CREATE TABLE invnewcritmod (no_invent bigint NOT NULL, no_critmod bigint NOT NULL, PRIMARY KEY (no_invent, no_critmod));
+CREATE TABLE invarticle (no_invent bigint NOT NULL, no_article bigint NOT NULL, qsr integer NOT NULL DEFAULT 0, qsi integer NOT NULL DEFAULT 0, pamp numeric NOT NULL DEFAULT 0);
+CREATE TABLE entinvbar (no_entinvbar bigint PRIMARY KEY, no_invent bigint NOT NULL, no_magasin bigint, libelle varchar(127), date timestamp, fichier varchar(255), etat integer NOT NULL DEFAULT 0);
+CREATE TABLE invcode (no_invcode bigint PRIMARY KEY, no_entinvbar bigint NOT NULL, code_barres varchar(40) NOT NULL, qte integer NOT NULL, integre integer NOT NULL DEFAULT 0);
+CREATE VIEW _view_critere AS SELECT cm.no_critmod, m.code_modele, NULL::varchar(20) AS code_rfs, c1.libelle AS categorie1, c2.libelle AS categorie2,
+    c3.libelle AS categorie3, c4.libelle AS categorie4, ma.nom AS marque_nom, m.libelle AS mod_libelle, n1.libelle AS crit_libelle, co.libelle AS col_libelle,
+    sa.libelle AS saison, (SELECT MAX(e.date_ent) FROM detmvt AS d JOIN ligmvt USING(no_ligmvt) JOIN entmvt AS e USING(no_entmvt) JOIN article AS a USING(no_article)
+    WHERE a.no_critmod = cm.no_critmod AND e.flag_type BETWEEN 128 AND 255) AS derniere_date_liv, cm.no_sequencephoto
+    FROM critmod AS cm JOIN modele AS m USING(no_modele) LEFT JOIN categorie1 AS c1 ON (c1.no_categorie1 = m.no_categorie1) LEFT JOIN categorie2 AS c2 ON (c2.no_categorie2 = m.no_categorie2)
+    LEFT JOIN categorie3 AS c3 ON (c3.no_categorie3 = m.no_categorie3) LEFT JOIN categorie4 AS c4 ON (c4.no_categorie4 = m.no_categorie4) LEFT JOIN marque AS ma ON (ma.no_marque = m.no_marque)
+    LEFT JOIN niveau1 AS n1 ON (n1.no_niveau1 = cm.no_niveau1) LEFT JOIN collection AS co ON (co.no_collection = cm.no_collection) LEFT JOIN saison AS sa ON (sa.no_saison = cm.no_saison);

@@ -7,7 +7,7 @@ using AvControl.Templates;
 namespace AvControl
 {
     /// <summary>
-    /// Choix de plusieurs magasins (cases à cocher), remplis au chargement (BrowseGenerated)
+    /// Choix de plusieurs magasins (cases à cocher), remplis au chargement ; BrowseGenerated le signale ensuite, une fois les chargements finis
     /// </summary>
     public class AvMultiMag : AvTemplate
     {
@@ -38,7 +38,10 @@ namespace AvControl
             _Liste.Items.Clear();
             foreach (KeyValuePair<string, string> magasin in ListeMagasins())
                 _Liste.Items.Add(new Magasin { No = magasin.Key, Libelle = magasin.Value });
-            BrowseGenerated?.Invoke(this, EventArgs.Empty);
+            if (IsHandleCreated)
+                BeginInvoke(new MethodInvoker(() => BrowseGenerated?.Invoke(this, EventArgs.Empty)));
+            else
+                BrowseGenerated?.Invoke(this, EventArgs.Empty);
         }
 
         public IEnumerable<string> GetListMags()

@@ -11,7 +11,7 @@ namespace Browse
     /// <summary>
     /// Liste d'une requête SQL : SELECT de la référence, des ChampSQL des colonnes puis des SqlAddColSelect (données
     /// associées à chaque ligne) FROM SqlAddTable WHERE SqlAddWhere ; groupée quand ActiveGroupeBy et qu'un champ est un agrégat.
-    /// BLien est une liste liée, filtrée par SQLLien sur la référence choisie
+    /// BLien est une liste liée, filtrée par SQLLien sur la référence choisie ; les lignes en quarantaine de la table de la référence sont écartées
     /// </summary>
     public class Browse : ListeAvecBouton
     {
@@ -98,11 +98,24 @@ namespace Browse
         }
 
         /// <summary>
+        /// La liste se remplit à son premier affichage si rien ne l'a encore remplie
+        /// </summary>
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            if (!_Generee && !DesignMode)
+                GeneListe();
+        }
+
+        private bool _Generee;
+
+        /// <summary>
         /// Relit la liste puis choisit la ligne de la référence donnée (sinon celle qui l'était, sinon la première)
         /// </summary>
         public void GeneListe(object Reference)
         {
             string choix = Convert.ToString(Reference ?? ChampDeReference);
+            _Generee = true;
             var nbChamps = new List<int>();
             var champs = new List<string> { SqlChampDeReference == "" ? "NULL" : SqlChampDeReference };
             foreach (BColumnHeader colonne in Columns)
@@ -114,7 +127,7 @@ namespace Browse
             List<string> associees = Expressions(SqlAddColSelect);
             champs.AddRange(associees);
             string sql = "SELECT " + string.Join(", ", champs) + " FROM " + SqlAddTable;
-            var conditions = new[] { SqlAddWhere, CurrentFilter.Condition, _ConditionLien }.Where(c => !string.IsNullOrWhiteSpace(c)).ToList();
+            var conditions = new[] { SqlAddWhere, CurrentFilter.Condition, _ConditionLien, ConditionQuarantaine() }.Where(c => !string.IsNullOrWhiteSpace(c)).ToList();
             if (conditions.Count > 0)
                 sql += " WHERE (" + string.Join(") AND (", conditions) + ")";
             if (ActiveGroupeBy && champs.Any(c => _Agregat.IsMatch(c)))
@@ -156,6 +169,32 @@ namespace Browse
             Selected = index >= 0 ? index : Items.Count > 0 ? 0 : -1;
             if (ActiveFocus)
                 Focus();
+        }
+
+        private static readonly Dictionary<string, bool> _TablesQuarantaine = new Dictionary<string, bool>();
+
+        /// <summary>
+        /// Les lignes mises en quarantaine sont écartées quand la référence est la clé d'une table de la liste qui a la colonne quarantaine
+        /// </summary>
+        private string ConditionQuarantaine()
+        {
+            Match reference = Regex.Match(SqlChampDeReference, @"^(?:(\w+)\.)?no_(\w+)$");
+            if (!reference.Success || LienSGBDM.SGBDM.Replicateur == null)
+                return null;
+            string table = reference.Groups[2].Value, alias = reference.Groups[1].Success ? reference.Groups[1].Value : table;
+            if (!Regex.IsMatch(SqlAddTable, @"(^|[\s,(])" + table + (alias == table ? @"($|[\s,)])" : @"\s+(AS\s+)?" + alias + @"($|[\s,)])"), RegexOptions.IgnoreCase))
+                return null;
+            bool quarantaine;
+            lock (_TablesQuarantaine)
+                if (!_TablesQuarantaine.TryGetValue(table, out quarantaine))
+                    using (var cnx = new NpgsqlConnection(LienSGBDM.SGBDM.Replicateur.ConnectionString))
+                    {
+                        cnx.Open();
+                        var cmd = new NpgsqlCommand("SELECT count(*) FROM information_schema.columns WHERE table_name = @t AND column_name = 'quarantaine'", cnx);
+                        cmd.Parameters.AddWithValue("t", table);
+                        _TablesQuarantaine[table] = quarantaine = Convert.ToInt32(cmd.ExecuteScalar()) > 0;
+                    }
+            return quarantaine ? alias + ".quarantaine = 0" : null;
         }
 
         private static object Valeur(NpgsqlDataReader Reader, int Index)

@@ -25,6 +25,85 @@ namespace LienSGBDM
         {
             Replicateur = new Replicateur(connectionString, username);
         }
+
+        public delegate void ActionProc(ContexteFrontEnd c);
+
+        public delegate void ActionEnd(DesignProgress.Traitment t);
+
+        public delegate bool ActionError(DesignProgress.Traitment t, Exception Error);
+
+        public delegate void SendToReplicateurEndOperationHandler(RepMessage msg);
+
+        /// <summary>
+        /// Connexion à la base pour les lectures directes
+        /// </summary>
+        public static string ListeConnexions
+        {
+            get { return Replicateur.ConnectionString; }
+        }
+
+        /// <summary>
+        /// Exécute Proc sur un thread de travail avec un contexte du poste, puis End (ou Error, qui rend vrai s'il a traité l'erreur)
+        /// sur le thread de la fenêtre
+        /// </summary>
+        public static void Action(System.Windows.Forms.IWin32Window Owner, ActionProc Proc, ActionEnd End = null, ActionError Error = null, string Title = "")
+        {
+            var t = new DesignProgress.Traitment(Title);
+            t.TraitmentProc += (Source, Stats) => Proc(new ContexteFrontEnd(Source));
+            t.TraitmentComplete += (DesignProgress.Traitment Source, Exception Erreur, ref bool ExceptionHandled) =>
+            {
+                if (Erreur == null)
+                    End?.Invoke(Source);
+                else if (Error != null)
+                    ExceptionHandled = Error(Source, Erreur);
+            };
+            t.BeginExecute(Owner);
+        }
+
+        /// <summary>
+        /// Envoie les instructions au réplicateur sur un thread de travail ; End reçoit sa réponse sur le thread de la fenêtre
+        /// </summary>
+        public static void SendToReplicateur(System.Windows.Forms.IWin32Window Owner, string Title, RepCommon.Constantes.RepPriorities Priority,
+            SendToReplicateurEndOperationHandler End, RepCommon.Constantes.JobTypes JobType, Instructions Instructions)
+        {
+            RepMessage reponse = null;
+            var t = new DesignProgress.Traitment(Title);
+            t.TraitmentProc += (Source, Stats) => reponse = Replicateur.Send(new RepJob(Instructions) { Priority = Priority, JobType = JobType });
+            t.TraitmentComplete += (DesignProgress.Traitment Source, Exception Erreur, ref bool ExceptionHandled) =>
+            {
+                if (Erreur == null)
+                    End?.Invoke(reponse);
+            };
+            t.BeginExecute(Owner);
+        }
+
+        /// <summary>
+        /// Envoie le message au réplicateur et rend sa réponse
+        /// </summary>
+        public static RepMessage SendToReplicateur(ProgressTraitment Source, RepJob Job)
+        {
+            Source?.CancelCheck();
+            return Replicateur.Send(Job);
+        }
+    }
+
+    /// <summary>
+    /// Utilisateur connecté : le jeton de son profil (lecture seule ou écriture)
+    /// </summary>
+    public class Utilisateur
+    {
+        public readonly TokenKind ProfilToken;
+
+        public Utilisateur(string connectionString, string username)
+        {
+            using (var cnx = new NpgsqlConnection(connectionString))
+            {
+                cnx.Open();
+                var cmd = new NpgsqlCommand("SELECT p.lecture FROM utilisateur AS u JOIN profil AS p ON (p.no_profil = u.no_profil) WHERE u.username = @u", cnx);
+                cmd.Parameters.AddWithValue("u", username ?? "");
+                ProfilToken = true.Equals(cmd.ExecuteScalar()) ? TokenKind.Lecture : TokenKind.Ecriture;
+            }
+        }
     }
 
     /// <summary>
@@ -35,6 +114,12 @@ namespace LienSGBDM
     {
         public readonly string ConnectionString;
         public readonly Droits CurrentRights;
+        public readonly Utilisateur CurrentUser;
+
+        /// <summary>
+        /// Traitements du réplicateur demandés par la commande "TRAITMENT NOM arguments", par nom
+        /// </summary>
+        public static readonly Dictionary<string, Func<ContexteReplicateur, string[], RepMessage>> Traitements = new Dictionary<string, Func<ContexteReplicateur, string[], RepMessage>>();
         public readonly Licence IOLicence = new Licence();
         public readonly ReplicateurDaemon Daemon = new ReplicateurDaemon();
 
@@ -58,6 +143,7 @@ namespace LienSGBDM
                     }
             }
             CurrentRights = new Droits(droits);
+            CurrentUser = new Utilisateur(connectionString, username);
         }
 
         public ContexteReplicateur NewContexte(string logName)
@@ -74,6 +160,14 @@ namespace LienSGBDM
             var commande = i < 0 ? Query : Query.Substring(0, i);
             if (commande == CronTacheLaunchArgs.Commande)
                 return Lance(CronTacheLaunchArgs.FromQuery(Query.Substring(i + 1)));
+            if (commande == "TRAITMENT")
+            {
+                var args = Query.Substring(i + 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                Func<ContexteReplicateur, string[], RepMessage> traitement;
+                if (args.Length > 0 && Traitements.TryGetValue(args[0], out traitement))
+                    return traitement(NewContexte("replicateur"), args);
+                return new RepMessage(Codes.erreur, LoadResources.LoadPack.Translate("Traitement inconnu : ") + string.Join(" ", args));
+            }
             return new RepMessage(Codes.erreur, LoadResources.LoadPack.Translate("Commande inconnue : ") + commande);
         }
 
@@ -92,7 +186,7 @@ namespace LienSGBDM
                         foreach (var instruction in job.Instructions)
                             instruction.Execute(cnx);
                         tr.Commit();
-                        return new RepMessage(Codes.OK);
+                        return new RepMessage(Codes.OK, NoReturns.Des(job.Instructions));
                     }
                     catch (Exception e)
                     {

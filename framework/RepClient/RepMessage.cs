@@ -23,6 +23,19 @@ namespace RepClient
             AnswerCode = answerCode;
             Message = message;
         }
+
+        /// <summary>
+        /// Texte de la réponse : l'erreur, ou les numéros des lignes créées (NoReturns)
+        /// </summary>
+        public string StrErr
+        {
+            get { return Message; }
+        }
+    }
+
+    public static class ReplicatorReturnCode
+    {
+        public const Codes OK = Codes.OK;
     }
 
     /// <summary>

@@ -27,5 +27,13 @@ namespace RepCommon
             jobInformation,
             Calcul
         }
+
+        /// <summary>
+        /// Réponses du réplicateur aux messages
+        /// </summary>
+        public static class JobAnswers
+        {
+            public const RepClient.Codes JobExcuteOk = RepClient.Codes.OK;
+        }
     }
 }

@@ -35,5 +35,13 @@ namespace RepCommon
         {
             return Convert.ToString(data[0]);
         }
+
+        /// <summary>
+        /// Montant arrondi aux décimales de l'utilisateur, suivi du symbole de sa monnaie
+        /// </summary>
+        public static string PPrix(IParamsValues UserParams, IDonneeTransform IDonneeTransform, decimal Montant, string Symbole)
+        {
+            return (Montant.ToString("N" + UserParams.LocalComportement.TailleDecimal) + " " + Symbole).Trim();
+        }
     }
 }

@@ -12,9 +12,12 @@ namespace RepGestionSQL
     {
         public readonly DbDataReader DataReader;
 
-        public SQLReaderResult(DbDataReader dataReader)
+        public readonly SQLQuery Query;
+
+        public SQLReaderResult(DbDataReader dataReader, SQLQuery query = null)
         {
             DataReader = new LecteurTexte(dataReader);
+            Query = query;
         }
 
         /// <summary>
@@ -51,15 +54,15 @@ namespace RepGestionSQL
             public override long GetChars(int i, long o, char[] b, int bo, int l) => _Lecteur.GetChars(i, o, b, bo, l);
             public override string GetDataTypeName(int i) => _Lecteur.GetDataTypeName(i);
             public override DateTime GetDateTime(int i) => _Lecteur.GetDateTime(i);
-            public override decimal GetDecimal(int i) => _Lecteur.GetDecimal(i);
+            public override decimal GetDecimal(int i) => Convert.ToDecimal(_Lecteur.GetValue(i));
             public override double GetDouble(int i) => _Lecteur.GetDouble(i);
             public override IEnumerator GetEnumerator() => _Lecteur.GetEnumerator();
             public override Type GetFieldType(int i) => _Lecteur.GetFieldType(i);
             public override float GetFloat(int i) => _Lecteur.GetFloat(i);
             public override Guid GetGuid(int i) => _Lecteur.GetGuid(i);
             public override short GetInt16(int i) => _Lecteur.GetInt16(i);
-            public override int GetInt32(int i) => _Lecteur.GetInt32(i);
-            public override long GetInt64(int i) => _Lecteur.GetInt64(i);
+            public override int GetInt32(int i) => Convert.ToInt32(_Lecteur.GetValue(i));
+            public override long GetInt64(int i) => Convert.ToInt64(_Lecteur.GetValue(i));
             public override string GetName(int i) => _Lecteur.GetName(i);
             public override int GetOrdinal(string name) => _Lecteur.GetOrdinal(name);
             public override object GetValue(int i) => _Lecteur.GetValue(i);

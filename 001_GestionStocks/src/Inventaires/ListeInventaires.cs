@@ -155,17 +155,17 @@ namespace Inventaires
 		{
 			if (vTabControl1.SelectedTab == vTabPageCurrent)
 			{
-				browse1.SqlAddWhere = "i.state = '" + Convert.ToString(Convert.ToInt32(InventaireStates.Cloture)) + "' OR i.state = '" + Convert.ToString(Convert.ToInt32(InventaireStates.Preparation)) + "'";
+				browse1.CurrentFilter.Condition = "i.state = '" + Convert.ToString(Convert.ToInt32(InventaireStates.Cloture)) + "' OR i.state = '" + Convert.ToString(Convert.ToInt32(InventaireStates.Preparation)) + "'";
 			}
 			else if (vTabControl1.SelectedTab == vTabPageClosed)
 			{
-				browse1.SqlAddWhere = "i.state = '" + Convert.ToString(Convert.ToInt32(InventaireStates.Close)) + "'";
+				browse1.CurrentFilter.Condition = "i.state = '" + Convert.ToString(Convert.ToInt32(InventaireStates.Close)) + "'";
 			}
 			else if (vTabControl1.SelectedTab == vTabPageAll)
 			{
-				browse1.SqlAddWhere = "";
+				browse1.CurrentFilter.Condition = "";
 			}
-			else browse1.SqlAddWhere = "";
+			else browse1.CurrentFilter.Condition = "";
 		}
 
 		private void vTabControl1_SelectedIndexChanged(object sender, System.EventArgs e)

@@ -49,6 +49,8 @@ namespace RepGestionBase.Replication
             for (int i = 0; i < Fields.Length; i++)
                 cmd.Parameters.AddWithValue("f" + i, Fields[i].Value ?? System.DBNull.Value);
             cmd.Parameters.AddWithValue("no", No);
+            if (No is string)
+                cmd.Parameters["no"].NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Unknown;
             cmd.CommandText = string.Format("UPDATE {0} SET {1} WHERE no_{0} = @no", Table, string.Join(", ", Fields.Select((f, i) => f.Name + " = @f" + i)));
             if (cmd.ExecuteNonQuery() == 0)
             {

@@ -25,8 +25,14 @@ namespace RepGestionBase.Replication
         public readonly List<Instruction> Instructions;
         public RepPriorities Priority = RepPriorities.Normal;
         public JobTypes JobType = JobTypes.Admin;
+        public string[] No_Magasins;
 
         public RepJob(params Instruction[] instructions)
+        {
+            Instructions = new List<Instruction>(instructions);
+        }
+
+        public RepJob(IEnumerable<Instruction> instructions)
         {
             Instructions = new List<Instruction>(instructions);
         }

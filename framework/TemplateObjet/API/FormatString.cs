@@ -59,5 +59,16 @@ namespace TemplateObjet.API
                     lettres[i] = Char.ToUpper(lettres[i], CultureInfo.CurrentCulture);
             return new string(lettres);
         }
+
+        /// <summary>
+        /// Libellé affiché : sans espaces autour, avec une majuscule au début
+        /// </summary>
+        public static string Style(string texte)
+        {
+            if (String.IsNullOrWhiteSpace(texte))
+                return texte;
+            texte = texte.Trim();
+            return Char.ToUpper(texte[0], CultureInfo.CurrentCulture) + texte.Substring(1);
+        }
     }
 }

@@ -7,7 +7,7 @@ using LienSGBDM.UIs;
 using DesignProgress;
 using RepGestionBase;
 using RepGestionBase.Replication;
-using RepCommon.Constantes;
+using static RepCommon.Constantes;
 using LienSGBDM;
 using norteRo.Utilitaire.Inventaires;
 using Filters;

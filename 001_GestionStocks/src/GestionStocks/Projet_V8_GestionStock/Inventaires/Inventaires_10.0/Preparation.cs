@@ -8,7 +8,7 @@ using RepGestionBase;
 using TemplateObjet;
 using Filters;
 using LienSGBDM;
-using piu_Systeme.Utilitaire;
+using ralrifen_Systeme.Utilitaire;
 
 namespace Inventaires
 {

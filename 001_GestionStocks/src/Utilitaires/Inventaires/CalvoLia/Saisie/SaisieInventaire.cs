@@ -279,7 +279,7 @@ namespace Inventaires
 					listeSaisieDirecte2.ChangeCritmod(NoCritmodRef, !_UserIndexChange);
 				}
 
-				string Nodiaporama = browseListArticle.GetCustomData(browseListArticle.Selected, 0).ToString();
+				string Nodiaporama = Convert.ToString(browseListArticle.GetCustomData(browseListArticle.Selected, 0));
 				if (Nodiaporama == "" || Nodiaporama == null)
 				{
 					Nodiaporama = "0";
