@@ -59,11 +59,33 @@ namespace VegaControl
         public bool MultiLineLabel { get; set; }
     }
 
+    /// <summary>
+    /// Élément de menu dessiné par lui-même (OwnerDraw) : son image et son texte
+    /// </summary>
     public class VMenuItem : MenuItem
     {
         public Image Image { get; set; }
 
         public string ImageFromIconPack { get; set; }
+
+        protected override void OnMeasureItem(MeasureItemEventArgs e)
+        {
+            base.OnMeasureItem(e);
+            Size taille = TextRenderer.MeasureText(Text, SystemFonts.MenuFont);
+            e.ItemWidth = taille.Width + 40;
+            e.ItemHeight = Math.Max(taille.Height + 6, 22);
+        }
+
+        protected override void OnDrawItem(DrawItemEventArgs e)
+        {
+            base.OnDrawItem(e);
+            bool choisi = (e.State & DrawItemState.Selected) != 0;
+            e.Graphics.FillRectangle(choisi ? SystemBrushes.Highlight : SystemBrushes.Menu, e.Bounds);
+            if (Image != null)
+                e.Graphics.DrawImage(Image, e.Bounds.X + 2, e.Bounds.Y + (e.Bounds.Height - 16) / 2, 16, 16);
+            TextRenderer.DrawText(e.Graphics, Text, SystemFonts.MenuFont, new Rectangle(e.Bounds.X + 24, e.Bounds.Y, e.Bounds.Width - 24, e.Bounds.Height),
+                choisi ? SystemColors.HighlightText : Enabled ? SystemColors.MenuText : SystemColors.GrayText, TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine);
+        }
     }
 
     public class VContextMenu : ContextMenu

@@ -52,7 +52,11 @@ namespace MReportDesigner.UI.Manager
             _XMLFilter = XMLFilter;
             Text = LoadResources.LoadPack.Translate("Etat");
             Size = new System.Drawing.Size(640, 420);
+            var fermer = new Button { Text = LoadResources.LoadPack.Translate("&Fermer"), Dock = DockStyle.Bottom };
+            fermer.Click += delegate { Close(); };
             Controls.Add(_Texte);
+            Controls.Add(fermer);
+            CancelButton = fermer;
             Load += delegate { Ecrit(); };
         }
 

@@ -92,7 +92,7 @@ namespace ExtractionWindow
                         while (reader.Read())
                         {
                             var element = new KeyValuePair<string, string>(Convert.ToString(reader.GetValue(0)), Convert.ToString(reader.GetValue(1)));
-                            _Elements.Items.Add(new Element(element), filtre == null || filtre[element.Key] == Filters.Extractor.Filter.FilterMode.Inclusion);
+                            _Elements.SetItemChecked(_Elements.Items.Add(new Element(element)), filtre == null || filtre[element.Key] == Filters.Extractor.Filter.FilterMode.Inclusion);
                         }
                 }
                 _Tous.Checked = _Elements.CheckedItems.Count == _Elements.Items.Count;

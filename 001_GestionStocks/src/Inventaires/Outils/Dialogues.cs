@@ -115,7 +115,7 @@ namespace Inventaires
     }
 
     /// <summary>
-    /// Choix de fichiers de codes barres : ceux des autres inventaires (Mode 1), ou ceux de l'inventaire (Mode 2)
+    /// Choix de fichiers de codes barres : ceux des autres inventaires pas encore clôturés (Mode 1), ou ceux de l'inventaire (Mode 2)
     /// </summary>
     internal class ListBon : DialogueInventaire
     {
@@ -128,7 +128,7 @@ namespace Inventaires
             Controls.SetChildIndex(_Fichiers, 0);
             new ContexteFrontEnd(null).SQLReader("SELECT eb.no_entinvbar, i.libelle || ' / ' || m.nom || ' / ' || eb.libelle || ' (' || to_char(eb.date, 'DD/MM/YYYY HH24:MI') || ')' " +
                 "FROM entinvbar AS eb JOIN invent AS i USING(no_invent) JOIN magasin AS m ON (m.no_magasin = eb.no_magasin) WHERE i.quarantaine = 0 AND eb.no_invent " +
-                (Mode == 1 ? "<> " : "= ") + NoInvent + " ORDER BY eb.date DESC",
+                (Mode == 1 ? "<> " + NoInvent + " AND i.state < " + (int)InventaireStates.EnCloture : "= " + NoInvent) + " ORDER BY eb.date DESC",
                 r => _Fichiers.Items.Add(new KeyValuePair<string, string>(r.DataReader.GetString(0), r.DataReader.GetString(1))));
             _Fichiers.DisplayMember = "Value";
         }

@@ -332,6 +332,7 @@ namespace Inventaires
 						delegate(ContexteFrontEnd c)
 						{
 							invent = MetierInventaire.LoadInvent(c, NoInvent.ToString());
+							invent.LoadCompatibleInventaire(c);
 						},
 						delegate(Traitment t)
 						{
@@ -913,6 +914,7 @@ namespace Inventaires
 					delegate(ContexteFrontEnd c)
 					{
 						invent = MetierInventaire.LoadInvent(c, NoInvent.ToString());
+						invent.LoadCompatibleInventaire(c);
 					},
 					delegate(Traitment t)
 					{
@@ -1788,7 +1790,7 @@ namespace Inventaires
 			// 
 			this.listeSaisieDirecte2.BackColor = System.Drawing.SystemColors.Control;
 			this.listeSaisieDirecte2.Dock = System.Windows.Forms.DockStyle.Fill;
-			this.listeSaisieDirecte2.EditableLine = 0;
+			this.listeSaisieDirecte2.EditableLine = 4;
 			this.listeSaisieDirecte2.Inventaire = null;
 			this.listeSaisieDirecte2.LoadAjust = false;
 			this.listeSaisieDirecte2.Location = new System.Drawing.Point(0, 0);
