@@ -18,6 +18,9 @@ namespace Polaris
             Application.EnableVisualStyles();
             var s = ConfigurationManager.AppSettings;
             CurrentUser.Params.Username = s["Utilisateur"];
+            foreach (var cle in s.AllKeys.Where(k => k.StartsWith("Param")))
+                CurrentUser.Params.Valeurs[cle] = s[cle];
+            CurrentUser.Params.LocalComportement.OptionsTicketMail = s["OptionsTicketMail"] == "true";
             SGBDM.Open(String.Format("Host={0};Port={1};Database={2};Username={3};Password={4}",
                 s["DbHost"], s["DbPort"], s["DbName"], s["DbUser"], s["DbPassword"]), CurrentUser.Params.Username);
 

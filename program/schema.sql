@@ -306,3 +306,22 @@ CREATE TABLE photo (no_photo bigint PRIMARY KEY, md5 char(32), size integer, dat
 CREATE TABLE listesequencephoto (
     no_listesequencephoto bigint PRIMARY KEY, no_sequencephoto bigint, no_photo bigint, index integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
 );
+
+-- Point de vente (partie 002) : traces NF525 du ticket (imprimé à la demande, envoyé par e-mail), libellé des détails,
+-- factures et bons des ventes, cartes prépayées, commandes des clients, tickets de service et leur suivi
+ALTER TABLE ligvte ADD COLUMN impression_demande boolean NOT NULL DEFAULT false, ADD COLUMN impression_email boolean NOT NULL DEFAULT false;
+ALTER TABLE detvte ADD COLUMN libelle varchar(120);
+ALTER TABLE facture ADD COLUMN no_ligvte bigint, ADD COLUMN date_facture timestamp DEFAULT now();
+ALTER TABLE bon ADD COLUMN no_ligvte bigint;
+CREATE TABLE cpcarte (no_cpcarte bigint PRIMARY KEY, no_ligvte bigint, code varchar(40) NOT NULL, montant numeric(12,2) NOT NULL DEFAULT 0);
+CREATE TABLE si_entcdecli (
+    no_si_entcdecli bigint PRIMARY KEY, type_cde integer NOT NULL DEFAULT 0, no_membre bigint, libelle varchar(120),
+    montant_total numeric(12,2) NOT NULL DEFAULT 0, acompte numeric(12,2) NOT NULL DEFAULT 0, date_cde timestamp DEFAULT now()
+);
+CREATE TABLE ticketservice (
+    no_ticketservice bigint PRIMARY KEY, no_ligvte bigint, libelle varchar(120), date_prevision date, nombre_copy integer NOT NULL DEFAULT 1,
+    duplicata boolean NOT NULL DEFAULT false
+);
+CREATE TABLE tssuivi (no_tssuivi bigint PRIMARY KEY, no_ticketservice bigint, note_client text, date_suivi timestamp DEFAULT now());
+INSERT INTO reglement VALUES (114688, 'ES', 'Espèces'), (131072, 'EPA', 'Acompte'), (147456, 'ERA', 'Réservation');
+INSERT INTO magasin (no_magasin, code_magasin, nom) VALUES (16384, 1, 'Magasin');

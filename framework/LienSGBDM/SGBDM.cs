@@ -25,6 +25,30 @@ namespace LienSGBDM
         {
             Replicateur = new Replicateur(connectionString, username);
         }
+
+        public delegate void ActionProc(ContexteFrontEnd c);
+
+        public delegate void ActionEnd(DesignProgress.Traitment t);
+
+        public delegate bool ActionError(DesignProgress.Traitment t, Exception Error);
+
+        /// <summary>
+        /// Exécute Proc sur un thread de travail avec un contexte du poste, puis End (ou Error, qui rend vrai s'il a traité l'erreur)
+        /// sur le thread de la fenêtre
+        /// </summary>
+        public static void Action(System.Windows.Forms.IWin32Window Owner, ActionProc Proc, ActionEnd End = null, ActionError Error = null, string Title = "")
+        {
+            var t = new DesignProgress.Traitment(Title);
+            t.TraitmentProc += (Source, Stats) => Proc(new ContexteFrontEnd(Source));
+            t.TraitmentComplete += (DesignProgress.Traitment Source, Exception Erreur, ref bool ExceptionHandled) =>
+            {
+                if (Erreur == null)
+                    End?.Invoke(Source);
+                else if (Error != null)
+                    ExceptionHandled = Error(Source, Erreur);
+            };
+            t.BeginExecute(Owner);
+        }
     }
 
     /// <summary>

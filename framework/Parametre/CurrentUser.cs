@@ -17,6 +17,21 @@ namespace Parametre
         public string Username;
 
         public LocalComportement LocalComportement { get; } = new LocalComportement();
+
+        /// <summary>
+        /// Valeurs des paramètres nommés de l'utilisateur
+        /// </summary>
+        public readonly System.Collections.Generic.Dictionary<string, string> Valeurs = new System.Collections.Generic.Dictionary<string, string>();
+
+        public string GetString(string key)
+        {
+            return Valeurs.TryGetValue(key, out string valeur) ? valeur : "";
+        }
+
+        public bool GetBool(string key)
+        {
+            return GetString(key) == "true" || GetString(key) == "1";
+        }
     }
 
     /// <summary>

@@ -15,6 +15,16 @@ namespace RepGestionBase
             get { return SGBDM.Replicateur.Daemon.IsTLR; }
         }
 
+        public bool IsolatedMode
+        {
+            get { return SGBDM.Replicateur.Daemon.IsIsolated; }
+        }
+
+        public bool ModeEcoleCaisse
+        {
+            get { return SGBDM.Replicateur.Daemon.ModeEcoleCaisse; }
+        }
+
         public IParamsValues UserParams
         {
             get { return CurrentUser.Params; }

@@ -15,6 +15,7 @@ namespace ralrifen_Ventes
         private DateTime _DateVte;
         private long _NoMagasin;
         private short _Caisse;
+        private string _NomMagasin;
 
         internal long NoEntVte
         {
@@ -34,6 +35,7 @@ namespace ralrifen_Ventes
             var jv = new MetierJourneeVente { _DateVte = dateVte.Date, _NoMagasin = noMagasin, _Caisse = caisse };
             ctx.SQLReader(string.Format("SELECT no_entvte FROM entvte WHERE date_vte = '{0}' AND no_magasin = {1} AND caisse = {2}", StringSQL.FormatSQLDate(jv._DateVte), noMagasin, caisse),
                 r => jv._NoEntVte = r.DataReader.GetInt64(0));
+            jv._NomMagasin = ctx.SqlQueryScalar<string>(string.Format("SELECT nom FROM magasin WHERE no_magasin = {0}", noMagasin));
             return jv;
         }
 
@@ -50,6 +52,16 @@ namespace ralrifen_Ventes
         public DateTime GetEntVteDateVte()
         {
             return _DateVte;
+        }
+
+        public long GetEntVteNoMagasin()
+        {
+            return _NoMagasin;
+        }
+
+        public string GetNomMagasin()
+        {
+            return _NomMagasin;
         }
 
         public MetierDebit CreateDebit(ContexteMetier ctx, long noVendeur, bool retour)

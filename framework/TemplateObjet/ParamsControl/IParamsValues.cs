@@ -6,6 +6,18 @@ namespace TemplateObjet.ParamsControl
     public interface IParamsValues
     {
         LocalComportement LocalComportement { get; }
+
+        bool GetBool(string key);
+
+        string GetString(string key);
+    }
+
+    /// <summary>
+    /// Options des ventes de l'utilisateur
+    /// </summary>
+    public class OptionVente
+    {
+        public string ParamsMessageFacturePDF = LoadResources.LoadPack.Translate("Veuillez trouver ci-joint votre facture.");
     }
 
     /// <summary>
@@ -13,6 +25,13 @@ namespace TemplateObjet.ParamsControl
     /// </summary>
     public class LocalComportement
     {
+        /// <summary>
+        /// Ticket proposé par e-mail en fin de vente
+        /// </summary>
+        public bool OptionsTicketMail;
+
+        public OptionVente OptionVente = new OptionVente();
+
         /// <summary>
         /// Premier jour de la semaine : 1 lundi ... 7 dimanche
         /// </summary>

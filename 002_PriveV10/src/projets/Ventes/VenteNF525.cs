@@ -56,6 +56,7 @@ namespace Ventes
                                 typedeImpressionTicket = 1;
                             }
                             ng.FinImpressionTicket(metierdebit, metierdebitold, isclone, ref url, appelImpression.Email, appelImpression.DialogResult == DialogResult.Yes);
+                            SGBDM.Action(ng._FenetreVente.GetForm(), new TicketTypeClosure { typedeImpressionTicket = typedeImpressionTicket, printTicket = this }.PrintClientDocument);
                         }
                         else
                         {
@@ -412,6 +413,7 @@ namespace Ventes
                     }
                     if (ticketPrint.ticket == 3 || ticketPrint.ticket == 4)
                     {
+                        lock (ticketPrint._MutexEdition)
                         ParamIDirect.OptionIDirect.PortTicket.PrintTicket(c, ticketPrint.printContext.metierdebit, ticketPrint.ticket == 3, "Demande automatique", ticketPrint.printContext.email, ticketPrint.ticket == 4 || ticketPrint.printContext.forcePhysique);
                     }
                     lock (ticketPrint._MutexEdition)

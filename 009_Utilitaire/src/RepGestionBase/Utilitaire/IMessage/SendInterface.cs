@@ -14,6 +14,7 @@ namespace RepGestionBase.Utilitaire.IMessage
     {
         Auto = 0,
         NoCompression = 1,
+        NoZip = NoCompression,
         Zip = 2
     }
 

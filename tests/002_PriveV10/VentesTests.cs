@@ -1,0 +1,258 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using GestionVteBis.Reservation;
+using GestionVteBis.TicketService;
+using ImpressionDirect;
+using LienSGBDM;
+using LienSGBDM.Impressions;
+using Parametre;
+using piu_Systeme.IMail;
+using ralrifen_Ventes;
+using Ventes;
+using Ventes.GestionVente;
+using Xunit;
+
+namespace Tests.Ventes
+{
+    public class VentesTests : IDisposable
+    {
+        private readonly string _Cs = Database.Create();
+        private readonly FenetreVente _Fenetre;
+
+        private OVentesNF525 Lieur
+        {
+            get { return (OVentesNF525)_Fenetre.Lieur; }
+        }
+
+        public VentesTests()
+        {
+            string dossier = Path.Combine(Path.GetTempPath(), "polaris-" + Guid.NewGuid().ToString("N"));
+            ImpressionDirect.Port.Dossier = Path.Combine(dossier, "peripheriques");
+            UMessage.Dossier = Directory.CreateDirectory(Path.Combine(dossier, "mails")).FullName;
+            ParamIDirect.OptionIDirect = new OptionIDirect();
+            CurrentUser.Params.Valeurs["ParamsMagasin"] = "16384";
+            CurrentUser.Params.Valeurs["ParamsCaisse"] = "1";
+            CurrentUser.Params.LocalComportement.OptionsTicketMail = false;
+            _Fenetre = new FenetreVente();
+            _Fenetre.Show();
+            Attend(() => Lieur.Debit != null);
+        }
+
+        public void Dispose()
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                f.Dispose();
+        }
+
+        private static void Attend(Func<bool> fini)
+        {
+            for (var fin = DateTime.Now.AddSeconds(20); !fini() && DateTime.Now < fin; Thread.Sleep(10))
+                Application.DoEvents();
+            Assert.True(fini());
+        }
+
+        private static string Fichier(string peripherique)
+        {
+            string chemin = Path.Combine(ImpressionDirect.Port.Dossier, peripherique + ".txt");
+            return File.Exists(chemin) ? File.ReadAllText(chemin) : "";
+        }
+
+        private T Sql<T>(string sql)
+        {
+            return SGBDM.Replicateur.NewContexte("test").SqlQueryScalar<T>(sql);
+        }
+
+        private static T Fenetre<T>()
+        {
+            Attend(() => Application.OpenForms.OfType<T>().Any());
+            return Application.OpenForms.OfType<T>().Single();
+        }
+
+        /// <summary>
+        /// Vente de deux articles (le second défectueux), réglée par carte et par chèque
+        /// </summary>
+        private MetierDebit Vente(bool fin = true)
+        {
+            var ctx = SGBDM.Replicateur.NewContexte("test");
+            MetierDebit debit = Lieur.Debit;
+            debit.AddDetail(ctx, "PULL", TAction.aRien, 1, 30m);
+            debit.AddDetail(ctx, "ROBE", TAction.aRien, 1, 20m).Defectueux = debit.GetDetVtes().Last().IsMessageDefectueux = true;
+            debit.AddModReg("cb", 30m, null, null, null);
+            debit.AddModReg("ch", 20m, null, null, null);
+            if (fin)
+            {
+                Lieur.FinVente();
+                Attend(() => Lieur.Debit != debit && Fichier("bande").Contains("ROBE"));
+            }
+            else
+                debit.Sauvegarde(ctx, true);
+            return debit;
+        }
+
+        [Fact]
+        public void PrintedSaleGoesToTheDevicesAndTracesTheCustomerRequest()
+        {
+            Vente();
+            Attend(() => Sql<bool>("SELECT impression_demande FROM ligvte"));
+            Assert.Contains("PULL", Fichier("ticket"));
+            Assert.Contains("Carte bancaire 30", Fichier("ticket"));
+            Assert.Contains("ARTICLE DÉFECTUEUX", Fichier("ticket"));
+            Assert.Contains("OUVERTURE", Fichier("tiroir"));
+            Assert.StartsWith("Chèque de 20", Fichier("cheque"));
+            Assert.False(Sql<bool>("SELECT impression_email FROM ligvte"));
+        }
+
+        [Fact]
+        public void EmailedTicketIsSentAndTracedOnceTheCustomerAnswers()
+        {
+            CurrentUser.Params.LocalComportement.OptionsTicketMail = true;
+            MetierDebit debit = Vente(false);
+            debit.AddDetail(SGBDM.Replicateur.NewContexte("test"), "SAC", TAction.aRien, 1, 0m);
+            Lieur.FinVente();
+            var appel = Fenetre<AppelImpression>();
+            appel.Email = "client@example.org";
+            appel.DialogResult = DialogResult.OK;
+            appel.Close();
+            Attend(() => Sql<bool>("SELECT impression_email FROM ligvte"));
+            string mail = File.ReadAllText(Directory.GetFiles(UMessage.Dossier, "*.eml").Single());
+            Assert.Contains("To: client@example.org", mail);
+            Assert.Contains("SAC", mail);
+            Assert.DoesNotContain("SAC", Fichier("ticket"));
+            Assert.False(Sql<bool>("SELECT impression_demande FROM ligvte"));
+        }
+
+        private class PortVerrou : PortTicket
+        {
+            public object Mutex;
+            public readonly List<bool> Verrous = new List<bool>();
+
+            public override void PrintTicket(ContexteFrontEnd c, MetierDebit debit, bool duplicata, string motif, string email, bool forcePhysique)
+            {
+                Verrous.Add(Monitor.IsEntered(Mutex));
+                base.PrintTicket(c, debit, duplicata, motif, email, forcePhysique);
+            }
+        }
+
+        [Fact]
+        public void TicketModesAuditADisabledTicketSkipMembersAndLockTheDuplicate()
+        {
+            var port = new PortVerrou { Mutex = Lieur._MutexEdition };
+            ParamIDirect.OptionIDirect.PortTicket = port;
+            var trace = new StringWriter();
+            Trace.Listeners.Add(new TextWriterTraceListener(trace));
+            MetierDebit debit = Vente(false);
+            string url = "";
+            _Fenetre.TicketMode.Value = 0;
+            Lieur.FinImpressionTicket(debit, debit, true, ref url, "");
+            Attend(() => Fichier("bande") != "");
+            Assert.Empty(port.Verrous);
+            Assert.Contains("Impression ticket " + debit.GetLigVteNoLigVte().Value.ToString("D12") + " désactivée", trace.ToString());
+
+            Database.Execute(_Cs, "INSERT INTO membre (no_membre, nom) VALUES (5, 'Durand')");
+            debit.AddCarte(SGBDM.Replicateur.NewContexte("test"), null, 5);
+            _Fenetre.TicketMode.Value = 2;
+            Lieur.FinImpressionTicket(debit, debit, true, ref url, "");
+            Assert.Empty(port.Verrous);
+
+            _Fenetre.TicketMode.Value = 3;
+            Lieur.FinImpressionTicket(debit, debit, true, ref url, "");
+            Assert.Equal(new[] { true, true }, port.Verrous);
+            Assert.Contains("DUPLICATA", Fichier("ticket"));
+        }
+
+        [Fact]
+        public void VouchersPrepaidCardsAndCardLabelsOfTheSaleArePrinted()
+        {
+            MetierDebit debit = Vente(false);
+            long no = debit.GetLigVteNoLigVte().Value;
+            Database.Execute(_Cs, "INSERT INTO code VALUES (1, 0, 'BON-1'); INSERT INTO bon (no_bon, no_code, montant, no_ligvte) VALUES (1, 1, 15, " + no + @");
+                INSERT INTO cpcarte VALUES (2, " + no + ", 'CP-9', 40)");
+            string url = "";
+            Lieur.FinImpressionTicket(debit, debit, true, ref url, "");
+            Attend(() => Fichier("ticket").Contains("Carte prépayée CP-9"));
+            Assert.Contains("Bon d'achat BON-1", Fichier("ticket"));
+            Assert.Contains("Carte 2", Fichier("eltron"));
+        }
+
+        [Fact]
+        public void InvoiceOfTheLastSaleIsPreviewedAndPrinted()
+        {
+            Vente();
+            Lieur.ImpressionFacture();
+            var apercu = Fenetre<Apercu>();
+            Assert.Contains("PULL", apercu.Texte.Text);
+            Assert.DoesNotContain("SPECIMEN", apercu.Texte.Text);
+            apercu.Imprimer.PerformClick();
+            Assert.Contains("Chèque", Fichier("imprimante"));
+            Assert.Equal(1L, Sql<long>("SELECT COUNT(*) FROM facture"));
+        }
+
+        [Fact]
+        public void InvoiceIsMailedAsPdf()
+        {
+            Vente();
+            Lieur.EnvoiFacture("client@example.org");
+            Attend(() => Directory.GetFiles(UMessage.Dossier, "*.pdf").Any());
+            Assert.Contains("Subject: Votre Facture de Magasin du", File.ReadAllText(Directory.GetFiles(UMessage.Dossier, "*.eml").Single()));
+            string pdf = File.ReadAllText(Directory.GetFiles(UMessage.Dossier, "*.pdf").Single());
+            Assert.StartsWith("%PDF-1.4", pdf);
+            Assert.Contains("(ROBE", pdf);
+        }
+
+        [Fact]
+        public void ServiceTicketIsPrintedWithItsDuplicateThenWithItsFollowUp()
+        {
+            Vente();
+            Lieur.ImpressionTicketService("Montre", DateTime.Today);
+            Attend(() => Fichier("ticket").Contains("(2)"));
+            Assert.Contains("(1)", Fichier("ticket"));
+            Lieur.SuiviService();
+            var modif = Fenetre<ModifGestionService>();
+            modif.Note.Text = "Pile changée";
+            modif.Valider.PerformClick();
+            Attend(() => Fichier("ticket").Contains("Pile changée"));
+            Assert.Equal("Pile changée", Sql<string>("SELECT note_client FROM tssuivi"));
+        }
+
+        [Fact]
+        public void RecalledReservationTakesARoundedDepositAndItsCustomerAndAQuoteIsPreviewed()
+        {
+            Database.Execute(_Cs, @"INSERT INTO membre (no_membre, nom, mail) VALUES (5, 'Durand', 'durand@example.org');
+                INSERT INTO si_entcdecli (no_si_entcdecli, type_cde, no_membre, libelle, montant_total) VALUES (10, 1, 5, 'Canapé', 199), (11, 2, NULL, 'Cuisine', 5000)");
+            Lieur.RappelReservation();
+            var liste = Fenetre<ListeReservation>();
+            liste.Commandes.Selected = liste.Commandes.IndexReference("10");
+            liste.Choisit();
+            var acompte = Fenetre<GenerationAcompteReservation>();
+            acompte.DialogResult = DialogResult.OK;
+            acompte.Close();
+            Attend(() => Sql<decimal>("SELECT acompte FROM si_entcdecli WHERE no_si_entcdecli = 10") == 60m);
+            Assert.Equal(new[] { "EPA -60" }, Lieur.Debit.GetModRegs().Select(m => m.TypeReg + " " + m.Rg.ToString("0")));
+            Attend(() => Lieur.Debit.IsMembre());
+            Assert.Equal("durand@example.org", Lieur.Debit.MetierCarteClient.GetMembreMail1());
+
+            Lieur.RappelReservation();
+            liste = Fenetre<ListeReservation>();
+            liste.Commandes.Selected = liste.Commandes.IndexReference("11");
+            liste.Choisit();
+            Assert.Contains("Cuisine", Fenetre<Apercu>().Texte.Text);
+        }
+
+        [Fact]
+        public void SalesListShowsEachSaleWithItsPayments()
+        {
+            Vente();
+            Lieur.ListeVentes();
+            var liste = Fenetre<ListeVentesNF525>();
+            Attend(() => liste.Ventes.Items.Count == 3);
+            Assert.Equal(new object[] { "Carte bancaire", "Chèque" }, liste.Ventes.Items.Skip(1).Select(i => i.data[1].donnee));
+            liste.BFermer.PerformClick();
+            Assert.True(liste.IsDisposed);
+        }
+    }
+}
