@@ -63,8 +63,8 @@ namespace ImpressionDirect
         protected static string Ticket(MetierDebit debit)
         {
             var t = new StringBuilder();
-            t.AppendLine(debit.MetierJourneeVente.GetNomMagasin());
             t.AppendLine(LoadPack.StringFormat("Ticket {0} du {1:d}", Signature.FormatNF525DocumentNoInterne(debit.GetLigVteNoLigVte() ?? 0), debit.MetierJourneeVente.GetEntVteDateVte()));
+            t.AppendLine(debit.MetierJourneeVente.GetNomMagasin());
             foreach (MetierDebit.DetVte det in debit.GetDetVtes())
                 t.AppendLine(string.Format("{0,-24} {1,3} {2,10:N2}", det.Libelle ?? det.Code, det.Qte, det.PVT));
             t.AppendLine(string.Format("{0,-28} {1,10:N2}", LoadPack.Translate("TOTAL"), debit.GetDetVtes().Sum(d => d.PVT)));

@@ -75,7 +75,7 @@ namespace CustomReports
             string texte = "BT /F1 10 Tf 40 800 Td 13 TL" + string.Concat(formater.Lignes.Select(l => " (" + l.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)") + ") Tj T*")) + " ET";
             var objets = new[] { "<< /Type /Catalog /Pages 2 0 R >>", "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
                 "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 4 0 R >> >> /Contents 5 0 R >>",
-                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Courier /Encoding /WinAnsiEncoding >>",
                 "<< /Length " + latin1.GetByteCount(texte) + " >>\nstream\n" + texte + "\nendstream" };
             var pdf = new StringBuilder("%PDF-1.4\n");
             var positions = new List<int>();
@@ -112,7 +112,8 @@ namespace LienSGBDM.Impressions
 
     public class Apercu : AvForm.VForm
     {
-        internal readonly TextBox Texte = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill };
+        internal readonly TextBox Texte = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill,
+            Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericMonospace, 9) };
         internal readonly Button Imprimer = new Button { Dock = DockStyle.Bottom };
 
         public Apercu(IPrintableFormater formater)

@@ -74,9 +74,9 @@ namespace Tests.Ventes
         }
 
         /// <summary>
-        /// Vente de deux articles (le second défectueux), réglée par carte et par chèque
+        /// Vente de deux articles (le second défectueux), réglée par carte et par chèque ; enregistrée si demandé
         /// </summary>
-        private MetierDebit Vente(bool fin = true)
+        private MetierDebit Lignes(bool enregistre)
         {
             var ctx = SGBDM.Replicateur.NewContexte("test");
             MetierDebit debit = Lieur.Debit;
@@ -84,14 +84,16 @@ namespace Tests.Ventes
             debit.AddDetail(ctx, "ROBE", TAction.aRien, 1, 20m).Defectueux = debit.GetDetVtes().Last().IsMessageDefectueux = true;
             debit.AddModReg("cb", 30m, null, null, null);
             debit.AddModReg("ch", 20m, null, null, null);
-            if (fin)
-            {
-                Lieur.FinVente();
-                Attend(() => Lieur.Debit != debit && Fichier("bande").Contains("ROBE"));
-            }
-            else
+            if (enregistre)
                 debit.Sauvegarde(ctx, true);
             return debit;
+        }
+
+        private void Vente()
+        {
+            MetierDebit debit = Lignes(false);
+            Lieur.FinVente();
+            Attend(() => Lieur.Debit != debit && Fichier("bande").Contains("ROBE"));
         }
 
         [Fact]
@@ -111,8 +113,7 @@ namespace Tests.Ventes
         public void EmailedTicketIsSentAndTracedOnceTheCustomerAnswers()
         {
             CurrentUser.Params.LocalComportement.OptionsTicketMail = true;
-            MetierDebit debit = Vente(false);
-            debit.AddDetail(SGBDM.Replicateur.NewContexte("test"), "SAC", TAction.aRien, 1, 0m);
+            Lignes(false);
             Lieur.FinVente();
             var appel = Fenetre<AppelImpression>();
             appel.Email = "client@example.org";
@@ -121,8 +122,8 @@ namespace Tests.Ventes
             Attend(() => Sql<bool>("SELECT impression_email FROM ligvte"));
             string mail = File.ReadAllText(Directory.GetFiles(UMessage.Dossier, "*.eml").Single());
             Assert.Contains("To: client@example.org", mail);
-            Assert.Contains("SAC", mail);
-            Assert.DoesNotContain("SAC", Fichier("ticket"));
+            Assert.Contains("PULL", mail);
+            Assert.DoesNotContain("PULL", Fichier("ticket"));
             Assert.False(Sql<bool>("SELECT impression_demande FROM ligvte"));
         }
 
@@ -145,7 +146,7 @@ namespace Tests.Ventes
             ParamIDirect.OptionIDirect.PortTicket = port;
             var trace = new StringWriter();
             Trace.Listeners.Add(new TextWriterTraceListener(trace));
-            MetierDebit debit = Vente(false);
+            MetierDebit debit = Lignes(true);
             string url = "";
             _Fenetre.TicketMode.Value = 0;
             Lieur.FinImpressionTicket(debit, debit, true, ref url, "");
@@ -168,7 +169,7 @@ namespace Tests.Ventes
         [Fact]
         public void VouchersPrepaidCardsAndCardLabelsOfTheSaleArePrinted()
         {
-            MetierDebit debit = Vente(false);
+            MetierDebit debit = Lignes(true);
             long no = debit.GetLigVteNoLigVte().Value;
             Database.Execute(_Cs, "INSERT INTO code VALUES (1, 0, 'BON-1'); INSERT INTO bon (no_bon, no_code, montant, no_ligvte) VALUES (1, 1, 15, " + no + @");
                 INSERT INTO cpcarte VALUES (2, " + no + ", 'CP-9', 40)");

@@ -28,7 +28,7 @@ namespace GestionVteBis.Reservation
             ClientSize = new System.Drawing.Size(560, 360);
             Commandes.Columns.AddRange(new BColumnHeader[]
             {
-                new BrowseColumnHeader { Text = LoadPack.Translate("Type"), ChampSQL = "type_cde", procStyle = (p, t, data) => LoadPack.Translate(((MetierCdeClient.TypeCdeClient)Convert.ToInt32(data[0])).ToString()) },
+                new BrowseColumnHeader { Text = LoadPack.Translate("Type"), ChampSQL = "type_cde", Width = 90, procStyle = (p, t, data) => LoadPack.Translate(((MetierCdeClient.TypeCdeClient)Convert.ToInt32(data[0])).ToString()) },
                 new BrowseColumnHeader { Text = LoadPack.Translate("Libellé"), ChampSQL = "libelle", Width = 200 },
                 new BrowseColumnHeader { Text = LoadPack.Translate("Total"), ChampSQL = "montant_total", FormatChamp = RepCommon.ColumnCasing.Devise },
                 new BrowseColumnHeader { Text = LoadPack.Translate("Acompte"), ChampSQL = "acompte", FormatChamp = RepCommon.ColumnCasing.Devise }
