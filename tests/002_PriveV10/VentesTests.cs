@@ -23,6 +23,7 @@ namespace Tests.Ventes
     {
         private readonly string _Cs = Database.Create();
         private readonly FenetreVente _Fenetre;
+        private readonly string _Dossier = Path.Combine(Path.GetTempPath(), "polaris-" + Guid.NewGuid().ToString("N"));
 
         private OVentesNF525 Lieur
         {
@@ -31,9 +32,8 @@ namespace Tests.Ventes
 
         public VentesTests()
         {
-            string dossier = Path.Combine(Path.GetTempPath(), "polaris-" + Guid.NewGuid().ToString("N"));
-            ImpressionDirect.Port.Dossier = Path.Combine(dossier, "peripheriques");
-            UMessage.Dossier = Directory.CreateDirectory(Path.Combine(dossier, "mails")).FullName;
+            ImpressionDirect.Port.Dossier = Path.Combine(_Dossier, "peripheriques");
+            UMessage.Dossier = Directory.CreateDirectory(Path.Combine(_Dossier, "mails")).FullName;
             ParamIDirect.OptionIDirect = new OptionIDirect();
             CurrentUser.Params.Valeurs["ParamsMagasin"] = "16384";
             CurrentUser.Params.Valeurs["ParamsCaisse"] = "1";
@@ -47,6 +47,7 @@ namespace Tests.Ventes
         {
             foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
                 f.Dispose();
+            Directory.Delete(_Dossier, true);
         }
 
         private static void Attend(Func<bool> fini)
