@@ -25,6 +25,7 @@ namespace Polaris
                 .Select(Assembly.LoadFrom)
                 .Where(a => a.GetReferencedAssemblies().Any(n => n.Name == "Framework"));
             PluginHost.Load(parts, SGBDM.Replicateur.IOLicence);
+            CurrentUser.LoadParams(SGBDM.Replicateur.ConnectionString);
 
             Application.Run(new FenetrePrincipale(s["ProductName"] + " " + s["ProductVersion"]));
         }

@@ -16,6 +16,8 @@ CREATE TABLE utilisateur (
 );
 INSERT INTO profil (no_profil, libelle, tous_droits) VALUES (1, 'Administrateur', true);
 INSERT INTO utilisateur (username, no_profil) VALUES ('admin', 1);
+-- Paramètres des utilisateurs (ceux que déclarent les plug-ins), lus au démarrage
+CREATE TABLE parametre_utilisateur (username varchar(60) NOT NULL, nom varchar(100) NOT NULL, valeur text, PRIMARY KEY (username, nom));
 
 -- Tâches planifiées : paramètres et dernier résultat
 CREATE TABLE crontache (
@@ -306,3 +308,14 @@ CREATE TABLE photo (no_photo bigint PRIMARY KEY, md5 char(32), size integer, dat
 CREATE TABLE listesequencephoto (
     no_listesequencephoto bigint PRIMARY KEY, no_sequencephoto bigint, no_photo bigint, index integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
 );
+
+-- Sites Internet (004) : la fiche du site, les groupes de taxes, les types de cartes ; vendeurs et RFS choisis hors quarantaine
+ALTER TABLE si_site ADD COLUMN libelle varchar(60), ADD COLUMN main_domain_name varchar(200), ADD COLUMN auth_id varchar(200),
+    ADD COLUMN prix_ttc integer NOT NULL DEFAULT 0, ADD COLUMN url_serveur_mail varchar(200), ADD COLUMN type_reprise varchar(20), ADD COLUMN type_paiement varchar(20),
+    ADD COLUMN rue1 varchar(60), ADD COLUMN rue2 varchar(60), ADD COLUMN cp varchar(10), ADD COLUMN ville varchar(60), ADD COLUMN taille_ligne integer NOT NULL DEFAULT 0,
+    ADD COLUMN nb_jours_dispo integer NOT NULL DEFAULT 0, ADD COLUMN rub_contact varchar(200), ADD COLUMN url_redir varchar(200),
+    ADD COLUMN periode_reprise integer NOT NULL DEFAULT 0, ADD COLUMN auto_delivery_choice varchar(60);
+CREATE TABLE groupe_taxe (no_groupe_taxe bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0);
+CREATE TABLE type_carte (no_type_carte bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0);
+ALTER TABLE vendeur ADD COLUMN quarantaine integer NOT NULL DEFAULT 0;
+ALTER TABLE sous_famille ADD COLUMN quarantaine integer NOT NULL DEFAULT 0;

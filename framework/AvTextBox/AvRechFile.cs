@@ -21,7 +21,9 @@ namespace AvTextBox
             groupe_client,
             type_carte,
             vendeur,
-            magasin
+            magasin,
+            sous_famille,
+            modele
         }
 
         public event EventHandler DataValidated;

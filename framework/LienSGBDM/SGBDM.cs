@@ -25,6 +25,14 @@ namespace LienSGBDM
         {
             Replicateur = new Replicateur(connectionString, username);
         }
+
+        /// <summary>
+        /// Connexion à la base pour les lectures directes
+        /// </summary>
+        public static string ListeConnexions
+        {
+            get { return Replicateur.ConnectionString; }
+        }
     }
 
     /// <summary>

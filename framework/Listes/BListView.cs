@@ -309,9 +309,12 @@ namespace Listes
                 x += _Affichees[i].Width;
             Rectangle cellule = base.Items[Ligne].Bounds;
             editeur.Liste = this;
-            editeur.Bounds = new Rectangle(x, cellule.Y, Columns[Colonne].Width, Math.Max(cellule.Height, editeur.Height));
-            if (editeur.Parent != this)
-                Controls.Add(editeur);
+            // posé sur le parent de la liste : Mono ne dessine pas les contrôles ajoutés à une ListView
+            Control hote = Parent ?? this;
+            Rectangle place = new Rectangle(x, cellule.Y, Columns[Colonne].Width, Math.Max(cellule.Height, editeur.Height));
+            editeur.Bounds = hote == this ? place : hote.RectangleToClient(RectangleToScreen(place));
+            if (editeur.Parent != hote)
+                hote.Controls.Add(editeur);
             _Editeur = editeur;
             _LigneEdit = Ligne;
             _ColEdit = Colonne;

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Npgsql;
 using TemplateObjet.ParamsControl;
 
 namespace Parametre
@@ -10,6 +14,31 @@ namespace Parametre
         public static UserParams Params = new UserParams();
 
         public static readonly ParamsSet ParamsList = new ParamsSet();
+
+        /// <summary>
+        /// Valeurs des paramètres déclarés, enregistrées pour l'utilisateur (sinon leur défaut) : chacune va au champ
+        /// du même nom de LocalComportement
+        /// </summary>
+        public static void LoadParams(string connectionString)
+        {
+            var valeurs = new Dictionary<string, string>();
+            using (var cnx = new NpgsqlConnection(connectionString))
+            {
+                cnx.Open();
+                var cmd = new NpgsqlCommand("SELECT nom, valeur FROM parametre_utilisateur WHERE username = @u", cnx);
+                cmd.Parameters.AddWithValue("u", Params.Username ?? "");
+                using (var reader = cmd.ExecuteReader())
+                    while (reader.Read())
+                        valeurs[reader.GetString(0)] = reader.IsDBNull(1) ? "" : reader.GetString(1);
+            }
+            foreach (var param in ParamsList.Params)
+            {
+                var champ = typeof(LocalComportement).GetField(param.Name);
+                if (champ != null)
+                    champ.SetValue(Params.LocalComportement, Convert.ChangeType(valeurs.TryGetValue(param.Name, out string valeur) ? valeur : param.DefaultValue,
+                        champ.FieldType, CultureInfo.InvariantCulture));
+            }
+        }
     }
 
     public class UserParams : IParamsValues
@@ -24,5 +53,18 @@ namespace Parametre
     /// </summary>
     public class ParamsSet
     {
+        public readonly List<ParamCategory> Categories = new List<ParamCategory>();
+
+        public readonly List<Param> Params = new List<Param>();
+
+        public void AddCategory(ParamCategory Category)
+        {
+            Categories.Add(Category);
+        }
+
+        public void AddParam(Param Param)
+        {
+            Params.Add(Param);
+        }
     }
 }

@@ -159,6 +159,12 @@ namespace RepGestionBase
         {
             IOLicence = licence;
         }
+
+        protected ContexteMetier(string connectionString, ULog logs, IOLicence.Licence licence, ProgressTraitment progress)
+            : this(connectionString, logs, licence)
+        {
+            ProgressTraitment = progress ?? ProgressTraitment;
+        }
     }
 
     /// <summary>

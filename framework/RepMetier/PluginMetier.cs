@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using RepGestionBase;
 using RepGestionBase.Replication;
 
@@ -16,8 +17,17 @@ namespace RepMetier
         public event EventHandler EvApresLoad;
         public event EventHandler EvAvantSauvegarde;
         public event EventHandler EvApresSauvegarde;
+        public event EventHandler EvSetData;
 
         protected abstract TPluginTable PluginTable { get; }
+
+        /// <summary>
+        /// Table parente, dont la ligne est lue par Load
+        /// </summary>
+        public string ParentTable
+        {
+            get { return _RefParent.TableName; }
+        }
 
         protected PluginMetier(string parentTableName)
         {
@@ -35,11 +45,27 @@ namespace RepMetier
             EvApresLoad?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Signale que les données lues sont à afficher
+        /// </summary>
+        public void SetData()
+        {
+            EvSetData?.Invoke(this, EventArgs.Empty);
+        }
+
         public void Sauvegarde(ContexteMetier ctx)
         {
             EvAvantSauvegarde?.Invoke(this, EventArgs.Empty);
             _Parent.SauvegardeTables(ctx);
             EvApresSauvegarde?.Invoke(this, EventArgs.Empty);
         }
+    }
+
+    /// <summary>
+    /// Contrôle (onglet ajouté) dont les plug-ins métier sont lus et enregistrés avec la fiche de sa fenêtre hôte
+    /// </summary>
+    public interface IPluginMetier
+    {
+        List<PluginMetier> PluginMetiers { get; }
     }
 }

@@ -93,6 +93,7 @@ namespace iCatalog
                 new PluginWindowsAddonTab(typeof(FicheStock.TabFicheStock).ToString(), "conteneurTabForm1", "-", typeof(VisioSiteInternetCritere), IOLicence.CSTRights.Module_Articles),
                 
                 new PluginSelectModele(LoadResources.LoadPack.Translate("Publication en masse des produits"), typeof(PublishCritmodDirect),IOLicence.CSTRights.Module_StocksImportExport),
+                new RepPlugIns.PluginCronTache(LoadResources.LoadPack.Translate("Synchronisation PrestaShop"), typeof(sydaZo.PrestaShop.Cron.PrestaShopCron), "iCatalog.PrestaShopCronCtrl, iCatalog", IOLicence.CSTRights.Module_StocksImportExport),
 
             };
         }
@@ -102,7 +103,7 @@ namespace iCatalog
             base.SetParamsList(Params);
 
             Params.AddCategory(new ParamCategory("OptionsGenerales", "OptionsGeneralesSaisies", 1, LoadResources.LoadPack.Translate("Options de saisie par défaut"), ""));
-            Params.AddParam(new Param("OptionsGeneralesSaisies", "ParamsWebsiteDefaut", LoadResources.LoadPack.Translate("Site Internet par défaut"), ParamType.LookupSiInternetSiteRef, "", ParamLocation.Any, LoadResources.LoadPack.Translate("Site Internet par défaut")));
+            Params.AddParam(new Param("OptionsGeneralesSaisies", "NoWebsiteDefaut", LoadResources.LoadPack.Translate("Site Internet par défaut"), ParamType.LookupSiInternetSiteRef, "", ParamLocation.Any, LoadResources.LoadPack.Translate("Site Internet par défaut")));
 
             Params.AddCategory(new ParamCategory("OptionsGenerales", "OptionsSitesInternet", 0, LoadResources.LoadPack.Translate("Options des sites Internet"), ""));
             Params.AddParam(new Param("OptionsSitesInternet", "ParamsShowIPSIndicator", LoadResources.LoadPack.Translate("Indicateur de progression d'envoi"), ParamType.Boolean, true, ParamLocation.Any, LoadResources.LoadPack.Translate("Cochez pour afficher un indicateur de progression de l'envoi sur les sites internet")));

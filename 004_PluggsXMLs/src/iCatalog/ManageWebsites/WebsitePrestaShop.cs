@@ -274,7 +274,7 @@ namespace iCatalog.ManageWebsites
             _CurrentCfg.PreprodURL = vTextBoxURLpreprod.Text.Trim();
             _CurrentCfg.UsePreprod = vCheckBoxPreprod.Checked;
             _CurrentCfg.APIKey = vTextBoxAPIKey.Text;
-            _CurrentCfg.Options = 0;
+            _CurrentCfg.Options &= ~(PrestaShopSyncOptions.SyncPurchasingAmountHT | PrestaShopSyncOptions.DoNotSyncPrice | PrestaShopSyncOptions.DoNotSyncStock | PrestaShopSyncOptions.ConcatenateLevelsInName);
             if (vCheckBoxSyncPA.Checked) _CurrentCfg.Options |= PrestaShopSyncOptions.SyncPurchasingAmountHT;
             if (vCheckBoxDoNotSyncPrice.Checked) _CurrentCfg.Options |= PrestaShopSyncOptions.DoNotSyncPrice;
             if (vCheckBoxDoNotSyncStock.Checked) _CurrentCfg.Options |= PrestaShopSyncOptions.DoNotSyncStock;
@@ -482,10 +482,10 @@ namespace iCatalog.ManageWebsites
                 avRechFileVendeur.Choix,
                 // siInternetColums.PRIX_TTC
                 0,
-                // siInternetColums.NO_CAISSE
-                vNumericUpDownCaisse.ValueInt,
                 // siInternetColums.URL_SERVEUR_MAIL
                 "%nil%",
+                // siInternetColums.NO_CAISSE
+                vNumericUpDownCaisse.ValueInt,
                 // siInternetColums.MAGASIN_REGROUPEMENT
                 avRechFileMagRef.Choix,
                 // siInternetColums.CARTE_FIDELITE
@@ -513,9 +513,9 @@ namespace iCatalog.ManageWebsites
                 // siInternetColums.GESTION_CONCU
                 vComboBoxPresentationStock.SelectedIndex,
                 // siInternetColums.RUB_CONTACT
-                "",
-                // siInternetColums.URL_REDIR
                 "%nil%",
+                // siInternetColums.URL_REDIR
+                "",
                 // siInternetColums.PERIODE_REPRISE
                 30,
                 // siInternetColums.AUTO_DELIVERY_CHOICE
@@ -944,7 +944,7 @@ namespace iCatalog.ManageWebsites
             this.avRechFileRFSEquilibrage.Name = "avRechFileRFSEquilibrage";
             this.avRechFileRFSEquilibrage.Size = new System.Drawing.Size(184, 20);
             this.avRechFileRFSEquilibrage.TabIndex = 17;
-            this.avRechFileRFSEquilibrage.TableToUse = AvRechFile.table.groupe_client;
+            this.avRechFileRFSEquilibrage.TableToUse = AvRechFile.table.sous_famille;
             this.avRechFileRFSEquilibrage.ApresSelectionParBouton += new Templates.ManagingParent.SelectEventHandler(this.avRechFileRFSEquilibrage_ApresSelectionParBouton);
             this.avRechFileRFSEquilibrage.DataValidated += new System.EventHandler(this.avRechFileRFSEquilibrage_DataValidated);
             this.avRechFileRFSEquilibrage.AvValidated += new System.EventHandler(this.avRechFileRFSEquilibrage_AvValidated);
@@ -959,7 +959,7 @@ namespace iCatalog.ManageWebsites
             this.avRechFileRFSEmballage.Name = "avRechFileRFSEmballage";
             this.avRechFileRFSEmballage.Size = new System.Drawing.Size(184, 20);
             this.avRechFileRFSEmballage.TabIndex = 19;
-            this.avRechFileRFSEmballage.TableToUse = AvRechFile.table.groupe_client;
+            this.avRechFileRFSEmballage.TableToUse = AvRechFile.table.sous_famille;
             this.avRechFileRFSEmballage.ApresSelectionParBouton += new Templates.ManagingParent.SelectEventHandler(this.avRechFileRFSEmballage_ApresSelectionParBouton);
             this.avRechFileRFSEmballage.DataValidated += new System.EventHandler(this.avRechFileRFSEmballage_DataValidated);
             this.avRechFileRFSEmballage.AvValidated += new System.EventHandler(this.avRechFileRFSEmballage_AvValidated);
@@ -983,7 +983,7 @@ namespace iCatalog.ManageWebsites
             this.avRechFileRFSPort.Name = "avRechFileRFSPort";
             this.avRechFileRFSPort.Size = new System.Drawing.Size(177, 20);
             this.avRechFileRFSPort.TabIndex = 11;
-            this.avRechFileRFSPort.TableToUse = AvRechFile.table.groupe_client;
+            this.avRechFileRFSPort.TableToUse = AvRechFile.table.sous_famille;
             this.avRechFileRFSPort.ApresSelectionParBouton += new Templates.ManagingParent.SelectEventHandler(this.avRechFileRFSPort_ApresSelectionParBouton);
             this.avRechFileRFSPort.DataValidated += new System.EventHandler(this.avRechFileRFSPort_DataValidated);
             this.avRechFileRFSPort.AvValidated += new System.EventHandler(this.avRechFileRFSPort_AvValidated);
