@@ -1,5 +1,7 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using LoadResources;
 using PlugIns;
@@ -28,6 +30,11 @@ namespace Polaris
                 else if (entry is PluginMenuSeparator separator)
                     Item(separator.MenuPath.TrimEnd('|')).DropDownItems.Add(new ToolStripSeparator());
             }
+            Item(LoadPack.Translate("&Stock") + "|" + LoadPack.Translate("&Fiche stock")).Click += (s, e) => Ouvre(typeof(FicheStock.TabFicheStock));
+            Item(LoadPack.Translate("&Stock") + "|" + LoadPack.Translate("&Sélection de modèles")).Click += (s, e) => Ouvre(typeof(SelectionModeles));
+            foreach (var fiche in GetType().Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(BaseSetup.ParamFicheModif))))
+                Item(LoadPack.Translate("&Base de travail") + "|" + LoadPack.Translate("&Fiches") + "|"
+                    + LoadPack.Translate(fiche.GetCustomAttribute<DisplayNameAttribute>().DisplayName)).Click += (s, e) => Ouvre(fiche);
             Item(LoadPack.Translate("&Outils") + "|" + LoadPack.Translate("Tâches &planifiées")).Click += (s, e) => Ouvre(typeof(TachesPlanifiees));
             Item(LoadPack.Translate("&Fichier") + "|" + LoadPack.Translate("&Quitter")).Click += (s, e) => Close();
         }

@@ -319,3 +319,4 @@ CREATE TABLE groupe_taxe (no_groupe_taxe bigint PRIMARY KEY, libelle varchar(60)
 CREATE TABLE type_carte (no_type_carte bigint PRIMARY KEY, libelle varchar(60), quarantaine integer NOT NULL DEFAULT 0);
 ALTER TABLE vendeur ADD COLUMN quarantaine integer NOT NULL DEFAULT 0;
 ALTER TABLE sous_famille ADD COLUMN quarantaine integer NOT NULL DEFAULT 0;
+ALTER TABLE si_critmod ADD COLUMN libelle varchar(120), ADD COLUMN description text, ADD COLUMN summary text;

@@ -32,8 +32,33 @@ namespace VegaControl
     {
     }
 
-    public class VWebBrowser : WebBrowser
+    /// <summary>
+    /// Page Internet : Mono n'a pas de navigateur intégré, l'adresse de la page est montrée en lien, ouvert par le navigateur du poste
+    /// </summary>
+    public class VWebBrowser : UserControl
     {
+        private readonly LinkLabel _Lien = new LinkLabel { Dock = DockStyle.Top, AutoSize = true };
+        private Uri _Url;
+
+        public bool IsWebBrowserContextMenuEnabled { get; set; } = true;
+        public bool ScriptErrorsSuppressed { get; set; }
+        public bool WebBrowserShortcutsEnabled { get; set; } = true;
+
+        public VWebBrowser()
+        {
+            Controls.Add(_Lien);
+            _Lien.LinkClicked += (s, e) => System.Diagnostics.Process.Start(_Url.ToString());
+        }
+
+        public Uri Url
+        {
+            get { return _Url; }
+            set
+            {
+                _Url = value;
+                _Lien.Text = value == null ? "" : value.ToString();
+            }
+        }
     }
 
     public class VTooltip : ToolTip

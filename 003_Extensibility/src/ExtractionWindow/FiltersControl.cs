@@ -70,7 +70,7 @@ namespace ExtractionWindow
             if (_ExtractComponent != null)
                 _Categories.Items.AddRange(_ExtractComponent.Categories.ToArray());
             if (_Categories.Items.Count > 0)
-                _Categories.SelectedIndex = Math.Max(0, _Categories.Items.IndexOf(choix));
+                _Categories.SelectedIndex = choix == null ? 0 : Math.Max(0, _Categories.Items.IndexOf(choix));
             else
                 AfficheElements();
         }

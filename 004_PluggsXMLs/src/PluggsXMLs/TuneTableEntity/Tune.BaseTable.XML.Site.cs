@@ -310,6 +310,7 @@ namespace iCatalog
         private void VisioSiteInternetCritere_Load(object sender, EventArgs e)
         {
             this.avRechFile1.Choix = Parametre.CurrentUser.Params.LocalComportement.NoWebsiteDefaut;
+            this.avRechFile1_DataValidated(this.avRechFile1, EventArgs.Empty);
         }
 
         protected override void Dispose(bool disposing)

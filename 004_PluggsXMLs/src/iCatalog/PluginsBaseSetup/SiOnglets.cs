@@ -54,7 +54,7 @@ namespace iCatalog.PluginsBaseSetup
         /// </summary>
         protected void AddTexte(string Titre, string Champ, bool Multiligne = false)
         {
-            var texte = new VTextBox { Width = 500, Multiline = Multiligne, Height = Multiligne ? 100 : 20, ScrollBars = Multiligne ? ScrollBars.Vertical : ScrollBars.None };
+            var texte = new VTextBox { Name = Champ, Width = 500, Multiline = Multiligne, Height = Multiligne ? 100 : 20, ScrollBars = Multiligne ? ScrollBars.Vertical : ScrollBars.None };
             _Champs.Controls.Add(new VLabel { Text = Titre, AutoSize = true });
             _Champs.Controls.Add(texte);
             _Affiche.Add(m => texte.Text = Convert.ToString(GetValeur(m, Champ)));
@@ -66,7 +66,7 @@ namespace iCatalog.PluginsBaseSetup
         /// </summary>
         protected void AddCase(string Titre, string Champ)
         {
-            var coche = new VCheckBox { Text = Titre, AutoSize = true };
+            var coche = new VCheckBox { Name = Champ, Text = Titre, AutoSize = true };
             _Champs.Controls.Add(coche);
             _Affiche.Add(m => coche.Checked = Convert.ToInt32(GetValeur(m, Champ) ?? 0) > 0);
             coche.CheckedChanged += (s, e) => Ecrit(Champ, coche.Checked ? 1 : 0);
