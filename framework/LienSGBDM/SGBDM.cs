@@ -49,6 +49,14 @@ namespace LienSGBDM
             };
             t.BeginExecute(Owner);
         }
+
+        /// <summary>
+        /// Connexion à la base pour les lectures directes
+        /// </summary>
+        public static string ListeConnexions
+        {
+            get { return Replicateur.ConnectionString; }
+        }
     }
 
     /// <summary>
