@@ -161,6 +161,7 @@ namespace Tests.GestionStocks
             using (var fiche = new TabFicheStock())
             {
                 fiche.Show();
+                Controle<TabControl>(fiche, "conteneurTabForm1").SelectedTab = (TabPage)fiche.Onglets.OfType<InventByModele>().Single().Parent;
                 fiche.ChargeModele(20);
                 var liste = Controle<ListeAvecBouton>(fiche.Onglets.OfType<InventByModele>().Single(), "listeAvecBouton1");
                 Attend(() => liste.Items.Count == 8);
