@@ -17,8 +17,14 @@ if ! "$BIN/pg_isready" -q -h 127.0.0.1 -p "$PORT"; then
 fi
 PSQL="$BIN/psql -h 127.0.0.1 -p $PORT -U postgres -v ON_ERROR_STOP=1 -q"
 $PSQL -tc "SELECT 1 FROM pg_roles WHERE rolname = '$USER'" | grep -q 1 || $PSQL -c "CREATE ROLE $USER LOGIN CREATEDB PASSWORD '$PASS'"
+# base jetable : recréée quand schema.sql a changé depuis son chargement
+SUM=$(md5sum program/schema.sql | cut -d' ' -f1)
+if [ "$(cat "$DATA/schema.md5" 2>/dev/null)" != "$SUM" ]; then
+    $PSQL -c "DROP DATABASE IF EXISTS $DB"
+fi
 if ! $PSQL -tc "SELECT 1 FROM pg_database WHERE datname = '$DB'" | grep -q 1; then
     $PSQL -c "CREATE DATABASE $DB OWNER $USER"
     PGPASSWORD="$PASS" $BIN/psql -h 127.0.0.1 -p $PORT -U "$USER" -d "$DB" -v ON_ERROR_STOP=1 -q -f program/schema.sql
+    echo "$SUM" > "$DATA/schema.md5"
 fi
 echo "PostgreSQL : 127.0.0.1:$PORT base $DB"

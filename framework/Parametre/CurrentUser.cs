@@ -16,8 +16,8 @@ namespace Parametre
         public static readonly ParamsSet ParamsList = new ParamsSet();
 
         /// <summary>
-        /// Valeurs des paramètres déclarés, enregistrées pour l'utilisateur (sinon leur défaut) : chacune va au champ
-        /// du même nom de LocalComportement
+        /// Valeurs des paramètres enregistrées pour l'utilisateur : elles priment sur celles des réglages (GetString, GetBool) ;
+        /// chaque paramètre déclaré (sinon son défaut) va au champ du même nom de LocalComportement
         /// </summary>
         public static void LoadParams(string connectionString)
         {
@@ -31,6 +31,8 @@ namespace Parametre
                     while (reader.Read())
                         valeurs[reader.GetString(0)] = reader.IsDBNull(1) ? "" : reader.GetString(1);
             }
+            foreach (var valeur in valeurs)
+                Params.Valeurs[valeur.Key] = valeur.Value;
             foreach (var param in ParamsList.Params)
             {
                 var champ = typeof(LocalComportement).GetField(param.Name);
