@@ -94,15 +94,9 @@ namespace LienSGBDM
     {
         public readonly TokenKind ProfilToken;
 
-        public Utilisateur(string connectionString, string username)
+        public Utilisateur(TokenKind profilToken)
         {
-            using (var cnx = new NpgsqlConnection(connectionString))
-            {
-                cnx.Open();
-                var cmd = new NpgsqlCommand("SELECT p.lecture FROM utilisateur AS u JOIN profil AS p ON (p.no_profil = u.no_profil) WHERE u.username = @u", cnx);
-                cmd.Parameters.AddWithValue("u", username ?? "");
-                ProfilToken = true.Equals(cmd.ExecuteScalar()) ? TokenKind.Lecture : TokenKind.Ecriture;
-            }
+            ProfilToken = profilToken;
         }
     }
 
@@ -127,15 +121,18 @@ namespace LienSGBDM
         {
             ConnectionString = connectionString;
             var droits = new List<CSTRights>();
+            var token = TokenKind.Ecriture;
             using (var cnx = new NpgsqlConnection(connectionString))
             {
                 cnx.Open();
-                var cmd = new NpgsqlCommand(@"SELECT p.tous_droits, d.droit FROM utilisateur AS u JOIN profil AS p ON (p.no_profil = u.no_profil)
+                var cmd = new NpgsqlCommand(@"SELECT p.tous_droits, d.droit, p.lecture FROM utilisateur AS u JOIN profil AS p ON (p.no_profil = u.no_profil)
                     LEFT JOIN profil_droit AS d ON (d.no_profil = p.no_profil) WHERE u.username = @u", cnx);
                 cmd.Parameters.AddWithValue("u", username ?? "");
                 using (var reader = cmd.ExecuteReader())
                     while (reader.Read())
                     {
+                        if (reader.GetBoolean(2))
+                            token = TokenKind.Lecture;
                         if (reader.GetBoolean(0))
                             droits.AddRange((CSTRights[])Enum.GetValues(typeof(CSTRights)));
                         else if (!reader.IsDBNull(1) && Enum.TryParse(reader.GetString(1), out CSTRights droit))
@@ -143,7 +140,7 @@ namespace LienSGBDM
                     }
             }
             CurrentRights = new Droits(droits);
-            CurrentUser = new Utilisateur(connectionString, username);
+            CurrentUser = new Utilisateur(token);
         }
 
         public ContexteReplicateur NewContexte(string logName)
