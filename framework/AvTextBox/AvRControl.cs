@@ -23,7 +23,7 @@ namespace AvTextBox
 
         public override object Donnee
         {
-            get { return AvNumerique.Value; }
+            get { return AvNumerique.Value = decimal.Parse(AvNumerique.Text); }
             set { AvNumerique.Value = Math.Min(AvNumerique.Maximum, Math.Max(AvNumerique.Minimum, Convert.ToDecimal(value ?? 0))); }
         }
 

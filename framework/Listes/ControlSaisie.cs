@@ -42,6 +42,13 @@ namespace Listes
             Saisie.Focus();
         }
 
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            (Saisie as TextBoxBase)?.SelectAll();
+            (Saisie as UpDownBase)?.Select(0, Saisie.Text.Length);
+        }
+
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
             if (keyData == Keys.Enter || keyData == Keys.Tab)

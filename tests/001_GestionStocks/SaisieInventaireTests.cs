@@ -73,6 +73,32 @@ namespace Tests.GestionStocks
         }
 
         [Fact]
+        public void CountTypedIntoACellIsSavedAsTyped()
+        {
+            Base();
+            Form saisie = Ouvre(Prepare("Cellules"));
+            try
+            {
+                var page = Controle<TabPage>(saisie, "vTabPageSaisie");
+                ((TabControl)page.Parent).SelectedTab = page;
+                BListView grille = Grille(saisie, "listeSaisieDirecte1", "31");
+                Attend(() => grille.ControlSaisies[1].Visible);
+                TextBox texte = ((AvTextBox.AvRControlNumerique)grille.ControlSaisies[1]).AvNumerique.Controls.OfType<TextBox>().Single();
+                texte.SelectedText = "7";
+                grille.FinSaisie();
+                texte.SelectedText = "3";
+                grille.FinSaisie();
+                Controle<ListeSaisieDirecte>(saisie, "listeSaisieDirecte1").Sauve();
+                Attend(() => Lit<int>("SELECT t_tqsi FROM invent") == 10);
+                Assert.Equal(3, Lit<int>("SELECT qsi FROM invnewarticle WHERE no_article = 1110"));
+            }
+            finally
+            {
+                Ferme();
+            }
+        }
+
+        [Fact]
         public void TerminalFileIsIntegratedAndRemovedAgain()
         {
             Base();
