@@ -79,12 +79,21 @@ namespace Tests.GestionStocks
             filtre.FilterQuery("FROM article, critmod, modele");
             filtre.ExcludeAll("Magasin");
             filtre.Include("Magasin", "1");
-            using (var preparation = new Preparation(new Inventaire { Name = Libelle, Date = DateTime.Today.AddDays(-1), XMLFilter = filtre.XMLFilter }))
+            return Prepare(Libelle, new Inventaire { Name = Libelle, Date = DateTime.Today.AddDays(-1), XMLFilter = filtre.XMLFilter });
+        }
+
+        /// <summary>
+        /// Lance la préparation de l'inventaire par la fenêtre de préparation et attend la fin de celle de l'inventaire Libelle
+        /// </summary>
+        public static long Prepare(string Libelle, Inventaire Inventaire)
+        {
+            Database.Execute(SGBDM.Replicateur.ConnectionString, "UPDATE invent SET t_tqsr = 0 WHERE libelle = '" + Libelle + "'");
+            using (var preparation = new Preparation(Inventaire))
             {
                 preparation.Show();
                 Application.DoEvents();
                 Controle<Button>(preparation, "vButtonTemplateOK").PerformClick();
-                Attend(() => Lit<long>("SELECT count(*) FROM invent WHERE state = 2 AND libelle = '" + Libelle + "'") == 1);
+                Attend(() => Lit<long>("SELECT count(*) FROM invent WHERE state = 2 AND t_tqsr > 0 AND libelle = '" + Libelle + "'") == 1);
                 Application.OpenForms.OfType<PreparationDemarree>().ToList().ForEach(f => f.Close());
             }
             return Lit<long>("SELECT no_invent FROM invent WHERE libelle = '" + Libelle + "'");
@@ -100,6 +109,17 @@ namespace Tests.GestionStocks
             Assert.Equal(22, Lit<int>("SELECT t_tqsr FROM invent"));
             Assert.Equal(122m, Lit<decimal>("SELECT t_tpqsr FROM invent"));
             Assert.Equal(2, Lit<int>("SELECT count(*) FROM invnewcritmod WHERE no_invent = " + no));
+        }
+
+        [Fact]
+        public void PerStoreInventoryKeepsItsStoreWhenPreparedAgain()
+        {
+            Base();
+            var lyon = MetierInventaire.LoadInvent(new ContexteFrontEnd(null), Prepare("Boreal - Lyon", new Inventaire { Name = "Boreal", Date = DateTime.Today, UnInvParMagasin = true }).ToString());
+            lyon.LoadCompatibleInventaire(new ContexteFrontEnd(null));
+            Prepare("Boreal - Lyon", lyon.CompatibleInventaire);
+            Assert.Equal(new long[] { 2 }, SGBDM.Replicateur.NewContexte("test").SqlQueryListInt64("SELECT no_magasin FROM invmagasin JOIN invent USING(no_invent) WHERE libelle = 'Boreal - Lyon'").ToArray());
+            Assert.Equal(27, Lit<int>("SELECT t_tqsr FROM invent WHERE libelle = 'Boreal - Lyon'"));
         }
 
         [Fact]

@@ -32,7 +32,11 @@ namespace norteRo.Utilitaire.Inventaires
 
             if (inventaire.UnInvParMagasin && inventaire.NoInvent == "")
                 foreach (var magasin in magasins)
+                {
+                    filtre.ExcludeAll("Magasin");
+                    filtre.Include("Magasin", magasin.Key.ToString());
                     Prepare(ctx, inventaire, null, inventaire.Name + " - " + magasin.Value, new[] { magasin.Key }, filtre);
+                }
             else
                 Prepare(ctx, inventaire, inventaire.NoInvent == "" ? (long?)null : Convert.ToInt64(inventaire.NoInvent), inventaire.Name, magasins.Select(m => m.Key).ToArray(), filtre);
             OutArgs.Message = LoadPack.StringFormat("Inventaire « {0} » préparé", inventaire.Name);
@@ -62,7 +66,7 @@ namespace norteRo.Utilitaire.Inventaires
                 entete.Parameters.AddWithValue("date", Inventaire.Date.Date);
                 entete.Parameters.AddWithValue("state", (int)InventaireStates.Preparation);
                 entete.Parameters.AddWithValue("prepa", StringSQL.FormatSQLDateTime(DateTime.Now));
-                entete.Parameters.AddWithValue("filtre", Inventaire.XMLFilter ?? "");
+                entete.Parameters.AddWithValue("filtre", Filtre.XMLFilter);
                 entete.Parameters.AddWithValue("mag", Magasins[0]);
                 using (var tr = cnx.BeginTransaction())
                 {
