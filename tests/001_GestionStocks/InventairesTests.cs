@@ -122,6 +122,46 @@ namespace Tests.GestionStocks
             Assert.Equal(27, Lit<int>("SELECT t_tqsr FROM invent WHERE libelle = 'Boreal - Lyon'"));
         }
 
+        /// <summary>
+        /// Choisit la catégorie dans l'écran des filtres et rend les contrôles de sa plage (mode, début, fin, minimum, maximum, exclusion)
+        /// </summary>
+        static Control.ControlCollection Plage(Control Reglages, string Categorie)
+        {
+            var filtres = Controle<FiltersControl>(Reglages, "filtersControl1");
+            var categories = filtres.Controls.OfType<ListBox>().Single(l => !(l is CheckedListBox));
+            categories.SelectedIndex = categories.Items.Cast<object>().ToList().FindIndex(c => c.ToString() == Categorie);
+            return filtres.Controls.OfType<FlowLayoutPanel>().Single().Controls;
+        }
+
+        [Fact]
+        public void DateAndPriceFiltersHoldTheirArticlesAndAreReloaded()
+        {
+            Base();
+            Database.Execute(SGBDM.Replicateur.ConnectionString, "UPDATE critmod SET premiere_date_liv = '2024-03-10' WHERE no_critmod = 30; UPDATE article SET pva = 15 WHERE no_article IN (1000, 1010, 1100)");
+            using (var fenetre = new Form())
+            {
+                var reglages = new InvPreparationCtrl(new Inventaire { Name = "Plages", Date = DateTime.Today });
+                fenetre.Controls.Add(reglages);
+                fenetre.Show();
+                var date = Plage(reglages, "Date de première livraison");
+                ((ComboBox)date[0]).SelectedIndex = (int)Filters.Extractor.FilterDateData.Personalized;
+                ((DateTimePicker)date[1]).Value = new DateTime(2024, 3, 1);
+                ((DateTimePicker)date[2]).Value = new DateTime(2024, 3, 31);
+                var prix = Plage(reglages, "Prix de vente");
+                ((ComboBox)prix[0]).SelectedIndex = (int)Filters.Extractor.FilterNumData.Intervalle;
+                ((NumericUpDown)prix[3]).Value = 10;
+                ((NumericUpDown)prix[4]).Value = 20;
+                long no = Prepare("Plages", Inventaire.LoadFromXML(((ICronConfControl)reglages).SaveToString()));
+                Assert.Equal(new long[] { 1000, 1010 }, SGBDM.Replicateur.NewContexte("test").SqlQueryListInt64("SELECT no_article FROM invnewarticle ORDER BY 1").ToArray());
+
+                var inventaire = MetierInventaire.LoadInvent(new ContexteFrontEnd(null), no.ToString());
+                inventaire.LoadCompatibleInventaire(new ContexteFrontEnd(null));
+                ((ICronConfControl)reglages).LoadFromString(inventaire.CompatibleInventaire.ToXml());
+                Assert.Equal(new DateTime(2024, 3, 31), ((DateTimePicker)Plage(reglages, "Date de première livraison")[2]).Value);
+                Assert.Equal(20m, ((NumericUpDown)Plage(reglages, "Prix de vente")[4]).Value);
+            }
+        }
+
         [Fact]
         public void ListShowsTheCurrentInventoriesAndQuarantinesOne()
         {

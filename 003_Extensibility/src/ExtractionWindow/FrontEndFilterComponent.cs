@@ -8,7 +8,7 @@ using Filters.Extractor;
 namespace ExtractionWindow
 {
     /// <summary>
-    /// Catégorie de filtre sur une colonne d'une table ; Elements liste ses éléments (numéro, libellé)
+    /// Catégorie de filtre sur une colonne d'une table ; Elements liste ses éléments (numéro, libellé), null pour une plage ("Date.", "Decimal.")
     /// </summary>
     public class CategorieFiltre
     {
@@ -39,7 +39,9 @@ namespace ExtractionWindow
             new CategorieFiltre("Marque", "Marques", "modele", "no_marque", "SELECT no_marque, nom FROM marque WHERE quarantaine = 0 ORDER BY nom"),
             new CategorieFiltre("Collection", "Collections", "critmod", "no_collection", "SELECT no_collection, libelle FROM collection WHERE quarantaine = 0 ORDER BY libelle"),
             new CategorieFiltre("Saison", "Saisons", "critmod", "no_saison", "SELECT no_saison, libelle FROM saison WHERE quarantaine = 0 ORDER BY libelle"),
-            new CategorieFiltre("Invent", "Inventaires", "invent", "no_invent", "SELECT no_invent, libelle FROM invent WHERE quarantaine = 0 ORDER BY date DESC")
+            new CategorieFiltre("Invent", "Inventaires", "invent", "no_invent", "SELECT no_invent, libelle FROM invent WHERE quarantaine = 0 ORDER BY date DESC"),
+            new CategorieFiltre("Date.premiere_date_liv", "Date de première livraison", "critmod", "premiere_date_liv", null),
+            new CategorieFiltre("Decimal.pva", "Prix de vente", "article", "pva", null)
         };
     }
 

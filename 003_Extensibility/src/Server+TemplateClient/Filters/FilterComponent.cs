@@ -50,6 +50,11 @@ namespace Filters
             return _Filters.TryGetValue(Category, out filtre) ? filtre : null;
         }
 
+        public Extractor.Filter GetOrCreateFilter(string Category)
+        {
+            return _Filters.GetOrCreateFilter(Category);
+        }
+
         public void ExcludeAll(string Category)
         {
             _Filters.ExcludeAll(Category);
