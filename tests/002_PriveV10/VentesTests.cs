@@ -128,6 +128,20 @@ namespace Tests.Ventes
             Assert.False(Sql<bool>("SELECT impression_demande FROM ligvte"));
         }
 
+        [Fact]
+        public void EmptyEmailIsRefusedAndTheDialogStaysOpen()
+        {
+            CurrentUser.Params.LocalComportement.OptionsTicketMail = true;
+            Lignes(false);
+            Lieur.FinVente();
+            var appel = Fenetre<AppelImpression>();
+            appel.Envoyer.PerformClick();
+            Assert.True(appel.Visible);
+            appel.Email = "client@example.org";
+            appel.Envoyer.PerformClick();
+            Attend(() => Sql<bool>("SELECT impression_email FROM ligvte"));
+        }
+
         private class PortVerrou : PortTicket
         {
             public object Mutex;

@@ -10,6 +10,7 @@ namespace Ventes.GestionVente
     public class AppelImpression : VForm
     {
         private readonly TextBox _Email = new TextBox { Width = 260 };
+        internal readonly Button Envoyer;
         public long? NoMembre;
         public bool OnImpression;
 
@@ -24,8 +25,18 @@ namespace Ventes.GestionVente
             Text = LoadPack.Translate("Ticket de caisse");
             ClientSize = new System.Drawing.Size(440, 80);
             Button imprimer = Fenetres.Ferme(this, "Imprimer", DialogResult.Yes);
+            Envoyer = Fenetres.Bouton("Envoyer", delegate
+            {
+                if (_Email.Text.Trim() == "")
+                {
+                    new VegaControl.VCtrlHotSpot(_Email, 150994945);
+                    return;
+                }
+                DialogResult = DialogResult.OK;
+                Close();
+            });
             Fenetres.Range(this, new Label { Text = LoadPack.Translate("E-mail du client"), AutoSize = true }, _Email,
-                Fenetres.Ferme(this, "Envoyer", DialogResult.OK), imprimer, Fenetres.Ferme(this, "Annuler", DialogResult.Cancel));
+                Envoyer, imprimer, Fenetres.Ferme(this, "Annuler", DialogResult.Cancel));
             Load += delegate { imprimer.Visible = OnImpression; };
         }
     }
