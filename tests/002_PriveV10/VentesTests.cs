@@ -260,6 +260,21 @@ namespace Tests.Ventes
         }
 
         [Fact]
+        public void SecondDepositIsAddedToTheFirst()
+        {
+            Database.Execute(_Cs, "INSERT INTO si_entcdecli (no_si_entcdecli, type_cde, libelle, montant_total, acompte) VALUES (10, 0, 'Table', 245.50, 98)");
+            Lieur.RappelReservation();
+            var liste = Fenetre<ListeReservation>();
+            liste.Commandes.Selected = liste.Commandes.IndexReference("10");
+            liste.Choisit();
+            var acompte = Fenetre<GenerationAcompteReservation>();
+            acompte.P100 = 10;
+            acompte.DialogResult = DialogResult.OK;
+            acompte.Close();
+            Attend(() => Sql<decimal>("SELECT acompte FROM si_entcdecli") == 123m);
+        }
+
+        [Fact]
         public void SalesListShowsEachSaleWithItsPayments()
         {
             Vente();

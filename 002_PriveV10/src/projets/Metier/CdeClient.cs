@@ -42,10 +42,11 @@ namespace piu_Ventes.CdeClient
         }
 
         /// <summary>
-        /// Acompte pris sur la commande
+        /// Acompte pris sur la commande, ajouté à ceux qu'elle a déjà
         /// </summary>
         public static void SetCdeCliAcompte(ContexteMetier ctx, string noCdeCli, decimal acompte)
         {
+            acompte += ctx.SqlQueryScalar<decimal>(string.Format("SELECT acompte FROM si_entcdecli WHERE no_si_entcdecli = {0}", Convert.ToInt64(noCdeCli)));
             ctx.SendToReplicateur(new InsUpdateMagic("si_entcdecli", new[] { new Field("acompte", acompte) }, Convert.ToInt64(noCdeCli)), RepPriorities.Normal, JobTypes.Admin);
         }
     }
