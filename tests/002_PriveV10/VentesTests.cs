@@ -274,6 +274,25 @@ namespace Tests.Ventes
             Attend(() => Sql<decimal>("SELECT acompte FROM si_entcdecli") == 123m);
         }
 
+        /// <summary>
+        /// Contrôle de la fenêtre de vente à decalage de celui qui porte ce texte
+        /// </summary>
+        private Control Champ(string texte, int decalage = 0)
+        {
+            var controles = _Fenetre.Controls.OfType<FlowLayoutPanel>().Single().Controls.Cast<Control>().ToList();
+            return controles[controles.FindIndex(c => c.Text == texte) + decalage];
+        }
+
+        [Fact]
+        public void EmptyOrNonNumericAmountIsRefused()
+        {
+            ((Button)Champ("Ajouter")).PerformClick();
+            Champ("Régler", -1).Text = "abc";
+            ((Button)Champ("Régler")).PerformClick();
+            Assert.Empty(Lieur.Debit.GetDetVtes());
+            Assert.Empty(Lieur.Debit.GetModRegs());
+        }
+
         [Fact]
         public void SalesListShowsEachSaleWithItsPayments()
         {

@@ -65,19 +65,25 @@ namespace Ventes
             return new Label { Text = LoadPack.Translate(texte), AutoSize = true, Padding = new Padding(0, 6, 0, 0) };
         }
 
-        private static decimal Montant(TextBox texte)
+        private static decimal? Montant(TextBox texte)
         {
-            return decimal.Parse(texte.Text.Replace(',', '.'), CultureInfo.InvariantCulture);
+            decimal montant;
+            if (decimal.TryParse(texte.Text.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out montant))
+                return montant;
+            new VegaControl.VCtrlHotSpot(texte, texte.Text.Trim() == "" ? 150994945 : 0);
+            return null;
         }
 
         private void Ajoute(object sender, EventArgs e)
         {
             string code = _Code.Text, libelle = _Libelle.Text;
-            decimal prix = Montant(_Prix);
+            decimal? prix = Montant(_Prix);
+            if (prix == null)
+                return;
             bool defectueux = _Defectueux.Checked;
             SGBDM.Action(this, c =>
             {
-                MetierDebit.DetVte det = Lieur.Debit.AddDetail(c, code, TAction.aRien, 1, prix);
+                MetierDebit.DetVte det = Lieur.Debit.AddDetail(c, code, TAction.aRien, 1, prix.Value);
                 det.Libelle = libelle == "" ? code : libelle;
                 det.Defectueux = det.IsMessageDefectueux = defectueux;
             }, t => AfficheDebit(Lieur.Debit));
@@ -85,7 +91,10 @@ namespace Ventes
 
         private void Regle(object sender, EventArgs e)
         {
-            Lieur.Debit.AddModReg((string)_Mode.SelectedItem, Montant(_Montant), null, null, null);
+            decimal? montant = Montant(_Montant);
+            if (montant == null)
+                return;
+            Lieur.Debit.AddModReg((string)_Mode.SelectedItem, montant.Value, null, null, null);
             AfficheDebit(Lieur.Debit);
         }
 
