@@ -234,6 +234,7 @@ namespace ralrifen_Ventes
                 mod = AddModReg(r.DataReader.GetInt64(2), r.DataReader.GetDecimal(1));
                 mod.NoBon = r.DataReader.GetInt64(0);
                 mod.CodeBon = code;
+                mod.TypeReg = "RB";
             });
             return mod;
         }

@@ -294,6 +294,19 @@ namespace Tests.Ventes
         }
 
         [Fact]
+        public void VoucherIsTakenInPaymentByItsCodeAndShownOnTheTicket()
+        {
+            Database.Execute(_Cs, "INSERT INTO code VALUES (1, 0, 'BON-1'); INSERT INTO bon (no_bon, no_code, montant) VALUES (1, 1, 15)");
+            Lignes(false);
+            Champ("Reprendre le bon", -1).Text = "BON-1";
+            ((Button)Champ("Reprendre le bon")).PerformClick();
+            Attend(() => Lieur.Debit.GetBonRetour().Any());
+            Lieur.FinVente();
+            Attend(() => System.Text.RegularExpressions.Regex.IsMatch(Fichier("ticket"), @"RB +15"));
+            Assert.True(Sql<bool>("SELECT date_retour IS NOT NULL FROM bon"));
+        }
+
+        [Fact]
         public void SalesListShowsEachSaleWithItsPayments()
         {
             Vente();

@@ -35,7 +35,7 @@ namespace Ventes
     {
         internal readonly IOVentesNF525 Lieur;
         private readonly TextBox _Code = new TextBox { Width = 90 }, _Libelle = new TextBox(), _Prix = new TextBox { Width = 60 },
-            _Montant = new TextBox { Width = 60 }, _Email = new TextBox { Width = 160 };
+            _Montant = new TextBox { Width = 60 }, _Email = new TextBox { Width = 160 }, _Bon = new TextBox { Width = 90 };
         private readonly CheckBox _Defectueux = new CheckBox { AutoSize = true };
         private readonly ComboBox _Mode = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 50 };
         internal readonly NumericUpDown TicketMode = new NumericUpDown { Maximum = 4, Value = 1, Width = 40 };
@@ -50,7 +50,7 @@ namespace Ventes
             _Mode.SelectedIndex = 0;
             Controls.Add(_Lignes);
             Fenetres.Range(this, Etiquette("Code"), _Code, Etiquette("Libellé"), _Libelle, Etiquette("Prix"), _Prix, _Defectueux, Fenetres.Bouton("Ajouter", Ajoute),
-                Etiquette("Règlement"), _Mode, _Montant, Fenetres.Bouton("Régler", Regle), Etiquette("Ticket"), TicketMode,
+                Etiquette("Règlement"), _Mode, _Montant, Fenetres.Bouton("Régler", Regle), Etiquette("Bon d'achat"), _Bon, Fenetres.Bouton("Reprendre le bon", RegleBon), Etiquette("Ticket"), TicketMode,
                 Fenetres.Bouton("Encaisser", delegate { Lieur.FinVente(); }), Etiquette("E-mail"), _Email,
                 Fenetres.Bouton("Facture", delegate { Lieur.ImpressionFacture(); }), Fenetres.Bouton("Facture par e-mail", delegate { Lieur.EnvoiFacture(_Email.Text); }),
                 Fenetres.Bouton("Réservations", delegate { Lieur.RappelReservation(); }), Fenetres.Bouton("Ticket de service", delegate { Lieur.ImpressionTicketService(_Libelle.Text, DateTime.Today.AddDays(7)); }),
@@ -96,6 +96,21 @@ namespace Ventes
                 return;
             Lieur.Debit.AddModReg((string)_Mode.SelectedItem, montant.Value, null, null, null);
             AfficheDebit(Lieur.Debit);
+        }
+
+        /// <summary>
+        /// Règlement par le bon d'achat de ce code ; un bon inconnu ou déjà repris est refusé
+        /// </summary>
+        private void RegleBon(object sender, EventArgs e)
+        {
+            string code = _Bon.Text;
+            MetierDebit.ModReg bon = null;
+            SGBDM.Action(this, c => bon = Lieur.Debit.AddBonModReg(c, code), t =>
+            {
+                if (bon == null)
+                    MessageBox.Show(this, LoadPack.Translate("Bon d'achat inconnu ou déjà repris"), Text);
+                AfficheDebit(Lieur.Debit);
+            });
         }
 
         public Form GetForm()
