@@ -85,6 +85,17 @@ namespace ralrifen_Ventes
             return ctx.SqlQueryListInt64(string.Format("SELECT no_ligvte FROM ligvte WHERE tag = '{0}'", FormatString.SqlEscape(tag))).Select(no => new MetierDebit(no)).ToList();
         }
 
+        /// <summary>
+        /// Vente enregistrée de ce numéro, avec sa journée ; null si elle n'existe pas
+        /// </summary>
+        public static MetierDebit Load(ContexteMetier ctx, long? noLigVte)
+        {
+            MetierDebit debit = null;
+            ctx.SQLReader(string.Format("SELECT e.date_vte, e.no_magasin, e.caisse FROM ligvte AS l JOIN entvte AS e ON (e.no_entvte = l.no_entvte) WHERE l.no_ligvte = {0}", noLigVte ?? 0),
+                r => debit = new MetierDebit(MetierJourneeVente.AutoCreateVente(ctx, r.DataReader.GetDateTime(0), r.DataReader.GetInt64(1), r.DataReader.GetInt16(2), false), 0) { _NoLigVte = noLigVte });
+            return debit;
+        }
+
         public void SetLigVteLibelle(string libelle) { _LigVte["libelle"] = libelle; }
         public void SetLigVteTag(string tag) { _LigVte["tag"] = tag; }
         public void SetVenteInternet(bool internet) { _LigVte["internet"] = internet; }

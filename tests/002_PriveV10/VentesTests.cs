@@ -227,12 +227,31 @@ namespace Tests.Ventes
             Lieur.ImpressionTicketService("Montre", DateTime.Today);
             Attend(() => Fichier("ticket").Contains("(2)"));
             Assert.Contains("(1)", Fichier("ticket"));
-            Lieur.SuiviService();
-            var modif = Fenetre<ModifGestionService>();
+            var modif = Suivi(Sql<long>("SELECT no_ticketservice FROM ticketservice"));
             modif.Note.Text = "Pile changée";
             modif.Valider.PerformClick();
             Attend(() => Fichier("ticket").Contains("Pile changée"));
             Assert.Equal("Pile changée", Sql<string>("SELECT note_client FROM tssuivi"));
+        }
+
+        private ModifGestionService Suivi(long no)
+        {
+            Lieur.SuiviService();
+            var liste = Fenetre<ListeTicketService>();
+            liste.Tickets.Selected = liste.Tickets.IndexReference(no.ToString());
+            liste.Choisit();
+            return Fenetre<ModifGestionService>();
+        }
+
+        [Fact]
+        public void StoredServiceTicketIsChosenAndFollowedUp()
+        {
+            long no = Lignes(true).GetLigVteNoLigVte().Value;
+            Database.Execute(_Cs, "INSERT INTO ticketservice (no_ticketservice, no_ligvte, libelle, nombre_copy) VALUES (7, " + no + ", 'Montre', 2)");
+            var modif = Suivi(7);
+            modif.Note.Text = "Pile changée";
+            modif.Valider.PerformClick();
+            Attend(() => Fichier("ticket").Contains("Ticket de service 7 (2)"));
         }
 
         [Fact]

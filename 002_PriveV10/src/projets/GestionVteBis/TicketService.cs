@@ -1,7 +1,9 @@
 using System;
 using System.Windows.Forms;
 using AvForm;
+using Browse;
 using LienSGBDM;
+using Listes;
 using LoadResources;
 using RepGestionBase;
 using RepGestionBase.Replication;
@@ -38,6 +40,27 @@ namespace GestionVteBis.TicketService
         public long? GetTicketServiceNo()
         {
             return _NoTicketService;
+        }
+
+        public long? GetTicketServiceNoLigVte()
+        {
+            return _NoLigVte;
+        }
+
+        /// <summary>
+        /// Ticket de service enregistré de ce numéro
+        /// </summary>
+        public static MetierTicketService Load(ContexteMetier ctx, long noTicketService)
+        {
+            MetierTicketService ticket = null;
+            ctx.SQLReader(string.Format("SELECT no_ligvte, libelle, date_prevision, nombre_copy, duplicata FROM ticketservice WHERE no_ticketservice = {0}", noTicketService), r =>
+            {
+                ticket = new MetierTicketService(r.DataReader.IsDBNull(0) ? (long?)null : r.DataReader.GetInt64(0), r.DataReader.IsDBNull(1) ? "" : r.DataReader.GetString(1),
+                    r.DataReader.IsDBNull(2) ? (DateTime?)null : r.DataReader.GetDateTime(2)) { _NoTicketService = noTicketService };
+                ticket.InfoService.NombreDeCopy = r.DataReader.GetInt32(3);
+                ticket.InfoService.Duplicata = r.DataReader.GetBoolean(4);
+            });
+            return ticket;
         }
 
         public void Sauvegarde(ContexteMetier ctx)
@@ -125,6 +148,39 @@ namespace GestionVteBis.TicketService
                 });
             });
             Fenetres.Range(this, Valider, Fenetres.Ferme(this, "Annuler", DialogResult.Cancel)).Dock = DockStyle.Bottom;
+        }
+    }
+
+    /// <summary>
+    /// Tickets de service enregistrés (ticketservice) : Choisir rend celui de la ligne choisie
+    /// </summary>
+    public class ListeTicketService : VForm
+    {
+        public long No_TicketService;
+
+        internal readonly Browse.Browse Tickets = new Browse.Browse { Dock = DockStyle.Fill, SqlAddTable = "ticketservice", SqlChampDeReference = "no_ticketservice" };
+
+        public ListeTicketService()
+        {
+            Text = LoadPack.Translate("Tickets de service");
+            ClientSize = new System.Drawing.Size(460, 360);
+            Tickets.Columns.AddRange(new BColumnHeader[]
+            {
+                new BrowseColumnHeader { Text = LoadPack.Translate("Ticket"), ChampSQL = "no_ticketservice", Width = 90 },
+                new BrowseColumnHeader { Text = LoadPack.Translate("Libellé"), ChampSQL = "libelle", Width = 200 },
+                new BrowseColumnHeader { Text = LoadPack.Translate("Prévu le"), ChampSQL = "date_prevision", FormatChamp = RepCommon.ColumnCasing.Date }
+            });
+            Controls.Add(Tickets);
+            Fenetres.Range(this, Fenetres.Bouton("Choisir", delegate { Choisit(); }), Fenetres.Ferme(this, "Annuler", DialogResult.Cancel)).Dock = DockStyle.Bottom;
+        }
+
+        internal void Choisit()
+        {
+            if (!Tickets.SelectValide())
+                return;
+            No_TicketService = Convert.ToInt64(Tickets.ChampDeReference);
+            DialogResult = DialogResult.OK;
+            Close();
         }
     }
 }

@@ -177,13 +177,30 @@ namespace Ventes
         }
 
         /// <summary>
-        /// Suivi du dernier ticket de service, imprimé avec ses notes une fois validé
+        /// Suivi d'un ticket de service enregistré, choisi avec sa vente, imprimé avec ses notes une fois validé
         /// </summary>
         public void SuiviService()
         {
-            var modif = new ModifGestionService(_TicketService.metierticketservice);
-            modif.ApresParentReactive += new SuiviServiceClosure { Window = modif, impressionservice = modif, ticketService = _TicketService }.OnSuiviServiceClosed;
-            modif.ShowOwned(_FenetreVente.GetForm());
+            var liste = new ListeTicketService();
+            liste.ApresParentReactive += delegate
+            {
+                if (liste.DialogResult != DialogResult.OK)
+                    return;
+                MetierTicketService ticket = null;
+                MetierDebit debit = null;
+                SGBDM.Action(_FenetreVente.GetForm(), c =>
+                {
+                    ticket = MetierTicketService.Load(c, liste.No_TicketService);
+                    debit = MetierDebit.Load(c, ticket.GetTicketServiceNoLigVte()) ?? _JourneeVente.CreateDebit(c, 0, false);
+                }, t =>
+                {
+                    _TicketService = new TicketServiceClosure { metierticketservice = ticket, ticketPrint = Impression(debit, debit, "", false) };
+                    var modif = new ModifGestionService(_TicketService.metierticketservice);
+                    modif.ApresParentReactive += new SuiviServiceClosure { Window = modif, impressionservice = modif, ticketService = _TicketService }.OnSuiviServiceClosed;
+                    modif.ShowOwned(_FenetreVente.GetForm());
+                });
+            };
+            liste.ShowOwned(_FenetreVente.GetForm());
         }
 
         /// <summary>
