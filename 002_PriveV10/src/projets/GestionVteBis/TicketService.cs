@@ -168,7 +168,7 @@ namespace GestionVteBis.TicketService
             {
                 new BrowseColumnHeader { Text = LoadPack.Translate("Ticket"), ChampSQL = "no_ticketservice", Width = 90 },
                 new BrowseColumnHeader { Text = LoadPack.Translate("Libellé"), ChampSQL = "libelle", Width = 200 },
-                new BrowseColumnHeader { Text = LoadPack.Translate("Prévu le"), ChampSQL = "date_prevision", FormatChamp = RepCommon.ColumnCasing.Date }
+                new BrowseColumnHeader { Text = LoadPack.Translate("Prévu le"), ChampSQL = "date_prevision", Width = 100, FormatChamp = RepCommon.ColumnCasing.Date }
             });
             Controls.Add(Tickets);
             Fenetres.Range(this, Fenetres.Bouton("Choisir", delegate { Choisit(); }), Fenetres.Ferme(this, "Annuler", DialogResult.Cancel)).Dock = DockStyle.Bottom;
