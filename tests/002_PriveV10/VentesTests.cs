@@ -128,6 +128,20 @@ namespace Tests.Ventes
             Assert.False(Sql<bool>("SELECT impression_demande FROM ligvte"));
         }
 
+        [Fact]
+        public void EmptyEmailIsRefusedAndTheDialogStaysOpen()
+        {
+            CurrentUser.Params.LocalComportement.OptionsTicketMail = true;
+            Lignes(false);
+            Lieur.FinVente();
+            var appel = Fenetre<AppelImpression>();
+            appel.Envoyer.PerformClick();
+            Assert.True(appel.Visible);
+            appel.Email = "client@example.org";
+            appel.Envoyer.PerformClick();
+            Attend(() => Sql<bool>("SELECT impression_email FROM ligvte"));
+        }
+
         private class PortVerrou : PortTicket
         {
             public object Mutex;
@@ -213,12 +227,31 @@ namespace Tests.Ventes
             Lieur.ImpressionTicketService("Montre", DateTime.Today);
             Attend(() => Fichier("ticket").Contains("(2)"));
             Assert.Contains("(1)", Fichier("ticket"));
-            Lieur.SuiviService();
-            var modif = Fenetre<ModifGestionService>();
+            var modif = Suivi(Sql<long>("SELECT no_ticketservice FROM ticketservice"));
             modif.Note.Text = "Pile changée";
             modif.Valider.PerformClick();
             Attend(() => Fichier("ticket").Contains("Pile changée"));
             Assert.Equal("Pile changée", Sql<string>("SELECT note_client FROM tssuivi"));
+        }
+
+        private ModifGestionService Suivi(long no)
+        {
+            Lieur.SuiviService();
+            var liste = Fenetre<ListeTicketService>();
+            liste.Tickets.Selected = liste.Tickets.IndexReference(no.ToString());
+            liste.Choisit();
+            return Fenetre<ModifGestionService>();
+        }
+
+        [Fact]
+        public void StoredServiceTicketIsChosenAndFollowedUp()
+        {
+            long no = Lignes(true).GetLigVteNoLigVte().Value;
+            Database.Execute(_Cs, "INSERT INTO ticketservice (no_ticketservice, no_ligvte, libelle, nombre_copy) VALUES (7, " + no + ", 'Montre', 2)");
+            var modif = Suivi(7);
+            modif.Note.Text = "Pile changée";
+            modif.Valider.PerformClick();
+            Attend(() => Fichier("ticket").Contains("Ticket de service 7 (2)"));
         }
 
         [Fact]
@@ -243,6 +276,53 @@ namespace Tests.Ventes
             liste.Commandes.Selected = liste.Commandes.IndexReference("11");
             liste.Choisit();
             Assert.Contains("Cuisine", Fenetre<Apercu>().Texte.Text);
+        }
+
+        [Fact]
+        public void SecondDepositIsAddedToTheFirst()
+        {
+            Database.Execute(_Cs, "INSERT INTO si_entcdecli (no_si_entcdecli, type_cde, libelle, montant_total, acompte) VALUES (10, 0, 'Table', 245.50, 98)");
+            Lieur.RappelReservation();
+            var liste = Fenetre<ListeReservation>();
+            liste.Commandes.Selected = liste.Commandes.IndexReference("10");
+            liste.Choisit();
+            var acompte = Fenetre<GenerationAcompteReservation>();
+            acompte.P100 = 10;
+            acompte.DialogResult = DialogResult.OK;
+            acompte.Close();
+            Attend(() => Sql<decimal>("SELECT acompte FROM si_entcdecli") == 123m);
+        }
+
+        /// <summary>
+        /// Contrôle de la fenêtre de vente à decalage de celui qui porte ce texte
+        /// </summary>
+        private Control Champ(string texte, int decalage = 0)
+        {
+            var controles = _Fenetre.Controls.OfType<FlowLayoutPanel>().Single().Controls.Cast<Control>().ToList();
+            return controles[controles.FindIndex(c => c.Text == texte) + decalage];
+        }
+
+        [Fact]
+        public void EmptyOrNonNumericAmountIsRefused()
+        {
+            ((Button)Champ("Ajouter")).PerformClick();
+            Champ("Régler", -1).Text = "abc";
+            ((Button)Champ("Régler")).PerformClick();
+            Assert.Empty(Lieur.Debit.GetDetVtes());
+            Assert.Empty(Lieur.Debit.GetModRegs());
+        }
+
+        [Fact]
+        public void VoucherIsTakenInPaymentByItsCodeAndShownOnTheTicket()
+        {
+            Database.Execute(_Cs, "INSERT INTO code VALUES (1, 0, 'BON-1'); INSERT INTO bon (no_bon, no_code, montant) VALUES (1, 1, 15)");
+            Lignes(false);
+            Champ("Reprendre le bon", -1).Text = "BON-1";
+            ((Button)Champ("Reprendre le bon")).PerformClick();
+            Attend(() => Lieur.Debit.GetBonRetour().Any());
+            Lieur.FinVente();
+            Attend(() => System.Text.RegularExpressions.Regex.IsMatch(Fichier("ticket"), @"RB +15"));
+            Assert.True(Sql<bool>("SELECT date_retour IS NOT NULL FROM bon"));
         }
 
         [Fact]
