@@ -33,7 +33,7 @@ namespace VegaControl
     }
 
     /// <summary>
-    /// Page Internet : Mono n'a pas de navigateur intégré, l'adresse de la page est montrée en lien, ouvert par le navigateur du poste
+    /// Stand-in du navigateur intégré (WebBrowser), que Mono ne dessine pas ici : l'adresse de la page est montrée en lien, ouvert par le navigateur du poste
     /// </summary>
     public class VWebBrowser : UserControl
     {
