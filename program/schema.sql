@@ -368,3 +368,6 @@ CREATE VIEW _view_critere AS SELECT cm.no_critmod, m.code_modele, NULL::varchar(
     FROM critmod AS cm JOIN modele AS m USING(no_modele) LEFT JOIN categorie1 AS c1 ON (c1.no_categorie1 = m.no_categorie1) LEFT JOIN categorie2 AS c2 ON (c2.no_categorie2 = m.no_categorie2)
     LEFT JOIN categorie3 AS c3 ON (c3.no_categorie3 = m.no_categorie3) LEFT JOIN categorie4 AS c4 ON (c4.no_categorie4 = m.no_categorie4) LEFT JOIN marque AS ma ON (ma.no_marque = m.no_marque)
     LEFT JOIN niveau1 AS n1 ON (n1.no_niveau1 = cm.no_niveau1) LEFT JOIN collection AS co ON (co.no_collection = cm.no_collection) LEFT JOIN saison AS sa ON (sa.no_saison = cm.no_saison);
+
+-- Mise à jour de PostgreSQL (010, upgrade_db) : l'ordre de resynchronisation qu'elle poste à la fin
+CREATE TABLE ordre_resynchronisation (date_demande timestamp, origine varchar(60));

@@ -140,7 +140,7 @@ namespace Tests.UpdateTools
                 ancien = Serveur(racine, "8.2", portAncien);
                 nouveau = Serveur(racine, "9.6", portNouveau);
                 Lancer($"{Bin}psql -h {racine} -p {portAncien} -U postgres -q -c 'CREATE DATABASE polaris'");
-                Lancer($"{Bin}psql -h {racine} -p {portAncien} -U postgres -d polaris -q -c \"CREATE TABLE article (nom text); INSERT INTO article VALUES ('Crème brûlée'); CREATE TABLE ordre_resynchronisation (id serial, date_demande timestamp, origine text)\"");
+                Lancer($"{Bin}psql -h {racine} -p {portAncien} -U postgres -d polaris -q -f {Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql")} -c \"INSERT INTO membre (no_membre, nom) VALUES (1, 'Crème brûlée')\"");
                 string regle = "host\tpolaris\tall\t10.1.2.0/24\tscram-sha-256";
                 File.AppendAllText(Path.Combine(ancien, "data", "pg_hba.conf"), regle + "\n");
 
@@ -153,7 +153,7 @@ namespace Tests.UpdateTools
                 Assert.Equal("0", PostgreSqlUtils.ExecuteQuery("postgres", "s3cret'", "127.0.0.1", (ushort)portAncien, "polaris", "INSERT INTO ordre_resynchronisation (date_demande, origine) VALUES (now(), 'upgrade_db')"));
                 Assert.NotEqual("0", PostgreSqlUtils.ExecuteQuery("postgres", "s3cret'", "127.0.0.1", (ushort)portAncien, "polaris", "INSERT INTO absente VALUES (1)"));
                 Assert.StartsWith("Erreur lors à la connexion", PostgreSqlUtils.ExecuteQuery("postgres", "faux", "127.0.0.1", (ushort)portAncien, "polaris", "SELECT 1"));
-                Assert.Equal("Crème brûlée|1", Lancer($"{Bin}psql -h {racine} -p {portAncien} -U postgres -d polaris -At -c 'SELECT nom, (SELECT count(*) FROM ordre_resynchronisation) FROM article'"));
+                Assert.Equal("Crème brûlée|1", Lancer($"{Bin}psql -h {racine} -p {portAncien} -U postgres -d polaris -At -c 'SELECT nom, (SELECT count(*) FROM ordre_resynchronisation) FROM membre'"));
                 Func<string, string[]> regles = d => File.ReadAllLines(Path.Combine(d, "data", "pg_hba.conf")).Where(l => l.StartsWith("host")).ToArray();
                 Assert.Equal(regles(ancien), regles(nouveau));
                 Assert.Equal(regle, regles(nouveau).Last());
