@@ -117,29 +117,16 @@ namespace Tests.Ventes
             Lignes(false);
             Lieur.FinVente();
             var appel = Fenetre<AppelImpression>();
+            appel.Envoyer.PerformClick();
+            Assert.True(appel.Visible);
             appel.Email = "client@example.org";
-            appel.DialogResult = DialogResult.OK;
-            appel.Close();
+            appel.Envoyer.PerformClick();
             Attend(() => Sql<bool>("SELECT impression_email FROM ligvte"));
             string mail = File.ReadAllText(Directory.GetFiles(UMessage.Dossier, "*.eml").Single());
             Assert.Contains("To: client@example.org", mail);
             Assert.Contains("PULL", mail);
             Assert.DoesNotContain("PULL", Fichier("ticket"));
             Assert.False(Sql<bool>("SELECT impression_demande FROM ligvte"));
-        }
-
-        [Fact]
-        public void EmptyEmailIsRefusedAndTheDialogStaysOpen()
-        {
-            CurrentUser.Params.LocalComportement.OptionsTicketMail = true;
-            Lignes(false);
-            Lieur.FinVente();
-            var appel = Fenetre<AppelImpression>();
-            appel.Envoyer.PerformClick();
-            Assert.True(appel.Visible);
-            appel.Email = "client@example.org";
-            appel.Envoyer.PerformClick();
-            Attend(() => Sql<bool>("SELECT impression_email FROM ligvte"));
         }
 
         private class PortVerrou : PortTicket
