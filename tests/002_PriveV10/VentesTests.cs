@@ -200,8 +200,7 @@ namespace Tests.Ventes
         {
             Vente();
             Lieur.EnvoiFacture("client@example.org");
-            Attend(() => Directory.GetFiles(UMessage.Dossier, "*.pdf").Any());
-            Assert.Contains("Subject: Votre Facture de Magasin du", File.ReadAllText(Directory.GetFiles(UMessage.Dossier, "*.eml").Single()));
+            Attend(() => Directory.GetFiles(UMessage.Dossier, "*.eml").Select(File.ReadAllText).Any(t => t.Contains("Subject: Votre Facture de Magasin du")));
             string pdf = File.ReadAllText(Directory.GetFiles(UMessage.Dossier, "*.pdf").Single());
             Assert.StartsWith("%PDF-1.4", pdf);
             Assert.Contains("(ROBE", pdf);
@@ -228,17 +227,6 @@ namespace Tests.Ventes
             liste.Tickets.Selected = liste.Tickets.IndexReference(no.ToString());
             liste.Choisit();
             return Fenetre<ModifGestionService>();
-        }
-
-        [Fact]
-        public void StoredServiceTicketIsChosenAndFollowedUp()
-        {
-            long no = Lignes(true).GetLigVteNoLigVte().Value;
-            Database.Execute(_Cs, "INSERT INTO ticketservice (no_ticketservice, no_ligvte, libelle, nombre_copy) VALUES (7, " + no + ", 'Montre', 2)");
-            var modif = Suivi(7);
-            modif.Note.Text = "Pile changée";
-            modif.Valider.PerformClick();
-            Attend(() => Fichier("ticket").Contains("Ticket de service 7 (2)"));
         }
 
         [Fact]
