@@ -271,6 +271,15 @@ namespace Listes
                 DebutSaisie(info.Item.Index, colonne);
         }
 
+        /// <summary>
+        /// Le focus donné à la liste passe à la cellule en cours de saisie (l'éditeur est posé sur le parent)
+        /// </summary>
+        protected override void OnGotFocus(EventArgs e)
+        {
+            base.OnGotFocus(e);
+            _Editeur?.Focus();
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);

@@ -91,6 +91,17 @@ namespace Tests.GestionStocks
                 Controle<ListeSaisieDirecte>(saisie, "listeSaisieDirecte1").Sauve();
                 Attend(() => Lit<int>("SELECT t_tqsi FROM invent") == 10);
                 Assert.Equal(3, Lit<int>("SELECT qsi FROM invnewarticle WHERE no_article = 1110"));
+
+                foreach (string bouton in new[] { "vButtonNext", "vButtonPrevious" })
+                {
+                    Controle<Button>(Controle<ListeSaisieDirecte>(saisie, "listeSaisieDirecte1"), bouton).PerformClick();
+                    Attend(() => texte.Focused);
+                    texte.SelectedText = "5";
+                    grille.FinSaisie();
+                }
+                Controle<ListeSaisieDirecte>(saisie, "listeSaisieDirecte1").Sauve();
+                Attend(() => Lit<int>("SELECT t_tqsi FROM invent") == 13);
+                Assert.Equal("5,5", Lit<int>("SELECT qsi FROM invnewarticle WHERE no_article = 1000") + "," + Lit<int>("SELECT qsi FROM invnewarticle WHERE no_article = 1100"));
             }
             finally
             {
