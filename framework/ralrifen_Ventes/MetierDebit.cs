@@ -234,7 +234,7 @@ namespace ralrifen_Ventes
         }
 
         /// <summary>
-        /// Règlement par le bon d'achat qui porte ce code (type de règlement RB), ou null si le bon est inconnu ou déjà repris
+        /// Règlement par le bon d'achat qui porte ce code (type de règlement RB), ou null si le bon est inconnu ou déjà repris, dans la base ou dans cette vente
         /// </summary>
         public ModReg AddBonModReg(ContexteMetier ctx, string code)
         {
@@ -242,6 +242,8 @@ namespace ralrifen_Ventes
             ctx.SQLReader(string.Format(@"SELECT b.no_bon, b.montant, (SELECT no_reglement FROM reglement WHERE type_reg = 'RB') FROM bon AS b JOIN code AS c ON (c.no_code = b.no_code)
                 WHERE TRIM(c.code) = '{0}' AND b.quarantaine = 0 AND b.date_retour IS NULL", FormatString.SqlEscape(code.Trim())), r =>
             {
+                if (_ModRegs.Any(m => m.NoBon == r.DataReader.GetInt64(0)))
+                    return;
                 mod = AddModReg(r.DataReader.GetInt64(2), r.DataReader.GetDecimal(1));
                 mod.NoBon = r.DataReader.GetInt64(0);
                 mod.CodeBon = code;

@@ -295,9 +295,18 @@ namespace Tests.Ventes
             Champ("Reprendre le bon", -1).Text = "BON-1";
             ((Button)Champ("Reprendre le bon")).PerformClick();
             Attend(() => Lieur.Debit.GetBonRetour().Any());
+            bool refus = false;
+            using (var message = new System.Windows.Forms.Timer { Interval = 50, Enabled = true })
+            {
+                message.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => { refus = true; f.Close(); });
+                ((Button)Champ("Reprendre le bon")).PerformClick();
+                Attend(() => refus);
+            }
+            Assert.Single(Lieur.Debit.GetBonRetour());
             Lieur.FinVente();
             Attend(() => System.Text.RegularExpressions.Regex.IsMatch(Fichier("ticket"), @"RB +15"));
-            Assert.True(Sql<bool>("SELECT date_retour IS NOT NULL FROM bon"));
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(Fichier("ticket"), @"RB +15"));
+            Assert.Equal("1,1", Sql<long>("SELECT count(*) FROM regvte WHERE no_bon = 1") + "," + Sql<long>("SELECT count(*) FROM bon WHERE date_retour IS NOT NULL"));
         }
 
         [Fact]
