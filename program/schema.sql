@@ -212,7 +212,7 @@ CREATE TABLE familleclient (
     quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
 );
 CREATE TABLE membre (
-    no_membre bigint PRIMARY KEY, no_familleclient bigint, chef boolean NOT NULL DEFAULT false, ident varchar(20), nom varchar(60), prenom varchar(60),
+    no_membre bigint PRIMARY KEY, no_familleclient bigint, chef boolean NOT NULL DEFAULT false, ident varchar(20) NOT NULL DEFAULT '', nom varchar(60) NOT NULL DEFAULT '', prenom varchar(60),
     mail varchar(120), tel1 varchar(20), tel2 varchar(20), sexe integer, memo text, jj1 integer, mm1 integer, aa1 integer,
     quarantaine integer NOT NULL DEFAULT 0, t_lastmodif timestamp DEFAULT (now() at time zone 'utc')
 );

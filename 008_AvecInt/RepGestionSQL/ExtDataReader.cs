@@ -7,7 +7,7 @@ using RepCommon;
 namespace RepGestionSQL
 {
     /// <summary>
-    /// Lecture des colonnes d'une ligne par leur nom ; NULL donne null, 0 ou false, sauf le titre et le nom d'un membre : "" (LinkApi les compare à "")
+    /// Lecture des colonnes d'une ligne par leur nom ; NULL donne null, 0 ou false
     /// </summary>
     public static class ExtDataReader
     {
@@ -22,7 +22,7 @@ namespace RepGestionSQL
             var valeur = GetValue(r, column);
             if (valeur is DateTime date)
                 return StringSQL.FormatSQLDateTime(date);
-            return valeur == null ? (column == "ident" || column == "nom" ? "" : null) : Convert.ToString(valeur, CultureInfo.InvariantCulture);
+            return valeur == null ? null : Convert.ToString(valeur, CultureInfo.InvariantCulture);
         }
 
         public static bool GetBoolean(IDataReader r, string column)

@@ -62,11 +62,12 @@ namespace Tests.PrestaShop
             using (var b = new Boutique(Vide))
             {
                 Database.Execute(b.Ctx.ConnectionString, "INSERT INTO familleclient (no_familleclient) VALUES (200); INSERT INTO membre (no_membre, no_familleclient, nom, mail)"
-                    + " VALUES (201, 200, 'Durand', 'marie@exemple.fr'); INSERT INTO membre (no_membre, no_familleclient, ident, nom, mail) VALUES (202, 200, 'Mme', 'Martin', 'anne@exemple.fr')");
+                    + " VALUES (201, 200, 'Durand', 'marie@exemple.fr'); INSERT INTO membre (no_membre, no_familleclient, ident, nom, mail) VALUES (202, 200, 'Mme', 'Martin', 'anne@exemple.fr')"
+                    + "; INSERT INTO membre (no_membre, no_familleclient, ident, mail) VALUES (203, 200, 'M', 'paul@exemple.fr')");
                 new LinkApi(b.Ctx, new PrestaShopWebSiteConfiguration(b.Ctx, 1), false).Sync(b.Ctx, false, true, true, true, false);
 
                 var job = Job(b, 1);
-                Assert.Equal(new[] { "MARTIN:MME", "DURAND:" }, job.Elements("customer").Select(c => c.Element("lastname").Value + ":" + (string)c.Element("title")).ToArray());
+                Assert.Equal(new[] { "MARTIN:MME", "DURAND:", ":M" }, job.Elements("customer").Select(c => c.Element("lastname").Value + ":" + (string)c.Element("title")).ToArray());
                 var article = job.Element("product").Element("articles").Element("article");
                 Assert.Equal("ROBE", job.Element("product").Element("reference").Value);
                 Assert.Equal(new[] { "ROBE-M", "50.00000", "25.00000", "150" }, new[] { article.Attribute("sku").Value, article.Element("sp").Value, article.Element("wp").Value, article.Element("photos").Value });
