@@ -335,9 +335,9 @@ namespace Listes
         }
 
         /// <summary>
-        /// Valide la saisie en cours (ValideEdit peut la refuser) et passe à la cellule suivante de la ligne
+        /// Valide la saisie en cours (ValideEdit peut la refuser) et passe à la cellule suivante de la ligne, si Suivante
         /// </summary>
-        public void FinSaisie()
+        public void FinSaisie(bool Suivante = true)
         {
             ControlSaisie editeur = _Editeur;
             if (editeur == null || !editeur.OnValidating())
@@ -354,6 +354,8 @@ namespace Listes
             }
             AnnuleSaisie();
             Rafraichir();
+            if (!Suivante)
+                return;
             for (int c = e.Colonne + 1; c < Columns.Count; c++)
                 if (DebutSaisie(e.Ligne, c))
                     return;

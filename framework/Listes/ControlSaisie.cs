@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace Listes
 {
     /// <summary>
-    /// Éditeur d'une cellule de liste (un texte) ; Entrée valide la saisie, Échap l'annule
+    /// Éditeur d'une cellule de liste (un texte) ; Entrée ou la sortie du focus valide la saisie, Échap l'annule
     /// </summary>
     public class ControlSaisie : UserControl
     {
@@ -40,6 +40,16 @@ namespace Listes
         {
             base.OnGotFocus(e);
             Saisie.Focus();
+        }
+
+        /// <summary>
+        /// Le focus qui quitte l'éditeur (hors de la liste, qui le lui rend) valide la saisie comme Entrée, sans ouvrir la cellule suivante
+        /// </summary>
+        protected override void OnLeave(EventArgs e)
+        {
+            base.OnLeave(e);
+            if (Liste != null && Liste.GetContainerControl()?.ActiveControl != Liste)
+                Liste.FinSaisie(false);
         }
 
         protected override void OnVisibleChanged(EventArgs e)

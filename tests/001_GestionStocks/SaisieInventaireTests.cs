@@ -97,7 +97,6 @@ namespace Tests.GestionStocks
                     Controle<Button>(Controle<ListeSaisieDirecte>(saisie, "listeSaisieDirecte1"), bouton).PerformClick();
                     Attend(() => texte.Focused);
                     texte.SelectedText = "5";
-                    grille.FinSaisie();
                 }
                 Controle<ListeSaisieDirecte>(saisie, "listeSaisieDirecte1").Sauve();
                 Attend(() => Lit<int>("SELECT t_tqsi FROM invent") == 13);
