@@ -182,6 +182,21 @@ namespace Tests.GestionStocks
         }
 
         [Fact]
+        public void SelectionModeChoosesAnInventoryOnAnyTab()
+        {
+            Base();
+            long no = Prepare("Choisi");
+            using (var liste = new ListeInventaires(true, "terminal", "saisie.txt"))
+            {
+                liste.Show();
+                Controle<TabControl>(liste, "vTabControl1").SelectedIndex = 2;
+                Attend(() => Controle<Browse.Browse>(liste, "browse1").Items.Count == 1);
+                Controle<Button>(liste, "vButtonSelect").PerformClick();
+                Assert.Equal(no.ToString(), liste.No_Inventaire);
+            }
+        }
+
+        [Fact]
         public void RenameAndSettingsGoThroughTheSettingsControl()
         {
             Base();

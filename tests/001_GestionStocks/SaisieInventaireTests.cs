@@ -138,6 +138,32 @@ namespace Tests.GestionStocks
         }
 
         [Fact]
+        public void AdjustmentTypedIsSavedWhenTheWindowIsClosed()
+        {
+            Base();
+            Form saisie = Ouvre(Prepare("Fermeture"));
+            try
+            {
+                var page = Controle<TabPage>(saisie, "vTabPageAjust");
+                ((TabControl)page.Parent).SelectedTab = page;
+                BListView grille = Grille(saisie, "listeSaisieDirecte2", "31");
+                Attend(() => grille.ControlSaisies[1].Visible);
+                ((AvTextBox.AvRControlNumerique)grille.ControlSaisies[1]).AvNumerique.Controls.OfType<TextBox>().Single().SelectedText = "2";
+                grille.FinSaisie();
+                var reponse = new Timer { Interval = 100 };
+                reponse.Tick += delegate { Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.DialogResult = DialogResult.Yes); };
+                reponse.Start();
+                saisie.Close();
+                reponse.Stop();
+                Attend(() => Lit<long>("SELECT count(*) FROM invnewarticle WHERE qsa = 2") == 1);
+            }
+            finally
+            {
+                Ferme();
+            }
+        }
+
+        [Fact]
         public void AutomaticAdjustmentsThenClosingGiveTheStockTheCountedQuantities()
         {
             Base();
@@ -203,6 +229,18 @@ namespace Tests.GestionStocks
                 Attend(() => liste.Items.Count == 8);
                 Assert.Equal(new object[] { "Fiche", "3", "1", "2" }, Enumerable.Range(0, 4).Select(l => liste.Items[l].data[l == 0 ? 0 : 1].donnee).ToArray());
                 Assert.StartsWith("15", (string)liste.Items[4].data[1].donnee);
+
+                // Lyon choisi à l'écran, puis tous les magasins pendant qu'un autre onglet est affiché : l'onglet revenu montre tous les magasins
+                fiche.CurrentMagasin.Choix = "2";
+                fiche.CurrentMagasin.Checked = false;
+                Attend(() => liste.Items.Count != 8);
+                var onglets = Controle<TabControl>(fiche, "conteneurTabForm1");
+                TabPage page = onglets.SelectedTab, autre = new TabPage();
+                onglets.TabPages.Add(autre);
+                onglets.SelectedTab = autre;
+                fiche.CurrentMagasin.Checked = true;
+                onglets.SelectedTab = page;
+                Attend(() => liste.Items.Count == 8);
             }
         }
     }

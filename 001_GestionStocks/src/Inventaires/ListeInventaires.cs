@@ -180,6 +180,7 @@ namespace Inventaires
 					Current.Controls.Clear();
 					Current.Controls.AddRange(new Control[] {
 																browse1,
+																vButtonSelect,
 																vButtonTemplateCreate,
 																vButtonTemplateModif,
 																vButtonTemplateDel

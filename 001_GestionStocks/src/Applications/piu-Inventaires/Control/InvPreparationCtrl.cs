@@ -85,7 +85,8 @@ namespace Inventaires
 			this.vCheckBoxKeepQty.Checked = _Inventaire.KeepQty;
 			this.vTextBox1.Text = _Inventaire.Name;
 			this.filtersControl1.ExtractComponent = new ExtractionWindow.FrontEndFilterComponent();
-			this.filtersControl1.EvAffichageChanged += new System.EventHandler((sender, e) => { PostMagasinParFiltre(); });
+			this.filtersControl1.EvAffichageChanged -= filtersControl1_EvAffichageChanged;
+			this.filtersControl1.EvAffichageChanged += filtersControl1_EvAffichageChanged;
 			this.filtersControl1.ExtractComponent.FilterQuery("FROM article, critmod, modele");
 			this.filtersControl1.ExtractComponent.XMLFilter = _Inventaire.XMLFilter;
 
@@ -115,6 +116,11 @@ namespace Inventaires
 			}
 		}
 		#endregion Bind
+
+		void filtersControl1_EvAffichageChanged(object sender, EventArgs e)
+		{
+			PostMagasinParFiltre();
+		}
 
 		void PostMagasinParFiltre()
 		{

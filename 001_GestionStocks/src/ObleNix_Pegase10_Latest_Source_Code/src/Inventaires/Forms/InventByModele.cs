@@ -80,6 +80,7 @@ namespace Inventaires
 			}
 			if (base.Visible)
 			{
+				_cacheRef = (_AllMag ? "0" : _No_Magasin) + "/" + _noCritmod;
 				listeAvecBouton1.GeneListe();
 			}
 		}

@@ -157,6 +157,13 @@ namespace Inventaires
 					listeSaisieDirecte1.Sauve();
 				}
 			}
+			if (listeSaisieDirecte2.NeedSaving())
+			{
+				if (MessageBox.Show(LoadPack.Translate("Vous avez saisi des données d'ajustement pour cette référence, souhaitez-vous les sauvegarder ?"), LoadPack.Translate("Attention !"), MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
+				{
+					listeSaisieDirecte2.Sauve();
+				}
+			}
 		}
 
 		public SaisieInventaire(MetierInventaire Inventaire)
