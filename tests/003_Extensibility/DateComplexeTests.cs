@@ -37,6 +37,8 @@ namespace Tests.Extensibility
                 var semaine = Date(FilterDateData.CurrentWeek, premierJour);
                 Assert.Equal((DayOfWeek)premierJour, semaine.CalculDateDebut().DayOfWeek);
                 Assert.InRange(DateTime.Today, semaine.CalculDateDebut(), semaine.CalculDateFin());
+                Assert.Equal(DateTime.Today.AddDays(-((7 + (int)DateTime.Today.DayOfWeek - premierJour) % 7)),
+                    new DateComplexePeriode { Mode = FilterDatePeriodeData.DebutSemaine, PremierJourDeLaSemaine = (DayOfWeek)premierJour }.CalculDate());
             }
         }
 

@@ -531,7 +531,10 @@ namespace Filters.Data
                              debut.ToString("d", renderCulture), fin.ToString("d", renderCulture));
                     }
                 case FilterDateData.SansDate:
-                    return LoadResources.LoadPack.StringLangFormat(renderCulture, "Seuls les enregistrements sans date définie");
+                    if (this.ModeInterpretation == Filter.FilterMode.WithValue)
+                        return LoadResources.LoadPack.StringLangFormat(renderCulture, "Seuls les enregistrements sans date définie");
+                    else
+                        return LoadResources.LoadPack.StringLangFormat(renderCulture, "Seuls les enregistrements avec une date définie");
                 default:
                     if (this.Mode == FilterDateData.NoFilter)
                     {

@@ -62,12 +62,12 @@ namespace Filters.Data
             if (maDate.DayOfWeek < PremierJourDeLaSemaine)
             {
                 maDate = date.Date;
-                return maDate.AddDays((-1 * (3 + (int)DateTime.Now.DayOfWeek)) + -1);
+                return maDate.AddDays((11 - (int)PremierJourDeLaSemaine) % 7 - 7 - (int)DateTime.Now.DayOfWeek + (int)PremierJourDeLaSemaine);
             }
             else
             {
                 maDate = date.Date;
-                return maDate.AddDays((3 - (int)DateTime.Now.DayOfWeek) + 1);
+                return maDate.AddDays((11 - (int)PremierJourDeLaSemaine) % 7 - (int)DateTime.Now.DayOfWeek + (int)PremierJourDeLaSemaine);
             }
         }
 
