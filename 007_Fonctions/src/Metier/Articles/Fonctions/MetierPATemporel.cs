@@ -377,7 +377,7 @@ ORDER BY e.date_ent, e.code_ent
                         case 2: // Transfert Récepteur regénératif
                             ins.Add(new InsUpdateMagic("detmvt", new Field[] { new Field("pa", det.NewPA) }, det.No));
                             lstmodifdetrec.Add(det.No);
-                            if (det.IsCloture)
+                            if (!det.IsCloture)
                                 nonClotureRecep.Add(det.No);
                             break;
                         case 5: // Vente Retour
@@ -390,7 +390,7 @@ ORDER BY e.date_ent, e.code_ent
                             {
                                 if (!det.IsFacturation)
                                 {
-                                    if (det.IsCloture)
+                                    if (!det.IsCloture)
                                         nonClotureTra.Add(det.No);
                                     if ((det.Ps & SaisiePrix.FixePc) != SaisiePrix.FixePc)
                                     {
