@@ -56,7 +56,7 @@ namespace iCatalog
             var filtre = new ExtractionWindow.FrontEndFilterComponent();
             filtre.FilterQuery("FROM critmod, modele");
             filtre.XMLFilter = selection.XMLFilter;
-            ListeCritmods.SqlAddWhere = "critmod.no_critmod IN (" + filtre.GetSQL("critmod.no_critmod") + ")";
+            ListeCritmods.SqlAddWhere = "critmod.quarantaine = 0 AND critmod.no_critmod IN (" + filtre.GetSQL("critmod.no_critmod") + ")";
         }
 
         /// <summary>

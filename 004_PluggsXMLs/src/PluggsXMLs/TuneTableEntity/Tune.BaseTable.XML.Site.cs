@@ -290,6 +290,10 @@ namespace iCatalog
                 };
                 loadSiteBaseSql.TraitmentComplete += (Traitment Source, Exception Error, ref bool ExceptionHandled) =>
                 {
+                    if (Error != null)
+                    {
+                        this._SiteURL = null;
+                    }
                     if (this._SiteURL != null)
                     {
                         switch (this._SiteURL.Trim())

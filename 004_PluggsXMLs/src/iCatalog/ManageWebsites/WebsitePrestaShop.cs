@@ -577,6 +577,7 @@ namespace iCatalog.ManageWebsites
             if (_CurrentCfg == null || _CurrentCfg.URL == null || _CurrentCfg.APIKey == null) return;
 
             CurrentPrestaCache cache = new CurrentPrestaCache();
+            CurrentPrestaCache charge = new CurrentPrestaCache(); // rempli par le traitement, repris par le cache à la fin
             cache.URL = _CurrentCfg.URL;
             cache.KEY = _CurrentCfg.APIKey;
 
@@ -590,21 +591,23 @@ namespace iCatalog.ManageWebsites
                     ContexteFrontEnd cFrontEnd = new ContexteFrontEnd(pgr);
                     cFrontEnd.SQLReader("SELECT no_groupe_taxe, libelle FROM groupe_taxe ORDER BY libelle", delegate (SQLReaderResult result)
                     {
-                        cache.PolarisTaxes.Add(new CurrentPrestaCache.LibKey(result.DataReader.GetString(0), result.DataReader.GetString(1)));
+                        charge.PolarisTaxes.Add(new CurrentPrestaCache.LibKey(result.DataReader.GetString(0), result.DataReader.GetString(1)));
                     });
 
                     PrestaShopWebSiteConfiguration config = new PrestaShopWebSiteConfiguration(cache.URL, cache.KEY);
                     sydaZo.PrestaShop.LinkApi.LinkApi linkApi = new sydaZo.PrestaShop.LinkApi.LinkApi(cFrontEnd, config, false);
                     foreach (sydaZo.PrestaShop.LinkApi.LinkApi.LinkApiInformation.TaxesInformations psTax in linkApi.Informations.Taxes)
                     {
-                        if (!cache.Taxes.ContainsKey(psTax.id_tax_rules_group)) cache.Taxes.Add(psTax.id_tax_rules_group, psTax.name);
+                        if (!charge.Taxes.ContainsKey(psTax.id_tax_rules_group)) charge.Taxes.Add(psTax.id_tax_rules_group, psTax.name);
                     }
                 };
                 pgr.TraitmentComplete += delegate (Traitment Source, Exception Error, ref bool ExceptionHandled)
                 {
                     vLabelProgress.Text = "";
-                    if (Error == null)
+                    if (Error == null && cache == _CurrentCache)
                     {
+                        cache.PolarisTaxes = charge.PolarisTaxes;
+                        cache.Taxes = charge.Taxes;
                         prestaTaxesList.AvComboBox.Values = cache.Taxes;
                         PushConfigToUI();
                     }
