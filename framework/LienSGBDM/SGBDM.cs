@@ -204,16 +204,23 @@ namespace LienSGBDM
             var ctx = NewContexte("replicateur");
             var thread = new Thread(() =>
             {
-                var resu = tache.Execute(ctx, args.Args);
-                using (var cnx = ctx.OpenConnexion())
+                try
                 {
-                    var cmd = new NpgsqlCommand(@"INSERT INTO crontache (tache, plugin, derniere_execution, resultat, erreur) VALUES (@t, @p, now(), @r, @e)
-                        ON CONFLICT (tache) DO UPDATE SET derniere_execution = now(), resultat = @r, erreur = @e", cnx);
-                    cmd.Parameters.AddWithValue("t", args.TacheType);
-                    cmd.Parameters.AddWithValue("p", args.PluginName);
-                    cmd.Parameters.AddWithValue("r", resu.Message ?? "");
-                    cmd.Parameters.AddWithValue("e", resu.IsError);
-                    cmd.ExecuteNonQuery();
+                    var resu = tache.Execute(ctx, args.Args);
+                    using (var cnx = ctx.OpenConnexion())
+                    {
+                        var cmd = new NpgsqlCommand(@"INSERT INTO crontache (tache, plugin, derniere_execution, resultat, erreur) VALUES (@t, @p, now(), @r, @e)
+                            ON CONFLICT (tache) DO UPDATE SET derniere_execution = now(), resultat = @r, erreur = @e", cnx);
+                        cmd.Parameters.AddWithValue("t", args.TacheType);
+                        cmd.Parameters.AddWithValue("p", args.PluginName);
+                        cmd.Parameters.AddWithValue("r", resu.Message ?? "");
+                        cmd.Parameters.AddWithValue("e", resu.IsError);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                catch (Exception e)
+                {
+                    ctx.Logs.Error(e, "Tâche planifiée {0} en échec", args.Titre);
                 }
             });
             thread.IsBackground = true;

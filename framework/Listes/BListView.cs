@@ -342,6 +342,8 @@ namespace Listes
             ControlSaisie editeur = _Editeur;
             if (editeur == null || !editeur.OnValidating())
                 return;
+            if (_ColEdit >= Items[_LigneEdit].data.Length)
+                Items[_LigneEdit].data = new BListViewItem(Items[_LigneEdit].data.Concat(new BListViewModule[_ColEdit + 1 - Items[_LigneEdit].data.Length]).ToArray()).data;
             BListViewModule cellule = Items[_LigneEdit].data[_ColEdit];
             object avant = cellule.donnee;
             cellule.donnee = editeur.Donnee;

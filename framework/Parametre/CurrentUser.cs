@@ -37,8 +37,8 @@ namespace Parametre
             {
                 var champ = typeof(LocalComportement).GetField(param.Name);
                 if (champ != null)
-                    champ.SetValue(Params.LocalComportement, Convert.ChangeType(valeurs.TryGetValue(param.Name, out string valeur) ? valeur : param.DefaultValue,
-                        champ.FieldType, CultureInfo.InvariantCulture));
+                    champ.SetValue(Params.LocalComportement, champ.FieldType == typeof(bool) && valeurs.TryGetValue(param.Name, out string texte) && !bool.TryParse(texte, out _) ? Params.GetBool(param.Name)
+                        : Convert.ChangeType(valeurs.TryGetValue(param.Name, out string valeur) ? valeur : param.DefaultValue, champ.FieldType, CultureInfo.InvariantCulture));
             }
         }
     }

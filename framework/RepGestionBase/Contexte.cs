@@ -126,18 +126,18 @@ namespace RepGestionBase
             var resu = new RepMessage(Codes.OK);
             var liste = instructions.ToList();
             for (int i = 0; i < liste.Count && resu.AnswerCode == Codes.OK; i += nbParMessage)
-                resu = SendToReplicateur(liste.Skip(i).Take(nbParMessage), priority, jobType);
+                resu = SendToReplicateur(liste.Skip(i).Take(nbParMessage), priority, jobType, magasins);
             return resu;
         }
 
         public RepMessage SendToReplicateur(Instruction instruction, RepPriorities priority, JobTypes jobType, string[] magasins = null, bool attente = true)
         {
-            return SendToReplicateur(new[] { instruction }, priority, jobType);
+            return SendToReplicateur(new[] { instruction }, priority, jobType, magasins);
         }
 
-        private RepMessage SendToReplicateur(IEnumerable<Instruction> instructions, RepPriorities priority, JobTypes jobType)
+        private RepMessage SendToReplicateur(IEnumerable<Instruction> instructions, RepPriorities priority, JobTypes jobType, string[] magasins)
         {
-            var job = new RepJob(instructions.ToArray()) { Priority = priority, JobType = jobType };
+            var job = new RepJob(instructions.ToArray()) { Priority = priority, JobType = jobType, No_Magasins = magasins };
             var resu = SGBDM.Replicateur.Send(job);
             if (resu.AnswerCode != Codes.OK)
                 throw new RepException(resu);

@@ -137,13 +137,18 @@ namespace Tests.ICatalog
         {
             var cs = Database.Create();
             Plugin();
-            Database.Execute(cs, "INSERT INTO parametre_utilisateur VALUES ('admin', 'NoWebsiteDefaut', '12')");
+            var ticket = new Param("OptionsGeneralesSaisies", "OptionsTicketMail", "", ParamType.Boolean, false, ParamLocation.Any, "");
+            CurrentUser.ParamsList.AddParam(ticket);
+            Database.Execute(cs, "INSERT INTO parametre_utilisateur VALUES ('admin', 'NoWebsiteDefaut', '12'), ('admin', 'OptionsTicketMail', '1')");
             CurrentUser.Params.Username = "admin";
             CurrentUser.LoadParams(cs);
             Assert.Equal("12", CurrentUser.Params.LocalComportement.NoWebsiteDefaut);
+            Assert.True(CurrentUser.Params.LocalComportement.OptionsTicketMail);
             Database.Execute(cs, "DELETE FROM parametre_utilisateur");
             CurrentUser.LoadParams(cs);
+            CurrentUser.ParamsList.Params.Remove(ticket);
             Assert.Equal("", CurrentUser.Params.LocalComportement.NoWebsiteDefaut);
+            Assert.False(CurrentUser.Params.LocalComportement.OptionsTicketMail);
         }
     }
 }

@@ -39,6 +39,24 @@ namespace Tests.Framework
         }
 
         [Fact]
+        public void CellMissingFromItsRowIsEditedAndKept()
+        {
+            using (var fenetre = new System.Windows.Forms.Form())
+            {
+                var liste = new BListView();
+                liste.Columns.AddRange(new[] { new BColumnHeader(), new BColumnHeader { ColonneEdit = true } });
+                liste.Items.Add(new BListViewItem(new BListViewModule("a")));
+                fenetre.Controls.Add(liste);
+                fenetre.Show();
+                liste.Selected = 0;
+                liste.EditPremiereCase();
+                liste.ControlSaisies[0].Donnee = "b";
+                liste.FinSaisie(false);
+                Assert.Equal("b", liste.Items[0].data[1].donnee);
+            }
+        }
+
+        [Fact]
         public void TraitmentHandsTheErrorOfItsWorkToItsEnd()
         {
             var fin = new ManualResetEventSlim();

@@ -1,3 +1,7 @@
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
 using LienSGBDM;
 using RepClient;
 using RepGestionBase.Replication;
@@ -33,6 +37,34 @@ namespace Tests.Program
             Database.Create();
             var launch = new ralrifen_Systeme.Utilitaire.CronTacheLaunchArgs("x", "Inventaires", "Inconnue", ralrifen_Systeme.Utilitaire.CronTabOptions.InvocationDirecte, "", "admin");
             Assert.Equal(Codes.erreur, SGBDM.Replicateur.Send(this, launch.GetQuery()).AnswerCode);
+        }
+
+        class Lignes : TraceListener
+        {
+            public readonly ConcurrentQueue<string> Texte = new ConcurrentQueue<string>();
+            public override void Write(string message) { Texte.Enqueue(message); }
+            public override void WriteLine(string message) { Texte.Enqueue(message); }
+        }
+
+        [Fact]
+        public void TaskWhoseResultCannotBeWrittenIsLogged()
+        {
+            Database.Execute(Database.Create(), "DROP TABLE crontache");
+            if (!PlugIns.PluginHost.Plugins.OfType<norteRo.PluginGestionStock>().Any())
+                PlugIns.PluginHost.Load(new[] { typeof(norteRo.PluginGestionStock).Assembly }, SGBDM.Replicateur.IOLicence);
+            var lignes = new Lignes();
+            Trace.Listeners.Add(lignes);
+            try
+            {
+                var launch = new ralrifen_Systeme.Utilitaire.CronTacheLaunchArgs("Sans résultat", new norteRo.PluginGestionStock().PluginName, typeof(norteRo.Utilitaire.TachePATemporel).FullName,
+                    ralrifen_Systeme.Utilitaire.CronTabOptions.InvocationDirecte, new norteRo.Metier.Preference.ParametrePATemporel().ToXml(), "admin");
+                Assert.Equal(Codes.deroulement_options, SGBDM.Replicateur.Send(this, launch.GetQuery()).AnswerCode);
+                Assert.True(SpinWait.SpinUntil(() => lignes.Texte.Any(l => l.Contains("Sans résultat en échec") && l.Contains("crontache")), 30000));
+            }
+            finally
+            {
+                Trace.Listeners.Remove(lignes);
+            }
         }
 
         [Fact]
