@@ -184,7 +184,7 @@ namespace logger
             if (newCtx)
                 ctx.StartSession();
             if (logTxt != null)
-                Info(logTxt, args);
+                ctx.Info(logTxt, args);
 
             return ctx;
         }
