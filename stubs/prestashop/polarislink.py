@@ -2,12 +2,13 @@
 """Stand-in for a PrestaShop shop's "polarislink" module, the server that Polaris LinkApi talks to
 (index.php?fc=module&module=polarislink&controller=<action>, HTTP Basic user "linkapi", password = the shop's key).
 
-    python3 polarislink.py DIR [--port N] [--zip] [--max-upload BYTES] [--version V]
+    python3 polarislink.py DIR [--port N] [--zip] [--max-upload BYTES] [--version V] [--drop N]
 
 DIR/shop.json is the shop: "key", "resync", "accept_photos", "taxes", "customers" and "orders" (each with "date_upd");
 it is read at start and written back after every change. api_pullchanges answers the customers and orders changed since
 the given date. Enqueued <import> jobs are kept in DIR/jobs/<id>.xml (unzipped) and applied to the shop: customers,
-products and stocks. Photos are kept in DIR/photos/<id>, with their etag. Prints "port N" once it listens on 127.0.0.1.
+products and stocks. Photos are kept in DIR/photos/<id>, with their etag. --drop N closes the connection of the first N
+data uploads (PUT) unanswered, as a network that fails for a moment. Prints "port N" once it listens on 127.0.0.1.
 """
 import argparse, base64, datetime, gzip, hashlib, json, os, sys, threading
 import xml.etree.ElementTree as ET
@@ -21,6 +22,7 @@ args.add_argument("--port", type=int, default=0)
 args.add_argument("--zip", action="store_true")
 args.add_argument("--max-upload", type=int, default=4000000)
 args.add_argument("--version", default="3.12.0")
+args.add_argument("--drop", type=int, default=0)
 args = args.parse_args()
 lock = threading.Lock()
 path = os.path.join(args.dir, "shop.json")
@@ -111,7 +113,13 @@ class Handler(BaseHTTPRequestHandler):
         self.serve(b"")
 
     def do_PUT(self):
-        self.serve(self.rfile.read(int(self.headers.get("Content-Length", 0))))
+        body = self.rfile.read(int(self.headers.get("Content-Length", 0)))
+        with lock:
+            args.drop -= 1
+            if args.drop >= 0:
+                self.close_connection = True
+                return
+        self.serve(body)
 
     def serve(self, body):
         url = urlsplit(self.path)

@@ -63,11 +63,13 @@ namespace Tests.PrestaShop
             {
                 Database.Execute(b.Ctx.ConnectionString, "INSERT INTO familleclient (no_familleclient) VALUES (200); INSERT INTO membre (no_membre, no_familleclient, nom, mail)"
                     + " VALUES (201, 200, 'Durand', 'marie@exemple.fr'); INSERT INTO membre (no_membre, no_familleclient, ident, nom, mail) VALUES (202, 200, 'Mme', 'Martin', 'anne@exemple.fr')"
-                    + "; INSERT INTO membre (no_membre, no_familleclient, ident, mail) VALUES (203, 200, 'M', 'paul@exemple.fr')");
+                    + "; INSERT INTO membre (no_membre, no_familleclient, ident, mail) VALUES (203, 200, 'M', 'paul@exemple.fr')"
+                    + "; INSERT INTO membre (no_membre, no_familleclient, nom, mail, quarantaine) VALUES (204, 200, 'Petit', 'luc@exemple.fr', 1)");
                 new LinkApi(b.Ctx, new PrestaShopWebSiteConfiguration(b.Ctx, 1), false).Sync(b.Ctx, false, true, true, true, false);
 
                 var job = Job(b, 1);
-                Assert.Equal(new[] { "MARTIN:MME", "DURAND:", ":M" }, job.Elements("customer").Select(c => c.Element("lastname").Value + ":" + (string)c.Element("title")).ToArray());
+                Assert.Equal(new[] { "MARTIN:MME", ":", "DURAND:", ":M" }, job.Elements("customer").Select(c => (string)c.Element("lastname") + ":" + (string)c.Element("title")).ToArray());
+                Assert.Equal("1", (string)job.Elements("customer").ElementAt(1).Attribute("deleted"));
                 var article = job.Element("product").Element("articles").Element("article");
                 Assert.Equal("ROBE", job.Element("product").Element("reference").Value);
                 Assert.Equal(new[] { "ROBE-M", "50.00000", "25.00000", "150" }, new[] { article.Attribute("sku").Value, article.Element("sp").Value, article.Element("wp").Value, article.Element("photos").Value });
@@ -112,17 +114,21 @@ namespace Tests.PrestaShop
             {
                 new LinkApi(b.Ctx, new PrestaShopWebSiteConfiguration(b.Ctx, 1), false).Sync(b.Ctx, false, true, false, false, false);
                 Database.Execute(b.Ctx.ConnectionString, "INSERT INTO article (no_article, no_critmod, no_libtaille, no_magasin, pva) VALUES (131, 110, 121, 1, 60);"
-                    + "INSERT INTO code VALUES (142, 0, 'ROBE-L'); INSERT INTO critcode VALUES (143, 142, 110, 121)");
+                    + "INSERT INTO code VALUES (142, 0, 'ROBE-L'); INSERT INTO critcode VALUES (143, 142, 110, 121);"
+                    + "INSERT INTO soldeentete (no_soldeentete, libelle, promotion) VALUES (160, 'Promo', true);"
+                    + "INSERT INTO soldemagasin (no_soldemagasin, no_soldeentete, no_magasin, date1, date_fin) VALUES (161, 160, 1, '2020-01-01', '2100-01-01');"
+                    + "INSERT INTO soldeprix (no_soldeprix, no_soldemagasin, no_article, p1, pvs1) VALUES (162, 161, 131, 0.1, 54)");
                 new LinkApi(b.Ctx, new PrestaShopWebSiteConfiguration(b.Ctx, 1), false).Sync(b.Ctx, false, true, false, false, false);
 
                 Assert.Contains(Job(b, 2).Descendants("article"), a => a.Attribute("sku").Value == "ROBE-L");
+                Assert.Equal("ROBE-M,ROBE-L", Job(b, 2).Descendants("productdiscountplan").Single().Attribute("skus").Value);
             }
         }
 
         [Fact]
         public void LargeImportIsSentGzippedInParts()
         {
-            using (var b = new Boutique(Vide, "--zip --max-upload 200"))
+            using (var b = new Boutique(Vide, "--zip --max-upload 200 --drop 1"))
             {
                 new LinkApi(b.Ctx, new PrestaShopWebSiteConfiguration(b.Ctx, 1), false).Sync(b.Ctx, false, true, true, false, false);
 
@@ -152,7 +158,7 @@ namespace Tests.PrestaShop
                 var config = new PrestaShopWebSiteConfiguration(b.Ctx, 1);
                 Assert.Equal(32768L, config.GetNoReglementFor(b.Ctx, "PS_CheckPayment"));
                 Assert.Equal(98304L, config.GetNoReglementFor(b.Ctx, "voucher"));
-                Assert.Throws<Exception>(() => config.GetNoReglementFor(b.Ctx, "paypal"));
+                Assert.Equal(16384L, config.GetNoReglementFor(b.Ctx, "paypal"));
             }
         }
 

@@ -204,7 +204,7 @@ namespace sydaZo.PrestaShop
                     break;
 
                 case StockMethod.OnlyNotPublished:
-                    sql_mag_stock = $"SELECT m.no_magasin FROM magasin AS m LEFT JOIN si_magasin AS s ON (s.no_magasin = m.no_magasin) WHERE m.quarantaine = 0 AND ((s.no_si_magasin IS NULL) OR (s.no_si_site = {NoSite} AND s.published = 0))";
+                    sql_mag_stock = $"SELECT m.no_magasin FROM magasin AS m LEFT JOIN si_magasin AS s ON (s.no_magasin = m.no_magasin AND s.no_si_site = {NoSite}) WHERE m.quarantaine = 0 AND ((s.no_si_magasin IS NULL) OR (s.published = 0))";
                     break;
 
                 case StockMethod.OnlyPublished:
@@ -248,7 +248,7 @@ namespace sydaZo.PrestaShop
             {
                 dic = new Dictionary<string, KeyValuePair<string, long>>();
 
-                var tab = (_SpecificConfig.PaymentsEquv + ";detaxe=DE;remise_caisse=RE;voucher=RB;*=RG").Split(';');
+                var tab = ("detaxe=DE;remise_caisse=RE;voucher=RB;*=RG;" + _SpecificConfig.PaymentsEquv).Split(';');
 
                 foreach (var s in tab)
                 {
@@ -264,7 +264,7 @@ namespace sydaZo.PrestaShop
             }
 
 
-            string test = prestaShopModule.Trim().ToLower();
+            string test = dic.ContainsKey(prestaShopModule.Trim().ToLower()) ? prestaShopModule.Trim().ToLower() : "*";
 
             if (dic.ContainsKey(test))
             {

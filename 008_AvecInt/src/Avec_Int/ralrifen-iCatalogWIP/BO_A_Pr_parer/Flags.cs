@@ -14,7 +14,7 @@ namespace sydaZo
             /// <summary>
             /// Ensemble des types.
             /// </summary>
-            ALL = Reserved | PrestaShop | WebCatalog,
+            ALL = Reserved | PrestaShop | WebCatalog | Wordpress,
 
             Reserved = 1 << 0,
 

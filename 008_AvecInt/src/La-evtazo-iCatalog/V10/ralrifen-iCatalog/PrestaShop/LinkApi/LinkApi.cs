@@ -106,6 +106,7 @@ namespace sydaZo.PrestaShop.LinkApi
                         var client = CreateWebClient(false, false);
                         var tsk = client.GetAsync(_ModuleURL, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
                         tsk.Wait();
+                        using (client)
                         using (var response = tsk.Result)
                         {
                             if (response != null)
@@ -113,7 +114,7 @@ namespace sydaZo.PrestaShop.LinkApi
                                 if (response.StatusCode == HttpStatusCode.MovedPermanently // 301
                                     || response.StatusCode == HttpStatusCode.Found // 302
                                     || response.StatusCode == HttpStatusCode.TemporaryRedirect // 307
-                                    || response.StatusCode == HttpStatusCode.MovedPermanently)
+                                    || response.StatusCode == (HttpStatusCode)308) // 308
                                 {
                                     foreach (var l in response.Headers.GetValues("Location"))
                                     {
@@ -346,15 +347,13 @@ namespace sydaZo.PrestaShop.LinkApi
 
                     try
                     {
-                        errorCounter--;
-
                         var cancelToken = ctx.ProgressTraitment.CreateCancelToken();
                         Task<HttpResponseMessage> tsk;
                         if (processStream != null)
                         {
                             _StatsSent += processStream.Length;
                             processStream.Seek(0, SeekOrigin.Begin);
-                            tsk = client.PutAsync(_ModuleURL + webServiceName, new StreamContent(new NonClosingStream(processStream)), cancelToken);
+                            tsk = client.PutAsync(_ModuleURL + webServiceName, new StreamContent(new NonClosingStream(processStream)) { Headers = { ContentType = contentType != null ? new System.Net.Http.Headers.MediaTypeHeaderValue(contentType) : null } }, cancelToken);
                         }
                         else
                         {
@@ -395,11 +394,11 @@ namespace sydaZo.PrestaShop.LinkApi
 
                         return tRes.Result;
                     }
-                    catch (IOException exc)
+                    catch (Exception exc) when (exc is IOException || exc.InnerException is HttpRequestException)
                     {
                         ctx.ProgressTraitment.CancelCheck();
 
-                        if (errorCounter > 0)
+                        if (errorCounter < nbTries)
                         {
                             ctx.Logs.Warning(exc, "erreur lors de l'envoi des informations au serveur, réessai");
                             ctx.ProgressTraitment.CancelableSleep(QueueIterationCount);
@@ -2357,7 +2356,16 @@ namespace sydaZo.PrestaShop.LinkApi
                             {
                                 var data = row.DataReader;
                                 var key = ExtDataReader.GetString(data, "no");
-                                discounts[key] = new InfoPromoProduct(args.ctx, this, data);
+                                var promo = new InfoPromoProduct(args.ctx, this, data);
+                                if (discounts.ContainsKey(key))
+                                {
+                                    discounts[key].Ref.UnionWith(promo.Ref);
+                                    discounts[key].Ean.UnionWith(promo.Ean);
+                                }
+                                else
+                                {
+                                    discounts[key] = promo;
+                                }
                             });
 
                         args.ctx.SQLReader(string.Format(
@@ -3012,9 +3020,8 @@ namespace sydaZo.PrestaShop.LinkApi
                                 FROM membre AS m
                                     LEFT JOIN familleclient AS fc ON (fc.no_familleclient = m.no_familleclient)
                                 WHERE
-                                    m.quarantaine = 0 AND fc.quarantaine = 0 AND
                                     {0} AND mail IS NOT NULL AND mail <> ''
-                                ORDER BY mail",
+                                ORDER BY mail, published",
                     syncManager.GetSQLWhere(),
                     Configuration._SpecificConfig.CritAnniv,
                     32768),
