@@ -154,7 +154,7 @@ namespace upgrade_db
                                 }
                                 int max_ms = 1000;
                                 waitms = acore_args.WaitUntil - DateTime.Now;
-                                Thread.Sleep(Math.Min(max_ms, (int)waitms.TotalMilliseconds));
+                                Thread.Sleep((int)Math.Max(0, Math.Min(max_ms, waitms.TotalMilliseconds)));
                                 waitms = acore_args.WaitUntil - DateTime.Now;
                             } while (waitms.TotalMilliseconds > 0);
                             using (var accessor = MemoryMappedFile.CreateViewAccessor())

@@ -87,6 +87,65 @@ namespace Tests.UpdateTools
             finally { Directory.Delete(racine, true); }
         }
 
+        [Fact]
+        public void ARunScheduledAMonthAheadWaits()
+        {
+            string racine = Dossier() + Path.DirectorySeparatorChar, outil = racine + "upgrade_db.exe";
+            Process p = null;
+            try
+            {
+                Installation(racine, "8.2", typeof(UpgradeDb));
+                File.WriteAllText(racine + "postgresql-9.6.24-1-windows-x64.exe", "");
+                File.WriteAllText(racine + "postgresql-9.6.24-1-windows.exe", "");
+                File.Copy(typeof(UpgradeDb).Assembly.Location, outil);
+                File.WriteAllText(outil + ".config", File.ReadAllText(typeof(UpgradeDb).Assembly.Location + ".config").Replace("/usr/lib/postgresql/", racine));
+                var psi = new ProcessStartInfo("mono", "\"" + outil + "\" wait-until=" + DateTime.Now.AddDays(30).ToString("yyyy-MM-dd-HH-mm-ss"))
+                { UseShellExecute = false, WorkingDirectory = racine, RedirectStandardInput = true, RedirectStandardOutput = true };
+                psi.EnvironmentVariables["MONO_PATH"] = AppDomain.CurrentDomain.BaseDirectory;
+                p = Process.Start(psi);
+                p.StandardInput.Close();
+                while (p.StandardOutput.ReadLine() != "IL NE FAUT PAS FERMER CETTE FENETRE") { }
+                Assert.False(p.WaitForExit(3000));
+            }
+            finally
+            {
+                if (p != null && !p.HasExited) p.Kill();
+                Directory.Delete(racine, true);
+            }
+        }
+
+        [Fact]
+        public void ProcessLogsNoPasswordAndFindsAQuotedRepService()
+        {
+            string racine = Dossier(), setup = Path.Combine(racine, "setup.exe");
+            TextWriter console = Console.Out;
+            var sortie = new StringWriter();
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", racine);
+            try
+            {
+                Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Services").Close();
+                Installation(racine, "8.2", typeof(UpgradeDb));
+                File.WriteAllText(setup, "");
+                var upgrader = new DatabaseUpgrader { RepertoirePostgreSQL = racine, NouvelleVersion = new Version(4, 1, 3), MotDePasse = "s3cret'" };
+                upgrader.Installeurs = new List<InstallerInfos> { new InstallerInfos(setup, "4.1", true, Environment.Is64BitOperatingSystem) };
+                var up = upgrader.GetUpgradeParams(new UpgradeDbArgs());
+                Console.SetOut(sortie);
+                Assert.ThrowsAny<Exception>(() => upgrader.Process(new UpgradeDbArgs(), up));      // setup.exe vide ne démarre pas
+                Assert.Contains("Start Process " + setup, sortie.ToString());
+                Assert.DoesNotContain("s3cret'", sortie.ToString());
+
+                using (var cle = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Services\PolarisRep"))
+                    cle.SetValue("ImagePath", "\"/opt/Polaris Caisse/PolarisRepService.exe\" -service");
+                Assert.EndsWith("polarisrep", ServiceUtils_Interne.GetRepService().ToLower());
+            }
+            finally
+            {
+                Console.SetOut(console);
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree("SYSTEM", false);
+                Directory.Delete(racine, true);
+            }
+        }
+
         static string Lancer(string commande)
         {
             string args = "-c \"" + commande.Replace("\"", "\\\"") + "\"";
@@ -144,7 +203,12 @@ namespace Tests.UpdateTools
                 string regle = "host\tpolaris\tall\t10.1.2.0/24\tscram-sha-256";
                 File.AppendAllText(Path.Combine(ancien, "data", "pg_hba.conf"), regle + "\n");
 
-                new DataMigrator(ancien, nouveau, portAncien.ToString(), portNouveau.ToString(), 0, "postgres", "s3cret'").Run();
+                Lancer($"{Bin}psql -h {racine} -p {portAncien} -U postgres -q" + string.Concat(Enumerable.Range(1, 4).Select(i => $" -c 'CREATE DATABASE archive{i} TEMPLATE polaris'")));
+
+                var migrateur = new DataMigrator(ancien, nouveau, portAncien.ToString(), portNouveau.ToString(), 0, "postgres", "s3cret'");
+                migrateur.Run();
+                // relancée, la restauration écrit une erreur par objet déjà là, bien plus que n'en tient le tube
+                Assert.True(System.Threading.Tasks.Task.Run(() => migrateur.Run()).Wait(TimeSpan.FromMinutes(2)));
                 PostgreSqlUtils.SyncPgHba(Path.Combine(ancien, "data", "pg_hba.conf"), Path.Combine(nouveau, "data", "pg_hba.conf"));
                 Lancer($"{Bin}pg_ctl -D {ancien}/data -w stop >/dev/null");
                 PostgreSqlUtils.UpdatePortFromConfig(Path.Combine(nouveau, "data", "postgresql.conf"), portNouveau.ToString(), portAncien.ToString());

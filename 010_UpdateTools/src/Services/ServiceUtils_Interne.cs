@@ -88,6 +88,10 @@ namespace upgrade_db
                                 continue;
 
                             String sFile = oFile.ToString();
+                            // chemin de l'exécutable, sans guillemets ni arguments
+                            int finExe = sFile.IndexOf(".exe", StringComparison.OrdinalIgnoreCase);
+                            if (finExe >= 0)
+                                sFile = sFile.Substring(0, finExe + 4).TrimStart('"');
                             if (sFile.IndexOfAny(Path.GetInvalidPathChars()) >= 0)
                                 continue;
 

@@ -49,6 +49,7 @@ namespace upgrade_db
                 p.StartInfo.UseShellExecute = false;
                 p.StartInfo.RedirectStandardError = true;
                 p.Start();
+                StringReader erreurs = new StringReader(p.StandardError.ReadToEnd());
 
                 p.WaitForExit();
 
@@ -74,13 +75,14 @@ namespace upgrade_db
                             p.StartInfo.UseShellExecute = false;
                             p.StartInfo.RedirectStandardError = true;
                             p.Start();
+                            erreurs = new StringReader(p.StandardError.ReadToEnd());
                             p.WaitForExit();
 
                             if (p.ExitCode != 0)
                             {
-                                while (!(p.StandardError.EndOfStream))
+                                while (erreurs.Peek() >= 0)
                                 {
-                                    UpgradeDb.log.Log(p.StandardError.ReadLine());
+                                    UpgradeDb.log.Log(erreurs.ReadLine());
                                 }
                                 throw new Exception("L'utilitaire de restauration à renvoyé une erreur !");
                             }
@@ -93,9 +95,9 @@ namespace upgrade_db
                 }
                 else
                 {
-                    while (!(p.StandardError.EndOfStream))
+                    while (erreurs.Peek() >= 0)
                     {
-                        UpgradeDb.log.Log(p.StandardError.ReadLine());
+                        UpgradeDb.log.Log(erreurs.ReadLine());
                     }
                     throw new Exception("L'utilitaire de sauvegarde à renvoyé une erreur !");
                 }

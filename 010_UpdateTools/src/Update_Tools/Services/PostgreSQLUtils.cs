@@ -171,6 +171,8 @@ namespace upgrade_db
 
                     p.Start();
                     p.WaitForExit();
+                    if (p.ExitCode != 0)
+                        return "Erreur lors du processus de désinstallation de l'ancien gestionnaire de bases de données : code " + p.ExitCode;
 
                     Thread.Sleep(5000);
 

@@ -91,7 +91,7 @@ namespace upgrade_db
 
         static void Installer(String SetupPath, String Arguments)
         {
-            UpgradeDb.log.Log("Start Process " + SetupPath + " " + Arguments);
+            UpgradeDb.log.Log("Start Process " + SetupPath + " " + Arguments.Split(new[] { " --superpassword " }, StringSplitOptions.None)[0]); // sans le mot de passe du superutilisateur
             Process p = new Process();
             p.StartInfo = new ProcessStartInfo(SetupPath, Arguments);
             p.StartInfo.UseShellExecute = false;
