@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using ICSharpCode.SharpZipLib.Zip;
 using LienSGBDM;
 using melnoZo;
 using melnoZo.GestionCompter;
+using ralrifen_Referencier.Utilitaire;
 using ralrifen_Systeme.Utilitaire;
 using Xunit;
 
@@ -58,6 +60,8 @@ namespace Tests.DalreLin
             File.WriteAllText(Path.Combine(zip, "b.csv"), EnteteCC4 + "1;15/03/2012;11:00;5;0;0;0\n");
             new FastZip().CreateZip(Path.Combine(source, "b.zip"), zip, false, "");
             File.WriteAllText(Path.Combine(source, "c.txt"), "");
+            var cpt = typeof(ACompterFichier).GetField("CptArchive", BindingFlags.NonPublic | BindingFlags.Static);
+            var cptAvant = cpt.GetValue(null);
 
             var resu = Lance(Args("CC4V2", source, "*.csv;*.zip", archive));
 
@@ -66,6 +70,19 @@ namespace Tests.DalreLin
             Assert.Equal(new[] { "c.txt" }, Directory.GetFiles(source).Select(Path.GetFileName));
             using (var archivee = new ZipFile(Directory.GetFiles(archive).Single()))
                 Assert.Equal(new[] { "a.csv", "b.zip" }, archivee.Cast<ZipEntry>().Select(e => e.Name).OrderBy(n => n));
+
+            File.WriteAllText(Path.Combine(source, "d.csv"), "No\tSite\tMachine\tDate\tPorte\tHeure\tEntrees\tSorties\n15\t20\t1\t15.03.2012\t0\t12:00\t6\t4\n1\n");
+            cpt.SetValue(null, cptAvant); // le programme relancé le même jour
+            resu = Lance(Args("AES", source, "*.csv", archive));
+            Assert.False(resu.IsError, resu.Message);
+            Assert.EndsWith("1:1:12:00:6:0 1:2:12:00:-4:0", Passages());
+            Assert.Equal(2, Directory.GetFiles(archive).Length);
+
+            using (var fs = File.Create(Path.Combine(zip, "c.zip")))
+            using (var chiffree = new ZipSecurizedArchive(fs) { Password = "secret" })
+                chiffree.AddFile(Path.Combine(zip, "b.csv"), "b.csv");
+            using (var chiffree = new ZipFile(Path.Combine(zip, "c.zip")))
+                Assert.Equal(256, chiffree[0].AESKeySize);
         }
 
         [Fact]

@@ -109,7 +109,7 @@ namespace melnoZo
         {
             while (e != null)
             {
-                _ULog.Error(e.Message.Replace("\n", "<br/>") + "<br/><br/><i>" + e.Source.Replace("\n", "<br/>") + e.StackTrace.Replace("\n", "<br/>") + "</i>");
+                _ULog.Error(e.Message.Replace("\n", "<br/>") + "<br/><br/><i>" + e.Source?.Replace("\n", "<br/>") + e.StackTrace?.Replace("\n", "<br/>") + "</i>");
                 e = e.InnerException;
             }
         }

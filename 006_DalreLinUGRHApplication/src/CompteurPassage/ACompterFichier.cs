@@ -56,7 +56,7 @@ namespace melnoZo
                     var RemoteList = fc.GetFileList(_ContexteReplicateur.ProgressTraitment);
                     foreach (var Filtre in RechercheList)
                     {
-                        var r = new System.Text.RegularExpressions.Regex(("^" + Filtre + "$").Replace("?", "(.)").Replace("*", "(.*)"));
+                        var r = new System.Text.RegularExpressions.Regex(("^" + System.Text.RegularExpressions.Regex.Escape(Filtre) + "$").Replace("\\?", "(.)").Replace("\\*", "(.*)"));
                         foreach (var RemoteName in RemoteList)
                         {
                             if (r.IsMatch(RemoteName))
@@ -87,7 +87,7 @@ namespace melnoZo
 
                 foreach (var Filtre in RechercheList)
                 {
-                    var r = new System.Text.RegularExpressions.Regex(("^" + Filtre.ToLower() + "$").Replace("?", "(.)").Replace("*", "(.*)"));
+                    var r = new System.Text.RegularExpressions.Regex(("^" + System.Text.RegularExpressions.Regex.Escape(Filtre.ToLower()) + "$").Replace("\\?", "(.)").Replace("\\*", "(.*)"));
                     foreach (var fi in fis)
                     {
                         if (r.IsMatch(fi.Name.ToLower()))
@@ -123,7 +123,12 @@ namespace melnoZo
                     Message(LoadPack.StringFormat("Création du dossier {0}", NameArchive));
                 }
 
-                var NameArchiveDate = NameArchive.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar + LoadPack.StringFormat("Archive-{0:d}-{1}.zip", DateTime.Now, CptArchive++).Replace('/', '.').Replace(':', '.');
+                var NameArchiveDate = "";
+                do
+                {
+                    NameArchiveDate = NameArchive.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar + LoadPack.StringFormat("Archive-{0:d}-{1}.zip", DateTime.Now, CptArchive++).Replace('/', '.').Replace(':', '.');
+                }
+                while (File.Exists(NameArchiveDate));
                 Message(LoadPack.StringFormat("Création de l'archive : {0}", NameArchiveDate));
 
                 using (var fs = new FileStream(NameArchiveDate, FileMode.Create))
@@ -132,7 +137,7 @@ namespace melnoZo
                     Archive.Password = null;
                     foreach (var FileName in NameList.Keys)
                     {
-                        Archive.AddFile(Path.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar + FileName.ToLower(), FileName);
+                        Archive.AddFile(Path.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar + FileName, FileName);
                     }
                 }
             }
@@ -153,7 +158,7 @@ namespace melnoZo
                 _OptionCompter.TypeFichier = "*";
             }
 
-            var rnom = new System.Text.RegularExpressions.Regex(("^" + _OptionCompter.TypeFichier.ToLower() + "$").Replace("?", "(.)").Replace("*", "(.*)"));
+            var rnom = new System.Text.RegularExpressions.Regex(("^" + System.Text.RegularExpressions.Regex.Escape(_OptionCompter.TypeFichier.ToLower()) + "$").Replace("\\?", "(.)").Replace("\\*", "(.*)"));
 
             foreach (var Fichier in ListeFichier)
             {

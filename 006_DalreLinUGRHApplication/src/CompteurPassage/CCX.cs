@@ -154,7 +154,7 @@ namespace melnoZo.TypeCompter
                 var Attendre = true;
                 if (Liste.Count > 0)
                 {
-                    if ((Liste[0].Heure - DateTime.Now).TotalMinutes <= 15)
+                    if ((DateTime.Now - Liste[0].Heure).TotalMinutes <= 15)
                     {
                         Attendre = false;
                     }

@@ -37,7 +37,7 @@ namespace ralrifen_Referencier.Utilitaire
 
         public void AddFile(string Chemin, string Nom)
         {
-            _Zip.PutNextEntry(new ZipEntry(ZipEntry.CleanName(Nom)) { DateTime = File.GetLastWriteTime(Chemin) });
+            _Zip.PutNextEntry(new ZipEntry(ZipEntry.CleanName(Nom)) { DateTime = File.GetLastWriteTime(Chemin), AESKeySize = _Zip.Password != null ? 256 : 0 });
             using (var Fichier = File.OpenRead(Chemin))
             {
                 Fichier.CopyTo(_Zip);

@@ -15,7 +15,7 @@ namespace melnoZo.TypeCompter
 			while(!_File.EndOfStream)
 			{
 				List<String> lineSplit = ralrifen_Referencier.EDI.LecteurFile.AvSplit(_File.ReadLine(),ralrifen_Referencier.Common.TSeparateur.Tabulation);
-				if(lineSplit.Count >= 7 || FormatString.IsNumeric(lineSplit[0]))
+				if(lineSplit.Count >= 8 && FormatString.IsNumeric(lineSplit[0]))
 				{
 					string Date = lineSplit[3], hour = lineSplit[5];
 					for(int i = 6;i <= 7; i++)
