@@ -60,7 +60,11 @@ namespace Tests.Ventes
         private static string Fichier(string peripherique)
         {
             string chemin = Path.Combine(ImpressionDirect.Port.Dossier, peripherique + ".txt");
-            return File.Exists(chemin) ? File.ReadAllText(chemin) : "";
+            if (!File.Exists(chemin))
+                return "";
+            // lu en laissant le périphérique écrire : le ticket d'un autre fil peut arriver pendant la lecture
+            using (var lecteur = new StreamReader(new FileStream(chemin, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return lecteur.ReadToEnd();
         }
 
         private T Sql<T>(string sql)
