@@ -44,6 +44,19 @@ namespace Tests.GestionStocks
             return grille;
         }
 
+        /// <summary>
+        /// Grille de la liste, sur son onglet affiché, avec l'éditeur ouvert dans la première cellule de quantité
+        /// </summary>
+        static BListView GrilleEditee(Form Saisie, string Page, string Liste, out TextBox Texte)
+        {
+            var page = Controle<TabPage>(Saisie, Page);
+            ((TabControl)page.Parent).SelectedTab = page;
+            BListView grille = Grille(Saisie, Liste, "31");
+            Attend(() => grille.ControlSaisies[1].Visible);
+            Texte = ((AvTextBox.AvRControlNumerique)grille.ControlSaisies[1]).AvNumerique.Controls.OfType<TextBox>().Single();
+            return grille;
+        }
+
         [Fact]
         public void DirectEntryIsSavedAsABarcodeFileIntoTheCountAndReported()
         {
@@ -79,11 +92,7 @@ namespace Tests.GestionStocks
             Form saisie = Ouvre(Prepare("Cellules"));
             try
             {
-                var page = Controle<TabPage>(saisie, "vTabPageSaisie");
-                ((TabControl)page.Parent).SelectedTab = page;
-                BListView grille = Grille(saisie, "listeSaisieDirecte1", "31");
-                Attend(() => grille.ControlSaisies[1].Visible);
-                TextBox texte = ((AvTextBox.AvRControlNumerique)grille.ControlSaisies[1]).AvNumerique.Controls.OfType<TextBox>().Single();
+                BListView grille = GrilleEditee(saisie, "vTabPageSaisie", "listeSaisieDirecte1", out TextBox texte);
                 texte.SelectedText = "7";
                 grille.FinSaisie();
                 texte.SelectedText = "3";
@@ -144,11 +153,8 @@ namespace Tests.GestionStocks
             Form saisie = Ouvre(Prepare("Fermeture"));
             try
             {
-                var page = Controle<TabPage>(saisie, "vTabPageAjust");
-                ((TabControl)page.Parent).SelectedTab = page;
-                BListView grille = Grille(saisie, "listeSaisieDirecte2", "31");
-                Attend(() => grille.ControlSaisies[1].Visible);
-                ((AvTextBox.AvRControlNumerique)grille.ControlSaisies[1]).AvNumerique.Controls.OfType<TextBox>().Single().SelectedText = "2";
+                BListView grille = GrilleEditee(saisie, "vTabPageAjust", "listeSaisieDirecte2", out TextBox texte);
+                texte.SelectedText = "2";
                 grille.FinSaisie();
                 var reponse = new Timer { Interval = 100 };
                 reponse.Tick += delegate { Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.DialogResult = DialogResult.Yes); };
