@@ -132,50 +132,50 @@ namespace Inventaires
 
 		private void _UpdateData(ref BListViewItem SelectedItem, BListViewItemCollection ItemsList)
 		{
-			string text = $"SELECT lt.ordre, i.no_invent, i.libelle, mon.symbole, SUM(ia.qsr), SUM(ia.qsi), SUM(ia.qsr * ia.pamp), SUM(ia.qsi * ia.pamp), AVG(ia.decote) FROM invnewarticle AS ia LEFT JOIN invmagasin AS im USING(no_invmagasin) LEFT JOIN invent AS i ON (i.no_invent = im.no_invent) LEFT JOIN article AS art ON (art.no_article = ia.no_article) LEFT JOIN libtaille AS lt ON (lt.no_libtaille = art.no_libtaille) LEFT JOIN monnaies AS mon ON (mon.no_monnaies = i.no_monnaies) WHERE art.no_critmod IN({_noCritmod})  and i.quarantaine = 0 ";
+			string requete = $"SELECT lt.ordre, i.no_invent, i.libelle, mon.symbole, SUM(ia.qsr), SUM(ia.qsi), SUM(ia.qsr * ia.pamp), SUM(ia.qsi * ia.pamp), AVG(ia.decote) FROM invnewarticle AS ia LEFT JOIN invmagasin AS im USING(no_invmagasin) LEFT JOIN invent AS i ON (i.no_invent = im.no_invent) LEFT JOIN article AS art ON (art.no_article = ia.no_article) LEFT JOIN libtaille AS lt ON (lt.no_libtaille = art.no_libtaille) LEFT JOIN monnaies AS mon ON (mon.no_monnaies = i.no_monnaies) WHERE art.no_critmod IN({_noCritmod})  and i.quarantaine = 0 ";
 			if (!_AllMag)
 			{
-				text += $"AND im.no_magasin = '{(_No_Magasin ?? "").Replace("\\", "\\\\").Replace("'", "''")}' ";
+				requete += $"AND im.no_magasin = '{(_No_Magasin ?? "").Replace("\\", "\\\\").Replace("'", "''")}' ";
 			}
-			SQLReader sQLReader = new SQLReader(new SQLQuery(0, $"SELECT DISTINCT lt.ordre, lt.libelle FROM libtaille AS lt LEFT JOIN modele AS m ON (m.No_Grille_Taille = lt.No_Grille_Taille) LEFT JOIN critmod AS c ON (c.no_modele = m.no_modele) WHERE c.no_critmod IN({_noCritmod}) ORDER BY lt.ordre"), new SQLQuery(1, text + "GROUP BY lt.ordre, i.no_invent, i.libelle, mon.symbole ORDER BY i.no_invent"));
-			sQLReader.DatasReady += readData_DatasReady;
-			sQLReader.BeginExecute(FindForm(), ItemsList, new Dictionary<int, int>());
+			SQLReader lecteur = new SQLReader(new SQLQuery(0, $"SELECT DISTINCT lt.ordre, lt.libelle FROM libtaille AS lt LEFT JOIN modele AS m ON (m.No_Grille_Taille = lt.No_Grille_Taille) LEFT JOIN critmod AS c ON (c.no_modele = m.no_modele) WHERE c.no_critmod IN({_noCritmod}) ORDER BY lt.ordre"), new SQLQuery(1, requete + "GROUP BY lt.ordre, i.no_invent, i.libelle, mon.symbole ORDER BY i.no_invent"));
+			lecteur.DatasReady += readData_DatasReady;
+			lecteur.BeginExecute(FindForm(), ItemsList, new Dictionary<int, int>());
 		}
 
 		private void readData_DatasReady(SQLReader Reader, SQLReaderResult SqlDataResult)
 		{
-			BListViewItemCollection bListViewItemCollection = (BListViewItemCollection)(Reader.ContextData as object[])[0];
-			Dictionary<int, int> dictionary = (Dictionary<int, int>)(Reader.ContextData as object[])[1];
+			BListViewItemCollection items = (BListViewItemCollection)(Reader.ContextData as object[])[0];
+			Dictionary<int, int> colonnes = (Dictionary<int, int>)(Reader.ContextData as object[])[1];
 			switch (SqlDataResult.Query.UID)
 			{
 			case 0:
 			{
 				listeAvecBouton1.Columns.Clear();
-				BColumnHeader bColumnHeader3 = new BColumnHeader();
-				bColumnHeader3.Width = 200;
-				bColumnHeader3.Text = LoadPack.Translate("Inventaire / Informations");
-				bColumnHeader3.ColAlign = ContentAlignment.MiddleLeft;
-				listeAvecBouton1.Columns.Add(bColumnHeader3);
-				listeAvecBouton1.TreeColumn = bColumnHeader3;
+				BColumnHeader colonneInventaire = new BColumnHeader();
+				colonneInventaire.Width = 200;
+				colonneInventaire.Text = LoadPack.Translate("Inventaire / Informations");
+				colonneInventaire.ColAlign = ContentAlignment.MiddleLeft;
+				listeAvecBouton1.Columns.Add(colonneInventaire);
+				listeAvecBouton1.TreeColumn = colonneInventaire;
 				while (SqlDataResult.DataReader.Read())
 				{
 					Reader.CancelCheck();
-					int num = SqlDataResult.DataReader.GetInt32(0);
-					BColumnHeader bColumnHeader2 = new BColumnHeader();
-					bColumnHeader2.Width = 40;
-					bColumnHeader2.Text = SqlDataResult.DataReader.GetString(1).ToUpper();
-					bColumnHeader2.ColAlign = ContentAlignment.MiddleRight;
-					int value = listeAvecBouton1.Columns.Add(bColumnHeader2);
-					dictionary.Add(num, value);
+					int ordre = SqlDataResult.DataReader.GetInt32(0);
+					BColumnHeader colonneTaille = new BColumnHeader();
+					colonneTaille.Width = 40;
+					colonneTaille.Text = SqlDataResult.DataReader.GetString(1).ToUpper();
+					colonneTaille.ColAlign = ContentAlignment.MiddleRight;
+					int colonne = listeAvecBouton1.Columns.Add(colonneTaille);
+					colonnes.Add(ordre, colonne);
 				}
 				break;
 			}
 			case 1:
 			{
-				int[] array = new int[7];
-				BListViewItem bListViewItem = null;
-				string text = "";
-				bool flag = SGBDM.Replicateur.CurrentRights.ContainsAll(CSTRights.STOCK_INFORMATION);
+				int[] lignes = new int[7];
+				BListViewItem ligneInventaire = null;
+				string dernierNoInvent = "";
+				bool droitValeurs = SGBDM.Replicateur.CurrentRights.ContainsAll(CSTRights.STOCK_INFORMATION);
 				while (SqlDataResult.DataReader.Read())
 				{
 					Reader.CancelCheck();
@@ -183,63 +183,63 @@ namespace Inventaires
 					{
 						break;
 					}
-					int @int = SqlDataResult.DataReader.GetInt32(0);
-					int key = dictionary[@int];
-					string @string = SqlDataResult.DataReader.GetString(1);
-					if (@string != text)
+					int ordre = SqlDataResult.DataReader.GetInt32(0);
+					int colonne = colonnes[ordre];
+					string noInvent = SqlDataResult.DataReader.GetString(1);
+					if (noInvent != dernierNoInvent)
 					{
-						BListViewItem bListViewItem2 = new BListViewItem(listeAvecBouton1.Columns.Count);
-						bListViewItem2.data[0].donnee = FormatString.Style(SqlDataResult.DataReader.GetString(2));
-						bListViewItemCollection.AddTree(bListViewItem2, null);
-						bListViewItem = bListViewItem2;
-						text = @string;
+						BListViewItem ligne = new BListViewItem(listeAvecBouton1.Columns.Count);
+						ligne.data[0].donnee = FormatString.Style(SqlDataResult.DataReader.GetString(2));
+						items.AddTree(ligne, null);
+						ligneInventaire = ligne;
+						dernierNoInvent = noInvent;
 						Array values = Enum.GetValues(typeof(ListViewLinesType));
-						foreach (ListViewLinesType item in values)
+						foreach (ListViewLinesType typeLigne in values)
 						{
-							if ((item != ListViewLinesType.ValeurDiff && item != ListViewLinesType.ValeurManuel && item != ListViewLinesType.ValeurOrdi) || flag)
+							if ((typeLigne != ListViewLinesType.ValeurDiff && typeLigne != ListViewLinesType.ValeurManuel && typeLigne != ListViewLinesType.ValeurOrdi) || droitValeurs)
 							{
-								bListViewItem2 = new BListViewItem(listeAvecBouton1.Columns.Count);
-								bListViewItem2.data[0].donnee = EnumDescription.ReturnDescription(item);
-								array[Convert.ToInt32(item)] = bListViewItemCollection.AddTree(bListViewItem2, bListViewItem);
+								ligne = new BListViewItem(listeAvecBouton1.Columns.Count);
+								ligne.data[0].donnee = EnumDescription.ReturnDescription(typeLigne);
+								lignes[Convert.ToInt32(typeLigne)] = items.AddTree(ligne, ligneInventaire);
 							}
 						}
 					}
-					string string2 = SqlDataResult.DataReader.GetString(3);
-					int int2 = SqlDataResult.DataReader.GetInt32(4);
-					int int3 = SqlDataResult.DataReader.GetInt32(5);
-					decimal @decimal = SqlDataResult.DataReader.GetDecimal(6);
-					decimal decimal2 = SqlDataResult.DataReader.GetDecimal(7);
-					decimal decimal3 = SqlDataResult.DataReader.GetDecimal(8);
-					if (int2 != 0)
+					string symbole = SqlDataResult.DataReader.GetString(3);
+					int qteStock = SqlDataResult.DataReader.GetInt32(4);
+					int qteInventoriee = SqlDataResult.DataReader.GetInt32(5);
+					decimal valeurStock = SqlDataResult.DataReader.GetDecimal(6);
+					decimal valeurInventoriee = SqlDataResult.DataReader.GetDecimal(7);
+					decimal decote = SqlDataResult.DataReader.GetDecimal(8);
+					if (qteStock != 0)
 					{
-						bListViewItemCollection[array[Convert.ToInt32(ListViewLinesType.StockOrdi)]].data[key].donnee = int2.ToString();
+						items[lignes[Convert.ToInt32(ListViewLinesType.StockOrdi)]].data[colonne].donnee = qteStock.ToString();
 					}
-					if (int3 != 0)
+					if (qteInventoriee != 0)
 					{
-						bListViewItemCollection[array[Convert.ToInt32(ListViewLinesType.StockManuel)]].data[key].donnee = int3.ToString();
+						items[lignes[Convert.ToInt32(ListViewLinesType.StockManuel)]].data[colonne].donnee = qteInventoriee.ToString();
 					}
-					if (int2 - int3 != 0)
+					if (qteStock - qteInventoriee != 0)
 					{
-						bListViewItemCollection[array[Convert.ToInt32(ListViewLinesType.StockDiff)]].data[key].donnee = (int2 - int3).ToString();
+						items[lignes[Convert.ToInt32(ListViewLinesType.StockDiff)]].data[colonne].donnee = (qteStock - qteInventoriee).ToString();
 					}
-					if (flag)
+					if (droitValeurs)
 					{
-						if (@decimal != 0m)
+						if (valeurStock != 0m)
 						{
-							bListViewItemCollection[array[Convert.ToInt32(ListViewLinesType.ValeurOrdi)]].data[key].donnee = ProcedureFormatage.PPrix(CurrentUser.Params, null, @decimal, string2);
+							items[lignes[Convert.ToInt32(ListViewLinesType.ValeurOrdi)]].data[colonne].donnee = ProcedureFormatage.PPrix(CurrentUser.Params, null, valeurStock, symbole);
 						}
-						if (decimal2 != 0m)
+						if (valeurInventoriee != 0m)
 						{
-							bListViewItemCollection[array[Convert.ToInt32(ListViewLinesType.ValeurManuel)]].data[key].donnee = ProcedureFormatage.PPrix(CurrentUser.Params, null, decimal2, string2);
+							items[lignes[Convert.ToInt32(ListViewLinesType.ValeurManuel)]].data[colonne].donnee = ProcedureFormatage.PPrix(CurrentUser.Params, null, valeurInventoriee, symbole);
 						}
-						if (@decimal - decimal2 != 0m)
+						if (valeurStock - valeurInventoriee != 0m)
 						{
-							bListViewItemCollection[array[Convert.ToInt32(ListViewLinesType.ValeurDiff)]].data[key].donnee = ProcedureFormatage.PPrix(CurrentUser.Params, null, @decimal - decimal2, string2);
+							items[lignes[Convert.ToInt32(ListViewLinesType.ValeurDiff)]].data[colonne].donnee = ProcedureFormatage.PPrix(CurrentUser.Params, null, valeurStock - valeurInventoriee, symbole);
 						}
 					}
-					if (decimal3 != 0m)
+					if (decote != 0m)
 					{
-						bListViewItemCollection[array[Convert.ToInt32(ListViewLinesType.Decote)]].data[key].donnee = $"{decimal3:p2}";
+						items[lignes[Convert.ToInt32(ListViewLinesType.Decote)]].data[colonne].donnee = $"{decote:p2}";
 					}
 				}
 				break;
