@@ -136,11 +136,11 @@ namespace Inventaires {
 				return;
 			}
 
-			MetierInventaire.SaisiesDirectes salesLibraries = null;
+			MetierInventaire.SaisiesDirectes saisies = null;
 			SGBDM.Action(FindForm(),
 				(c) => {
 					lock (this) {
-						salesLibraries = _Inventaire.LoadCritmod(c, NoCritmod, _LoadAjust);
+						saisies = _Inventaire.LoadCritmod(c, NoCritmod, _LoadAjust);
 					}
 				},
 				(t) => {
@@ -155,7 +155,7 @@ namespace Inventaires {
 
 							_SaisieFirstEditableColumn = -1;
 
-							foreach (KeyValuePair<int, String> kvpTailleLib in salesLibraries.LibTailles) {
+							foreach (KeyValuePair<int, String> kvpTailleLib in saisies.LibTailles) {
 								int iMappingColumnIndex = 2 + kvpTailleLib.Key - 1;
 
 								if (_SaisieFirstEditableColumn < 0)
@@ -178,12 +178,12 @@ namespace Inventaires {
 							}
 
 							List<MetierInventaire.SaisieDirecteEnteteInfos> dataSource = new List<MetierInventaire.SaisieDirecteEnteteInfos>();
-							foreach (long lNoMgs in salesLibraries.NoMagasins) {
-								dataSource.Add(salesLibraries.Entetes[lNoMgs]);
+							foreach (long lNoMgs in saisies.NoMagasins) {
+								dataSource.Add(saisies.Entetes[lNoMgs]);
 							}
 
 							listeSaisie.Liste = dataSource;
-							listeSaisie.Tag = salesLibraries;
+							listeSaisie.Tag = saisies;
 
 							listeSaisie.GeneListeNonThread();
 						} finally {
