@@ -34,12 +34,6 @@ namespace DesignProgress
 
         public object ContextReturnData { get; set; }
 
-        public object ContextReturnDatas
-        {
-            get { return ContextReturnData; }
-            set { ContextReturnData = value; }
-        }
-
         public Traitment()
         {
         }

@@ -64,7 +64,7 @@ namespace Tests.Framework
             object retour = null;
             var traitment = new Traitment("Essai") { ContextReturnData = "rappel" };
             traitment.OnDo((s, stats) => { throw new InvalidOperationException("échec"); })
-                .OnEnd((Traitment s, Exception e, ref bool handled) => { erreur = e; retour = s.ContextReturnDatas; handled = true; fin.Set(); });
+                .OnEnd((Traitment s, Exception e, ref bool handled) => { erreur = e; retour = s.ContextReturnData; handled = true; fin.Set(); });
             traitment.BeginExecute(null);
             Assert.True(fin.Wait(10000));
             Assert.IsType<InvalidOperationException>(erreur);

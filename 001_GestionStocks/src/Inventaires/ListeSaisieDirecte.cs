@@ -408,8 +408,8 @@ namespace Inventaires {
 		void SaveTraitment_TraitmentComplete(Traitment Source, Exception Error, ref bool ExceptionHandled) {
 			listeSaisie.AnnuleSaisie();
 
-			System.Threading.ParameterizedThreadStart callBack = (System.Threading.ParameterizedThreadStart)((object[])Source.ContextReturnDatas)[0];
-			object callBackArg = ((object[])Source.ContextReturnDatas)[1];
+			System.Threading.ParameterizedThreadStart callBack = (System.Threading.ParameterizedThreadStart)((object[])Source.ContextReturnData)[0];
+			object callBackArg = ((object[])Source.ContextReturnData)[1];
 
 			if (callBack != null) {
 				callBack(callBackArg);
