@@ -250,8 +250,8 @@ namespace Inventaires
 					bool conversionok = false;
 					MetierInventaire metierinventaire = null;
 					//Fixe la variable pour le traitement en cours (Memo : Classe ConnexionServeurFrontEnd)
-					DesignProgress.Traitment Test = new DesignProgress.Traitment();
-					Test.TraitmentProc += delegate(DesignProgress.Traitment Source, TemplateObjet.ProgressStats Stats)
+					DesignProgress.Traitment Traitement = new DesignProgress.Traitment();
+					Traitement.TraitmentProc += delegate(DesignProgress.Traitment Source, TemplateObjet.ProgressStats Stats)
 					{
 						//EN THREAD
 						ContexteFrontEnd ContexteFrontEnd = new ContexteFrontEnd(Source);
@@ -262,7 +262,7 @@ namespace Inventaires
 					};
 
 					//Evenement quand le traitement est terminé
-					Test.TraitmentComplete += delegate(DesignProgress.Traitment Source, Exception Error, ref bool ExceptionHandled)
+					Traitement.TraitmentComplete += delegate(DesignProgress.Traitment Source, Exception Error, ref bool ExceptionHandled)
 					{
 						if (Error == null)
 						{
@@ -274,7 +274,7 @@ namespace Inventaires
 						else
 							browse1.GeneListe();
 					};
-					Test.BeginExecute(this);
+					Traitement.BeginExecute(this);
 				}
 			}			
 		}
@@ -300,8 +300,8 @@ namespace Inventaires
 		{
 			MetierInventaire metierinventaire = null;
 			//Fixe la variable pour le traitement en cours (Memo : Classe ConnexionServeurFrontEnd)
-			DesignProgress.Traitment Test = new DesignProgress.Traitment();
-			Test.TraitmentProc += delegate(DesignProgress.Traitment Source, TemplateObjet.ProgressStats Stats)
+			DesignProgress.Traitment Traitement = new DesignProgress.Traitment();
+			Traitement.TraitmentProc += delegate(DesignProgress.Traitment Source, TemplateObjet.ProgressStats Stats)
 			{
 				//EN THREAD
 				ContexteFrontEnd ContexteFrontEnd = new ContexteFrontEnd(Source);
@@ -311,7 +311,7 @@ namespace Inventaires
 			};
 
 			//Evenement quand le traitement est terminé
-			Test.TraitmentComplete += delegate(DesignProgress.Traitment Source, Exception Error, ref bool ExceptionHandled)
+			Traitement.TraitmentComplete += delegate(DesignProgress.Traitment Source, Exception Error, ref bool ExceptionHandled)
 			{
 				if (Error == null)
 				{
@@ -325,11 +325,11 @@ namespace Inventaires
 					else
 					{
 						SaisieInventaire FSaisieInventaire = new SaisieInventaire(metierinventaire);
-						EventHandler test = delegate(object sender, EventArgs e)
+						EventHandler rechargeListe = delegate(object sender, EventArgs e)
 							{
 							browse1.GeneListe();
 						};
-						FSaisieInventaire.ApresParentReactive += test;
+						FSaisieInventaire.ApresParentReactive += rechargeListe;
 						FSaisieInventaire.Owner = this;
 						FSaisieInventaire.ShowOwned();
 					}
@@ -337,7 +337,7 @@ namespace Inventaires
 				else
 					browse1.GeneListe();
 			};
-			Test.BeginExecute(this);
+			Traitement.BeginExecute(this);
 		}
 
 		private void browse1_EventSuppression(object sender, Listes.BrowseEventDataArgs e)
