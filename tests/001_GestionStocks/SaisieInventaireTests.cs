@@ -142,7 +142,7 @@ namespace Tests.GestionStocks
             Assert.Equal(2, Lit<int>("SELECT qsi FROM invnewarticle WHERE no_article = 1110"));
             Assert.Equal(1, Lit<int>("SELECT count(*) FROM invcode WHERE integre = 0"));
 
-            MetierInventaire.AnnuleEntEntBar(new ContexteFrontEnd(null), no, new[] { fichier });
+            MetierInventaire.AnnuleEntInvBar(new ContexteFrontEnd(null), no, new[] { fichier });
             Assert.Equal("0,0", Lit<int>("SELECT t_tqsi FROM invent") + "," + Lit<int>("SELECT count(*) FROM invcode"));
         }
 

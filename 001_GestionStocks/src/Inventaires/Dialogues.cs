@@ -133,7 +133,7 @@ namespace Inventaires
             _Fichiers.DisplayMember = "Value";
         }
 
-        public string[] NoEntInBars
+        public string[] NoEntInvBars
         {
             get { return _Fichiers.CheckedItems.Cast<KeyValuePair<string, string>>().Select(f => f.Key).ToArray(); }
         }

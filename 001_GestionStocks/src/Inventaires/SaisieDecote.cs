@@ -55,7 +55,7 @@ namespace Inventaires
 			decimal p100 = this.vNumericUpDown1.Value;
 
 			Traitment t = new Traitment();
-			t.OnDo((Source, Stats) => this.Inventaire.SaisieDecode(new ContexteFrontEnd(Source), xmlfilter, p100));
+			t.OnDo((Source, Stats) => this.Inventaire.SaisieDecote(new ContexteFrontEnd(Source), xmlfilter, p100));
 			t.OnEnd((Traitment Source, Exception Error, ref bool ExceptionHandled) => { if (Error == null) { this.Close(); } });
 			t.BeginExecute(this);
 

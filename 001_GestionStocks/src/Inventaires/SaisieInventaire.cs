@@ -992,7 +992,7 @@ namespace Inventaires
 					SGBDM.Action(FindForm(),
 						delegate(ContexteFrontEnd c)
 						{
-							MetierInventaire.MoveEntEntBar(c, Inventaire.GetInventNoInvent().Value, listb.NoEntInBars);
+							MetierInventaire.MoveEntInvBar(c, Inventaire.GetInventNoInvent().Value, listb.NoEntInvBars);
 						},
 						delegate(Traitment t)
 						{
@@ -1014,7 +1014,7 @@ namespace Inventaires
 					SGBDM.Action(FindForm(),
 						delegate(ContexteFrontEnd c)
 						{
-							MetierInventaire.AnnuleEntEntBar(c, Inventaire.GetInventNoInvent().Value, listb.NoEntInBars);
+							MetierInventaire.AnnuleEntInvBar(c, Inventaire.GetInventNoInvent().Value, listb.NoEntInvBars);
 						},
 						delegate(Traitment t)
 						{

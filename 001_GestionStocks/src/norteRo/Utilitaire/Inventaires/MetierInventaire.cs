@@ -324,7 +324,7 @@ namespace norteRo.Utilitaire.Inventaires
         /// <summary>
         /// Affecte la décote (en %) aux articles de l'inventaire que retient le filtre
         /// </summary>
-        public void SaisieDecode(ContexteMetier c, string XMLFilter, decimal P100)
+        public void SaisieDecote(ContexteMetier c, string XMLFilter, decimal P100)
         {
             var filtre = new ExtractionWindow.FrontEndFilterComponent();
             filtre.FilterQuery("FROM article, critmod, modele");
@@ -357,7 +357,7 @@ namespace norteRo.Utilitaire.Inventaires
         /// <summary>
         /// Reprend dans l'inventaire des fichiers de codes barres d'autres inventaires
         /// </summary>
-        public static void MoveEntEntBar(ContexteMetier c, long NoInvent, string[] NoEntInvBars)
+        public static void MoveEntInvBar(ContexteMetier c, long NoInvent, string[] NoEntInvBars)
         {
             Envoie(c, NoEntInvBars.SelectMany(f => SQLDesintegreFichier(f).Concat(new[] { "UPDATE entinvbar SET no_invent = " + NoInvent + " WHERE no_entinvbar = " + Convert.ToInt64(f) })
                 .Concat(SQLIntegreFichier(f))));
@@ -366,7 +366,7 @@ namespace norteRo.Utilitaire.Inventaires
         /// <summary>
         /// Retire de l'inventaire des fichiers de codes barres et leurs quantités
         /// </summary>
-        public static void AnnuleEntEntBar(ContexteMetier c, long NoInvent, string[] NoEntInvBars)
+        public static void AnnuleEntInvBar(ContexteMetier c, long NoInvent, string[] NoEntInvBars)
         {
             Envoie(c, NoEntInvBars.SelectMany(f => SQLDesintegreFichier(f).Concat(new[]
             {
