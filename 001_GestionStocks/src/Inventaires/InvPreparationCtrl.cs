@@ -25,7 +25,7 @@ namespace Inventaires
 	public class InvPreparationCtrl : VegaControl.VUserControl, RepGestionBase.Utilitaire.TacheCron.ICronConfControl
 	{
 		private int _CptMagasin = 0;
-		private bool testBG = false;
+		private bool _ListeMagasinsGeneree = false;
 		private bool _ControlDate = false;
 		public bool ControlDate
 		{
@@ -93,7 +93,7 @@ namespace Inventaires
             this.filtersControl1.ExtractComponent.IncludeQuarantineDatas = Filters.Extractor.Filters.QuarantineState.OnlyValid;
             this.filtersControl1.ExtractComponent.RestrictQuarantines = true;
 
-			if (this.testBG)
+			if (this._ListeMagasinsGeneree)
 				PostMagasinParFiltre();
 
 			this.vCheckMagasin.Checked = _Inventaire.UnInvParMagasin;
@@ -271,7 +271,7 @@ namespace Inventaires
 
 		private void avMultiMag1_BrowseGenerated(object sender, System.EventArgs e)
 		{
-			this.testBG = true;
+			this._ListeMagasinsGeneree = true;
 			this.PostMagasinParFiltre();
 		}
 
