@@ -136,11 +136,11 @@ namespace Inventaires {
 				return;
 			}
 
-			MetierInventaire.SaisiesDirectes salesLibraries = null;
+			MetierInventaire.SaisiesDirectes saisies = null;
 			SGBDM.Action(FindForm(),
 				(c) => {
 					lock (this) {
-						salesLibraries = _Inventaire.LoadCritmod(c, NoCritmod, _LoadAjust);
+						saisies = _Inventaire.LoadCritmod(c, NoCritmod, _LoadAjust);
 					}
 				},
 				(t) => {
@@ -155,7 +155,7 @@ namespace Inventaires {
 
 							_SaisieFirstEditableColumn = -1;
 
-							foreach (KeyValuePair<int, String> kvpTailleLib in salesLibraries.LibTailles) {
+							foreach (KeyValuePair<int, String> kvpTailleLib in saisies.LibTailles) {
 								int iMappingColumnIndex = 2 + kvpTailleLib.Key - 1;
 
 								if (_SaisieFirstEditableColumn < 0)
@@ -178,12 +178,12 @@ namespace Inventaires {
 							}
 
 							List<MetierInventaire.SaisieDirecteEnteteInfos> dataSource = new List<MetierInventaire.SaisieDirecteEnteteInfos>();
-							foreach (long lNoMgs in salesLibraries.NoMagasins) {
-								dataSource.Add(salesLibraries.Entetes[lNoMgs]);
+							foreach (long lNoMgs in saisies.NoMagasins) {
+								dataSource.Add(saisies.Entetes[lNoMgs]);
 							}
 
 							listeSaisie.Liste = dataSource;
-							listeSaisie.Tag = salesLibraries;
+							listeSaisie.Tag = saisies;
 
 							listeSaisie.GeneListeNonThread();
 						} finally {
@@ -408,8 +408,8 @@ namespace Inventaires {
 		void SaveTraitment_TraitmentComplete(Traitment Source, Exception Error, ref bool ExceptionHandled) {
 			listeSaisie.AnnuleSaisie();
 
-			System.Threading.ParameterizedThreadStart callBack = (System.Threading.ParameterizedThreadStart)((object[])Source.ContextReturnDatas)[0];
-			object callBackArg = ((object[])Source.ContextReturnDatas)[1];
+			System.Threading.ParameterizedThreadStart callBack = (System.Threading.ParameterizedThreadStart)((object[])Source.ContextReturnData)[0];
+			object callBackArg = ((object[])Source.ContextReturnData)[1];
 
 			if (callBack != null) {
 				callBack(callBackArg);
