@@ -27,12 +27,12 @@ namespace Ventes
         #region Closures
 
         #region Closure 1
-        private sealed partial class bg
+        private sealed partial class FinVenteClosure
         {
             internal void PrintTicketOrAskEmail(DesignProgress.Traitment t)
             {
                 int typedeImpressionTicket = 0;
-                if (Parametre.CurrentUser.Params.LocalComportement.OptionsTicketMail && !metierdebit.GetLigVteExterieur() && ng._FenetreVente.Ticket != 0)
+                if (Parametre.CurrentUser.Params.LocalComportement.OptionsTicketMail && !metierdebit.GetLigVteExterieur() && owner._FenetreVente.Ticket != 0)
                 {
                     // envoi par mail
                     // ouverture d'une fenetre permettant de prendre l'adresse email
@@ -55,25 +55,25 @@ namespace Ventes
                             {
                                 typedeImpressionTicket = 1;
                             }
-                            ng.FinImpressionTicket(metierdebit, metierdebitold, isclone, ref url, appelImpression.Email, appelImpression.DialogResult == DialogResult.Yes);
-                            SGBDM.Action(ng._FenetreVente.GetForm(), new TicketTypeClosure { typedeImpressionTicket = typedeImpressionTicket, printTicket = this }.PrintClientDocument);
+                            owner.FinImpressionTicket(metierdebit, metierdebitold, isclone, ref url, appelImpression.Email, appelImpression.DialogResult == DialogResult.Yes);
+                            SGBDM.Action(owner._FenetreVente.GetForm(), new TicketTypeClosure { typedeImpressionTicket = typedeImpressionTicket, printTicket = this }.PrintClientDocument);
                         }
                         else
                         {
                             if (metierdebit.IsOpenTiroir())
                             {
-                                SGBDM.Action(ng._FenetreVente.GetForm(), delegate (LienSGBDM.ContexteFrontEnd c)
+                                SGBDM.Action(owner._FenetreVente.GetForm(), delegate (LienSGBDM.ContexteFrontEnd c)
                                 {
                                     ParamIDirect.OptionIDirect.PortTiroir.OpenTiroir(c);
                                 });
                             }
-                            if (ng._MetierDebit != null)
+                            if (owner._MetierDebit != null)
                             {
-                                long? lvnonetva = ng._MetierDebit.GetLigVteNoLigVte();
+                                long? lvnonetva = owner._MetierDebit.GetLigVteNoLigVte();
                                 if (lvnonetva != null)
                                 {
-                                    ng.InitNewDebit(null, null, false, "", null);
-                                    ng.AfficheDebit();
+                                    owner.InitNewDebit(null, null, false, "", null);
+                                    owner.AfficheDebit();
                                 }
                             }
                         }
@@ -82,13 +82,13 @@ namespace Ventes
                             System.Diagnostics.Process.Start(url);
                         }
                     };
-                    appelImpression.ShowOwned(ng._FenetreVente.GetForm());
+                    appelImpression.ShowOwned(owner._FenetreVente.GetForm());
                 }
                 else
                 {
                     // impression normal
                     typedeImpressionTicket = 1;
-                    ng.FinImpressionTicket(metierdebit, metierdebitold, isclone, ref url, "");
+                    owner.FinImpressionTicket(metierdebit, metierdebitold, isclone, ref url, "");
                     if (url != "" && Parametre.CurrentUser.Params.GetBool("ParamsSolPayOpen"))
                     {
                         System.Diagnostics.Process.Start(url);
@@ -96,7 +96,7 @@ namespace Ventes
                 }
                 if (typedeImpressionTicket != 0)
                 {
-                    SGBDM.Action(ng._FenetreVente.GetForm(), delegate (LienSGBDM.ContexteFrontEnd c)
+                    SGBDM.Action(owner._FenetreVente.GetForm(), delegate (LienSGBDM.ContexteFrontEnd c)
                     {
                         switch (typedeImpressionTicket)
                         {
@@ -113,13 +113,13 @@ namespace Ventes
 
             internal void ResetDebit()
             {
-                if (ng._MetierDebit != null)
+                if (owner._MetierDebit != null)
                 {
-                    long? lvnonetva = ng._MetierDebit.GetLigVteNoLigVte();
+                    long? lvnonetva = owner._MetierDebit.GetLigVteNoLigVte();
                     if (lvnonetva != null)
                     {
-                        ng.InitNewDebit(null, null, false, "", null);
-                        ng.AfficheDebit();
+                        owner.InitNewDebit(null, null, false, "", null);
+                        owner.AfficheDebit();
                     }
                 }
             }
@@ -130,7 +130,7 @@ namespace Ventes
         private sealed class TicketTypeClosure
         {
             public int typedeImpressionTicket;
-            public OVentesNF525.bg printTicket;
+            public OVentesNF525.FinVenteClosure printTicket;
 
             internal void PrintClientDocument(LienSGBDM.ContexteFrontEnd c)
             {
@@ -163,24 +163,24 @@ namespace Ventes
                     {
                         ticketType.typedeImpressionTicket = 1;
                     }
-                    ticketType.printTicket.ng.FinImpressionTicket(ticketType.printTicket.metierdebit, ticketType.printTicket.metierdebitold, ticketType.printTicket.isclone, ref ticketType.printTicket.url, appelImpression.Email, appelImpression.DialogResult == DialogResult.Yes);
+                    ticketType.printTicket.owner.FinImpressionTicket(ticketType.printTicket.metierdebit, ticketType.printTicket.metierdebitold, ticketType.printTicket.isclone, ref ticketType.printTicket.url, appelImpression.Email, appelImpression.DialogResult == DialogResult.Yes);
                 }
                 else
                 {
                     if (ticketType.printTicket.metierdebit.IsOpenTiroir())
                     {
-                        SGBDM.Action(ticketType.printTicket.ng._FenetreVente.GetForm(), delegate (LienSGBDM.ContexteFrontEnd c)
+                        SGBDM.Action(ticketType.printTicket.owner._FenetreVente.GetForm(), delegate (LienSGBDM.ContexteFrontEnd c)
                         {
                             ParamIDirect.OptionIDirect.PortTiroir.OpenTiroir(c);
                         });
                     }
-                    if (ticketType.printTicket.ng._MetierDebit != null)
+                    if (ticketType.printTicket.owner._MetierDebit != null)
                     {
-                        long? lvnonetva = ticketType.printTicket.ng._MetierDebit.GetLigVteNoLigVte();
+                        long? lvnonetva = ticketType.printTicket.owner._MetierDebit.GetLigVteNoLigVte();
                         if (lvnonetva != null)
                         {
-                            ticketType.printTicket.ng.InitNewDebit(null, null, false, "", null);
-                            ticketType.printTicket.ng.AfficheDebit();
+                            ticketType.printTicket.owner.InitNewDebit(null, null, false, "", null);
+                            ticketType.printTicket.owner.AfficheDebit();
                         }
                     }
                 }
@@ -634,7 +634,7 @@ namespace Ventes
             {
                 if (this.gar.DialogResult == System.Windows.Forms.DialogResult.OK)
                 {
-                    cm acompteReglement = new cm();
+                    AcompteReglementClosure acompteReglement = new AcompteReglementClosure();
                     acompteReglement.acompte = this;
                     decimal montant = Math.Round(this.total * this.gar.P100 / 100);
                     if (montant > this.total)
@@ -652,14 +652,14 @@ namespace Ventes
                         acompteReglement.modreg = this.reservation.owner._MetierDebit.AddModReg("era", -montant, null, null, null);
                     }
 
-                    LienSGBDM.SGBDM.Action(this.reservation.owner._FenetreVente.GetForm(), acompteReglement.sf, acompteReglement.sg, null, "");
+                    LienSGBDM.SGBDM.Action(this.reservation.owner._FenetreVente.GetForm(), acompteReglement.SaveAcompte, acompteReglement.OnAcompteSaved, null, "");
                 }
             }
         }
         #endregion
 
         #region Closure 20
-        private sealed partial class cm
+        private sealed partial class AcompteReglementClosure
         {
             public MetierDebit.ModReg modreg;
 

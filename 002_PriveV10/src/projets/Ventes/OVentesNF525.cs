@@ -74,7 +74,7 @@ namespace Ventes
         /// </summary>
         public void FinVente()
         {
-            var fin = new bg { ng = this, metierdebit = _MetierDebit, metierdebitold = _MetierDebit, url = "" };
+            var fin = new FinVenteClosure { owner = this, metierdebit = _MetierDebit, metierdebitold = _MetierDebit, url = "" };
             SGBDM.Action(_FenetreVente.GetForm(), c => fin.metierdebit.Sauvegarde(c, true), fin.PrintTicketOrAskEmail);
         }
 
@@ -232,26 +232,26 @@ namespace Ventes
             form.Cursor = Cursors.Default;
         }
 
-        private sealed partial class bg
+        private sealed partial class FinVenteClosure
         {
             public MetierDebit metierdebit;
             public MetierDebit metierdebitold;
             public bool isclone;
             public string url;
-            public OVentesNF525 ng;
+            public OVentesNF525 owner;
         }
 
-        private sealed partial class cm
+        private sealed partial class AcompteReglementClosure
         {
             /// <summary>
             /// Acompte pris sur la commande rappelée
             /// </summary>
-            internal void sf(ContexteFrontEnd c)
+            internal void SaveAcompte(ContexteFrontEnd c)
             {
                 MetierCdeClient.SetCdeCliAcompte(c, acompte.no_entcdecli, -modreg.Rg);
             }
 
-            internal void sg(Traitment t)
+            internal void OnAcompteSaved(Traitment t)
             {
                 acompte.reservation.owner.AfficheDebit();
             }
