@@ -69,8 +69,8 @@ namespace Ventes
                             }
                             if (owner._MetierDebit != null)
                             {
-                                long? lvnonetva = owner._MetierDebit.GetLigVteNoLigVte();
-                                if (lvnonetva != null)
+                                long? noLigVte = owner._MetierDebit.GetLigVteNoLigVte();
+                                if (noLigVte != null)
                                 {
                                     owner.InitNewDebit(null, null, false, "", null);
                                     owner.AfficheDebit();
@@ -115,8 +115,8 @@ namespace Ventes
             {
                 if (owner._MetierDebit != null)
                 {
-                    long? lvnonetva = owner._MetierDebit.GetLigVteNoLigVte();
-                    if (lvnonetva != null)
+                    long? noLigVte = owner._MetierDebit.GetLigVteNoLigVte();
+                    if (noLigVte != null)
                     {
                         owner.InitNewDebit(null, null, false, "", null);
                         owner.AfficheDebit();
@@ -176,8 +176,8 @@ namespace Ventes
                     }
                     if (ticketType.printTicket.owner._MetierDebit != null)
                     {
-                        long? lvnonetva = ticketType.printTicket.owner._MetierDebit.GetLigVteNoLigVte();
-                        if (lvnonetva != null)
+                        long? noLigVte = ticketType.printTicket.owner._MetierDebit.GetLigVteNoLigVte();
+                        if (noLigVte != null)
                         {
                             ticketType.printTicket.owner.InitNewDebit(null, null, false, "", null);
                             ticketType.printTicket.owner.AfficheDebit();
@@ -329,7 +329,7 @@ namespace Ventes
         #region Closure 10
         private sealed class TicketDeviceClosure
         {
-            public AutoResetEvent[] autoEvents3;
+            public AutoResetEvent[] autoEvents;
 
             public OVentesNF525.TicketPrintClosure ticketPrint;
 
@@ -367,11 +367,11 @@ namespace Ventes
                         if (c.UserParams.GetBool("ParamsSiliconSaladUse"))
                         {
                             List<string> list = new List<string>();
-                            foreach (MetierBon metierBon2 in ticketPrint.printContext.metierdebit.GetBonRetour())
+                            foreach (MetierBon bonRetour in ticketPrint.printContext.metierdebit.GetBonRetour())
                             {
                                 lock (ticketPrint._MutexEdition)
                                 {
-                                    list.Add(metierBon2.GetBonCode());
+                                    list.Add(bonRetour.GetBonCode());
                                 }
                             }
                             try
@@ -423,7 +423,7 @@ namespace Ventes
                 }
                 finally
                 {
-                    this.autoEvents3[0].Set();
+                    this.autoEvents[0].Set();
                 }
             }
         }
@@ -461,7 +461,7 @@ namespace Ventes
         #region Closure 13
         private sealed class BonCdClosure
         {
-            public AutoResetEvent[] autoEvents2;
+            public AutoResetEvent[] autoEvents;
 
             public OVentesNF525.ModRegClosure modRegState;
 
@@ -469,7 +469,7 @@ namespace Ventes
             {
                 lock (modRegState.ticketDevice.ticketPrint._MutexEdition)
                 {
-                    autoEvents2[0].Set();
+                    autoEvents[0].Set();
                     ParamIDirect.OptionIDirect.PortTicket.PrintBonCD(c, modRegState.modreg);
                 }
             }
@@ -479,7 +479,7 @@ namespace Ventes
         #region Closure 14
         private sealed class CartePrePayerClosure
         {
-            public AutoResetEvent[] autoEvents2;
+            public AutoResetEvent[] autoEvents;
 
             public OVentesNF525.TicketDeviceClosure ticketDevice;
 
@@ -487,7 +487,7 @@ namespace Ventes
             {
                 lock (ticketDevice.ticketPrint._MutexEdition)
                 {
-                    autoEvents2[0].Set();
+                    autoEvents[0].Set();
                     foreach (long cpid in ticketDevice.ticketPrint.listCpCarte)
                     {
                         MetierCPCarte cpCarte = MetierCPCarte.LoadFromCPCarte(c, Convert.ToInt64(cpid));
@@ -501,7 +501,7 @@ namespace Ventes
         #region Closure 15
         private sealed class FactureMailClosure
         {
-            public AutoResetEvent[] autoEvents2;
+            public AutoResetEvent[] autoEvents;
 
             public bool modeecole;
 
@@ -511,7 +511,7 @@ namespace Ventes
             {
                 lock (ticketDevice.ticketPrint._MutexEdition)
                 {
-                    autoEvents2[0].Set();
+                    autoEvents[0].Set();
                     MetierFacture metierFacture = MetierFacture.CreateOrFacture(c, (this.ticketDevice.ticketPrint.printContext.metierdebit.GetLigVteNoLigVte().Value.ToString()), true, null, null, null, null, null, null, null, null, null, null, null, null);
                     if (metierFacture != null)
                     {

@@ -83,8 +83,8 @@ namespace Ventes
         /// </summary>
         public void FinImpressionTicket(MetierDebit debit, MetierDebit debitOld, bool isClone, ref string url, string email, bool forcePhysique = false)
         {
-            var ticketDevice = new TicketDeviceClosure { autoEvents3 = new[] { new AutoResetEvent(false) }, ticketPrint = Impression(debit, debitOld, email, forcePhysique) };
-            Lance(ticketDevice.PrintTicketAndBande, ticketDevice.autoEvents3);
+            var ticketDevice = new TicketDeviceClosure { autoEvents = new[] { new AutoResetEvent(false) }, ticketPrint = Impression(debit, debitOld, email, forcePhysique) };
+            Lance(ticketDevice.PrintTicketAndBande, ticketDevice.autoEvents);
             foreach (MetierDebit.ModReg modreg in debit.GetModRegs())
             {
                 var modRegState = new ModRegClosure { modreg = modreg, ticketDevice = ticketDevice };
@@ -96,14 +96,14 @@ namespace Ventes
                 }
                 else if (modreg.TypeReg == "CB")
                 {
-                    var bonCd = new BonCdClosure { autoEvents2 = new[] { new AutoResetEvent(false) }, modRegState = modRegState };
-                    Lance(bonCd.PrintBonCD, bonCd.autoEvents2);
+                    var bonCd = new BonCdClosure { autoEvents = new[] { new AutoResetEvent(false) }, modRegState = modRegState };
+                    Lance(bonCd.PrintBonCD, bonCd.autoEvents);
                 }
             }
             if (ticketDevice.ticketPrint.listCpCarte.Count > 0)
             {
-                var cartes = new CartePrePayerClosure { autoEvents2 = new[] { new AutoResetEvent(false) }, ticketDevice = ticketDevice };
-                Lance(cartes.PrintCartesPrePayer, cartes.autoEvents2);
+                var cartes = new CartePrePayerClosure { autoEvents = new[] { new AutoResetEvent(false) }, ticketDevice = ticketDevice };
+                Lance(cartes.PrintCartesPrePayer, cartes.autoEvents);
             }
             _DernierDebit = debit;
             if (!isClone)
@@ -155,9 +155,9 @@ namespace Ventes
         /// </summary>
         public void EnvoiFacture(string email)
         {
-            var factureMail = new FactureMailClosure { autoEvents2 = new[] { new AutoResetEvent(false) },
+            var factureMail = new FactureMailClosure { autoEvents = new[] { new AutoResetEvent(false) },
                 ticketDevice = new TicketDeviceClosure { ticketPrint = Impression(_DernierDebit ?? _MetierDebit, _DernierDebit ?? _MetierDebit, email, false) } };
-            Lance(factureMail.SendFactureMail, factureMail.autoEvents2);
+            Lance(factureMail.SendFactureMail, factureMail.autoEvents);
         }
 
         /// <summary>
