@@ -203,7 +203,7 @@ namespace Ventes
 
             internal IPrintableFormater BuildFactureFormater(ContexteMetier ctx)
             {
-                MetierFacture metierFacture = MetierFacture.CreateOrFacture(ctx, (this.metierdebit.GetLigVteNoLigVte().Value.ToString()), true, null, null, null, null, null, null, null, null, null, null, null, null);
+                MetierFacture metierFacture = MetierFacture.CreateOrFacture(ctx, this.metierdebit.GetLigVteNoLigVte().Value.ToString(), true, null, null, null, null, null, null, null, null, null, null, null, null);
                 if (metierFacture != null)
                 {
                     bool last = false;
@@ -281,7 +281,7 @@ namespace Ventes
                     {
                         ParamIDirect.OptionIDirect.PortTicket.TicketService(c, ticketService.metierticketservice, ticketService.ticketPrint.printContext.email, ticketService.ticketPrint.printContext.metierdebit, message, dateprevisionnel, u, null, ticketService.ticketPrint.printContext.forcePhysique);
                     }
-                    if ((impressionservice.GetDuplicata()))
+                    if (impressionservice.GetDuplicata())
                     {
                         ParamIDirect.OptionIDirect.PortTicket.TicketService(c, ticketService.metierticketservice, ticketService.ticketPrint.printContext.email, ticketService.ticketPrint.printContext.metierdebit, message, dateprevisionnel, 2, null, ticketService.ticketPrint.printContext.forcePhysique);
                     }
@@ -315,12 +315,11 @@ namespace Ventes
                             autoEvents[0].Set();
                             for (u = 1; u <= nombredecopy; u++)
                             {
-                                ParamIDirect.OptionIDirect.PortTicket.TicketService(c, ticketService.metierticketservice, ticketService.ticketPrint.printContext.email, ticketService.ticketPrint.printContext.metierdebit, metiersuiviservice.GetTSSuivieNoteClients(), null, u, new long?(metiersuiviservice.GetTSSuivieNoTSSuivis()), ticketService.ticketPrint.printContext.forcePhysique);
+                                ParamIDirect.OptionIDirect.PortTicket.TicketService(c, ticketService.metierticketservice, ticketService.ticketPrint.printContext.email, ticketService.ticketPrint.printContext.metierdebit, metiersuiviservice.GetTSSuivieNoteClients(), null, u, metiersuiviservice.GetTSSuivieNoTSSuivis(), ticketService.ticketPrint.printContext.forcePhysique);
                             }
                         }
                     });
-                    WaitHandle[] waitHandle = autoEvents;
-                    WaitHandle.WaitAll(waitHandle, 60000, true);
+                    WaitHandle.WaitAll(autoEvents, 60000, true);
                 }
             }
         }
@@ -380,7 +379,7 @@ namespace Ventes
                             }
                             catch (Exception ex)
                             {
-                                c.Logs.Warning("erreur Silicon Salad " + ex.ToString(), Array.Empty<object>());
+                                c.Logs.Warning("erreur Silicon Salad " + ex.ToString());
                             }
                         }
                         foreach (MetierDebit.DetVte detVte in ticketPrint.printContext.metierdebitold.GetDetVtes())
@@ -490,7 +489,7 @@ namespace Ventes
                     autoEvents[0].Set();
                     foreach (long cpid in ticketDevice.ticketPrint.listCpCarte)
                     {
-                        MetierCPCarte cpCarte = MetierCPCarte.LoadFromCPCarte(c, Convert.ToInt64(cpid));
+                        MetierCPCarte cpCarte = MetierCPCarte.LoadFromCPCarte(c, cpid);
                         ParamIDirect.OptionIDirect.PortTicket.TicketCartePrePayer(c, cpCarte, ticketDevice.ticketPrint.printContext.email, ticketDevice.ticketPrint.printContext.metierdebit, ticketDevice.ticketPrint.printContext.forcePhysique);
                     }
                 }
@@ -512,7 +511,7 @@ namespace Ventes
                 lock (ticketDevice.ticketPrint._MutexEdition)
                 {
                     autoEvents[0].Set();
-                    MetierFacture metierFacture = MetierFacture.CreateOrFacture(c, (this.ticketDevice.ticketPrint.printContext.metierdebit.GetLigVteNoLigVte().Value.ToString()), true, null, null, null, null, null, null, null, null, null, null, null, null);
+                    MetierFacture metierFacture = MetierFacture.CreateOrFacture(c, this.ticketDevice.ticketPrint.printContext.metierdebit.GetLigVteNoLigVte().Value.ToString(), true, null, null, null, null, null, null, null, null, null, null, null, null);
                     if (metierFacture != null)
                     {
                         CustomReport[] reports = MetierFacture.GetFacturesReports(c, new string[] { metierFacture.GetFactureNoFacture().ToString() }, ref modeecole, "Demande automatique", null);
@@ -525,7 +524,7 @@ namespace Ventes
                                 umessages.BigBody = c.UserParams.LocalComportement.OptionVente.ParamsMessageFacturePDF;
                                 umessages.Subject = LoadResources.LoadPack.StringFormat("Votre Facture de {1} du {0:d}", this.ticketDevice.ticketPrint.printContext.metierdebit.MetierJourneeVente.GetEntVteDateVte(), this.ticketDevice.ticketPrint.printContext.metierdebit.MetierJourneeVente.GetNomMagasin());
                                 umessages.AddRecipient(this.ticketDevice.ticketPrint.printContext.email);
-                                umessages.AddAttachment(RepGestionBase.Utilitaire.IMessage.UMessageAttachment.CreateFromFile(customReport.BuildAndRenderToPDF(c, null, null, null, true, c.IsolatedMode || c.ModeEcoleCaisse || modeecole, "SPECIMEN", new string[] { (metierFacture.GetFactureNoFacture().ToString()) }), umessages.Subject, null, true), ".pdf", RepGestionBase.Utilitaire.IMessage.UMessageAttachmentZipMethod.NoZip, null);
+                                umessages.AddAttachment(RepGestionBase.Utilitaire.IMessage.UMessageAttachment.CreateFromFile(customReport.BuildAndRenderToPDF(c, null, null, null, true, c.IsolatedMode || c.ModeEcoleCaisse || modeecole, "SPECIMEN", new string[] { metierFacture.GetFactureNoFacture().ToString() }), umessages.Subject, null, true), ".pdf", RepGestionBase.Utilitaire.IMessage.UMessageAttachmentZipMethod.NoCompression, null);
                                 umessages.Send(c, "{{mag}}");
                             }
                         }

@@ -14,7 +14,6 @@ namespace RepGestionBase.Utilitaire.IMessage
     {
         Auto = 0,
         NoCompression = 1,
-        NoZip = NoCompression,
         Zip = 2
     }
 
