@@ -46,7 +46,7 @@ namespace Ventes
                         appelImpression.NoMembre = metierdebit.MetierCarteClient.GetCarteClientNoMembre();
                     }
                     appelImpression.OnImpression = true;
-                    appelImpression.ApresParentReactive += delegate (object sender2, EventArgs e2)
+                    appelImpression.ApresParentReactive += delegate (object sender, EventArgs e)
                     {
                         if (appelImpression.DialogResult == DialogResult.OK || appelImpression.DialogResult == DialogResult.Yes)
                         {
@@ -154,7 +154,7 @@ namespace Ventes
 
             public OVentesNF525.TicketTypeClosure ticketType;
 
-            internal void OnAppelImpressionClosed(object sender2, EventArgs e2)
+            internal void OnAppelImpressionClosed(object sender, EventArgs e)
             {
                 if (appelImpression.DialogResult == DialogResult.OK || appelImpression.DialogResult == DialogResult.Yes)
                 {
@@ -296,7 +296,7 @@ namespace Ventes
         {
             public VForm Window;
 
-            public ModifGestionService impressionservice;
+            public ModifGestionService gestionService;
 
             public OVentesNF525.TicketServiceClosure ticketService;
 
@@ -304,7 +304,7 @@ namespace Ventes
             {
                 if (Window.DialogResult == DialogResult.OK)
                 {
-                    MetierSuiviService metiersuiviservice = (MetierSuiviService)impressionservice.Metier;
+                    MetierSuiviService metiersuiviservice = (MetierSuiviService)gestionService.Metier;
                     int nombredecopy = ticketService.metierticketservice.InfoService.NombreDeCopy;
                     AutoResetEvent[] autoEvents = new AutoResetEvent[] { new AutoResetEvent(false) };
                     int u;
@@ -365,17 +365,17 @@ namespace Ventes
                         }
                         if (c.UserParams.GetBool("ParamsSiliconSaladUse"))
                         {
-                            List<string> list = new List<string>();
+                            List<string> codes = new List<string>();
                             foreach (MetierBon bonRetour in ticketPrint.printContext.metierdebit.GetBonRetour())
                             {
                                 lock (ticketPrint._MutexEdition)
                                 {
-                                    list.Add(bonRetour.GetBonCode());
+                                    codes.Add(bonRetour.GetBonCode());
                                 }
                             }
                             try
                             {
-                                new SiliconSaladApi(c.UserParams.GetString("ParamsSiliconSaladAdresseServeur"), c.UserParams.GetString("ParamSiliconSaladLogin"), c.UserParams.GetString("ParamSiliconSaladPW")).Customers(list.ToArray());
+                                new SiliconSaladApi(c.UserParams.GetString("ParamsSiliconSaladAdresseServeur"), c.UserParams.GetString("ParamSiliconSaladLogin"), c.UserParams.GetString("ParamSiliconSaladPW")).Customers(codes.ToArray());
                             }
                             catch (Exception ex)
                             {
@@ -520,12 +520,12 @@ namespace Ventes
                             foreach (CustomReport customReport in reports)
                             {
                                 CustomReportFormater fc = new CustomReportFormater(c.IsolatedMode || c.ModeEcoleCaisse || modeecole, "SPECIMEN");
-                                UMessage umessages = new UMessage();
-                                umessages.BigBody = c.UserParams.LocalComportement.OptionVente.ParamsMessageFacturePDF;
-                                umessages.Subject = LoadResources.LoadPack.StringFormat("Votre Facture de {1} du {0:d}", this.ticketDevice.ticketPrint.printContext.metierdebit.MetierJourneeVente.GetEntVteDateVte(), this.ticketDevice.ticketPrint.printContext.metierdebit.MetierJourneeVente.GetNomMagasin());
-                                umessages.AddRecipient(this.ticketDevice.ticketPrint.printContext.email);
-                                umessages.AddAttachment(RepGestionBase.Utilitaire.IMessage.UMessageAttachment.CreateFromFile(customReport.BuildAndRenderToPDF(c, null, null, null, true, c.IsolatedMode || c.ModeEcoleCaisse || modeecole, "SPECIMEN", new string[] { metierFacture.GetFactureNoFacture().ToString() }), umessages.Subject, null, true), ".pdf", RepGestionBase.Utilitaire.IMessage.UMessageAttachmentZipMethod.NoCompression, null);
-                                umessages.Send(c, "{{mag}}");
+                                UMessage message = new UMessage();
+                                message.BigBody = c.UserParams.LocalComportement.OptionVente.ParamsMessageFacturePDF;
+                                message.Subject = LoadResources.LoadPack.StringFormat("Votre Facture de {1} du {0:d}", this.ticketDevice.ticketPrint.printContext.metierdebit.MetierJourneeVente.GetEntVteDateVte(), this.ticketDevice.ticketPrint.printContext.metierdebit.MetierJourneeVente.GetNomMagasin());
+                                message.AddRecipient(this.ticketDevice.ticketPrint.printContext.email);
+                                message.AddAttachment(RepGestionBase.Utilitaire.IMessage.UMessageAttachment.CreateFromFile(customReport.BuildAndRenderToPDF(c, null, null, null, true, c.IsolatedMode || c.ModeEcoleCaisse || modeecole, "SPECIMEN", new string[] { metierFacture.GetFactureNoFacture().ToString() }), message.Subject, null, true), ".pdf", RepGestionBase.Utilitaire.IMessage.UMessageAttachmentZipMethod.NoCompression, null);
+                                message.Send(c, "{{mag}}");
                             }
                         }
                     }
@@ -545,7 +545,7 @@ namespace Ventes
 
             internal void Run()
             {
-                this.owner._Run(this.Form, this.Liste);
+                this.owner.GenereListe(this.Form, this.Liste);
             }
 
             internal void CloseForm()
@@ -629,7 +629,7 @@ namespace Ventes
 
             public OVentesNF525.ReservationClosure reservation;
 
-            internal void OnAcompteClosed(object sender2, System.EventArgs e2)
+            internal void OnAcompteClosed(object sender, System.EventArgs e)
             {
                 if (this.gar.DialogResult == System.Windows.Forms.DialogResult.OK)
                 {

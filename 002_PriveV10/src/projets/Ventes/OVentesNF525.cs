@@ -196,7 +196,7 @@ namespace Ventes
                 {
                     _TicketService = new TicketServiceClosure { metierticketservice = ticket, ticketPrint = Impression(debit, debit, "", false) };
                     var modif = new ModifGestionService(_TicketService.metierticketservice);
-                    modif.ApresParentReactive += new SuiviServiceClosure { Window = modif, impressionservice = modif, ticketService = _TicketService }.OnSuiviServiceClosed;
+                    modif.ApresParentReactive += new SuiviServiceClosure { Window = modif, gestionService = modif, ticketService = _TicketService }.OnSuiviServiceClosed;
                     modif.ShowOwned(_FenetreVente.GetForm());
                 });
             };
@@ -225,7 +225,7 @@ namespace Ventes
             liste.ShowOwned(_FenetreVente.GetForm());
         }
 
-        private void _Run(Form form, Listes.ListeAvecBouton liste)
+        private void GenereListe(Form form, Listes.ListeAvecBouton liste)
         {
             form.Cursor = Cursors.WaitCursor;
             liste.GeneListe();
