@@ -74,7 +74,7 @@ namespace Ventes
         /// </summary>
         public void FinVente()
         {
-            var fin = new bg { ng = this, metierdebit = _MetierDebit, metierdebitold = _MetierDebit, url = "" };
+            var fin = new FinVenteClosure { owner = this, metierdebit = _MetierDebit, metierdebitold = _MetierDebit, url = "" };
             SGBDM.Action(_FenetreVente.GetForm(), c => fin.metierdebit.Sauvegarde(c, true), fin.PrintTicketOrAskEmail);
         }
 
@@ -83,8 +83,8 @@ namespace Ventes
         /// </summary>
         public void FinImpressionTicket(MetierDebit debit, MetierDebit debitOld, bool isClone, ref string url, string email, bool forcePhysique = false)
         {
-            var ticketDevice = new TicketDeviceClosure { autoEvents3 = new[] { new AutoResetEvent(false) }, ticketPrint = Impression(debit, debitOld, email, forcePhysique) };
-            Lance(ticketDevice.PrintTicketAndBande, ticketDevice.autoEvents3);
+            var ticketDevice = new TicketDeviceClosure { autoEvents = new[] { new AutoResetEvent(false) }, ticketPrint = Impression(debit, debitOld, email, forcePhysique) };
+            Lance(ticketDevice.PrintTicketAndBande, ticketDevice.autoEvents);
             foreach (MetierDebit.ModReg modreg in debit.GetModRegs())
             {
                 var modRegState = new ModRegClosure { modreg = modreg, ticketDevice = ticketDevice };
@@ -96,14 +96,14 @@ namespace Ventes
                 }
                 else if (modreg.TypeReg == "CB")
                 {
-                    var bonCd = new BonCdClosure { autoEvents2 = new[] { new AutoResetEvent(false) }, modRegState = modRegState };
-                    Lance(bonCd.PrintBonCD, bonCd.autoEvents2);
+                    var bonCd = new BonCdClosure { autoEvents = new[] { new AutoResetEvent(false) }, modRegState = modRegState };
+                    Lance(bonCd.PrintBonCD, bonCd.autoEvents);
                 }
             }
             if (ticketDevice.ticketPrint.listCpCarte.Count > 0)
             {
-                var cartes = new CartePrePayerClosure { autoEvents2 = new[] { new AutoResetEvent(false) }, ticketDevice = ticketDevice };
-                Lance(cartes.PrintCartesPrePayer, cartes.autoEvents2);
+                var cartes = new CartePrePayerClosure { autoEvents = new[] { new AutoResetEvent(false) }, ticketDevice = ticketDevice };
+                Lance(cartes.PrintCartesPrePayer, cartes.autoEvents);
             }
             _DernierDebit = debit;
             if (!isClone)
@@ -155,9 +155,9 @@ namespace Ventes
         /// </summary>
         public void EnvoiFacture(string email)
         {
-            var factureMail = new FactureMailClosure { autoEvents2 = new[] { new AutoResetEvent(false) },
+            var factureMail = new FactureMailClosure { autoEvents = new[] { new AutoResetEvent(false) },
                 ticketDevice = new TicketDeviceClosure { ticketPrint = Impression(_DernierDebit ?? _MetierDebit, _DernierDebit ?? _MetierDebit, email, false) } };
-            Lance(factureMail.SendFactureMail, factureMail.autoEvents2);
+            Lance(factureMail.SendFactureMail, factureMail.autoEvents);
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace Ventes
                 {
                     _TicketService = new TicketServiceClosure { metierticketservice = ticket, ticketPrint = Impression(debit, debit, "", false) };
                     var modif = new ModifGestionService(_TicketService.metierticketservice);
-                    modif.ApresParentReactive += new SuiviServiceClosure { Window = modif, impressionservice = modif, ticketService = _TicketService }.OnSuiviServiceClosed;
+                    modif.ApresParentReactive += new SuiviServiceClosure { Window = modif, gestionService = modif, ticketService = _TicketService }.OnSuiviServiceClosed;
                     modif.ShowOwned(_FenetreVente.GetForm());
                 });
             };
@@ -225,33 +225,33 @@ namespace Ventes
             liste.ShowOwned(_FenetreVente.GetForm());
         }
 
-        private void _Run(Form form, Listes.ListeAvecBouton liste)
+        private void GenereListe(Form form, Listes.ListeAvecBouton liste)
         {
             form.Cursor = Cursors.WaitCursor;
             liste.GeneListe();
             form.Cursor = Cursors.Default;
         }
 
-        private sealed partial class bg
+        private sealed partial class FinVenteClosure
         {
             public MetierDebit metierdebit;
             public MetierDebit metierdebitold;
             public bool isclone;
             public string url;
-            public OVentesNF525 ng;
+            public OVentesNF525 owner;
         }
 
-        private sealed partial class cm
+        private sealed partial class AcompteReglementClosure
         {
             /// <summary>
             /// Acompte pris sur la commande rappelée
             /// </summary>
-            internal void sf(ContexteFrontEnd c)
+            internal void SaveAcompte(ContexteFrontEnd c)
             {
                 MetierCdeClient.SetCdeCliAcompte(c, acompte.no_entcdecli, -modreg.Rg);
             }
 
-            internal void sg(Traitment t)
+            internal void OnAcompteSaved(Traitment t)
             {
                 acompte.reservation.owner.AfficheDebit();
             }

@@ -27,12 +27,12 @@ namespace Ventes
         #region Closures
 
         #region Closure 1
-        private sealed partial class bg
+        private sealed partial class FinVenteClosure
         {
             internal void PrintTicketOrAskEmail(DesignProgress.Traitment t)
             {
                 int typedeImpressionTicket = 0;
-                if (Parametre.CurrentUser.Params.LocalComportement.OptionsTicketMail && !metierdebit.GetLigVteExterieur() && ng._FenetreVente.Ticket != 0)
+                if (Parametre.CurrentUser.Params.LocalComportement.OptionsTicketMail && !metierdebit.GetLigVteExterieur() && owner._FenetreVente.Ticket != 0)
                 {
                     // envoi par mail
                     // ouverture d'une fenetre permettant de prendre l'adresse email
@@ -46,7 +46,7 @@ namespace Ventes
                         appelImpression.NoMembre = metierdebit.MetierCarteClient.GetCarteClientNoMembre();
                     }
                     appelImpression.OnImpression = true;
-                    appelImpression.ApresParentReactive += delegate (object sender2, EventArgs e2)
+                    appelImpression.ApresParentReactive += delegate (object sender, EventArgs e)
                     {
                         if (appelImpression.DialogResult == DialogResult.OK || appelImpression.DialogResult == DialogResult.Yes)
                         {
@@ -55,25 +55,25 @@ namespace Ventes
                             {
                                 typedeImpressionTicket = 1;
                             }
-                            ng.FinImpressionTicket(metierdebit, metierdebitold, isclone, ref url, appelImpression.Email, appelImpression.DialogResult == DialogResult.Yes);
-                            SGBDM.Action(ng._FenetreVente.GetForm(), new TicketTypeClosure { typedeImpressionTicket = typedeImpressionTicket, printTicket = this }.PrintClientDocument);
+                            owner.FinImpressionTicket(metierdebit, metierdebitold, isclone, ref url, appelImpression.Email, appelImpression.DialogResult == DialogResult.Yes);
+                            SGBDM.Action(owner._FenetreVente.GetForm(), new TicketTypeClosure { typedeImpressionTicket = typedeImpressionTicket, printTicket = this }.PrintClientDocument);
                         }
                         else
                         {
                             if (metierdebit.IsOpenTiroir())
                             {
-                                SGBDM.Action(ng._FenetreVente.GetForm(), delegate (LienSGBDM.ContexteFrontEnd c)
+                                SGBDM.Action(owner._FenetreVente.GetForm(), delegate (LienSGBDM.ContexteFrontEnd c)
                                 {
                                     ParamIDirect.OptionIDirect.PortTiroir.OpenTiroir(c);
                                 });
                             }
-                            if (ng._MetierDebit != null)
+                            if (owner._MetierDebit != null)
                             {
-                                long? lvnonetva = ng._MetierDebit.GetLigVteNoLigVte();
-                                if (lvnonetva != null)
+                                long? noLigVte = owner._MetierDebit.GetLigVteNoLigVte();
+                                if (noLigVte != null)
                                 {
-                                    ng.InitNewDebit(null, null, false, "", null);
-                                    ng.AfficheDebit();
+                                    owner.InitNewDebit(null, null, false, "", null);
+                                    owner.AfficheDebit();
                                 }
                             }
                         }
@@ -82,13 +82,13 @@ namespace Ventes
                             System.Diagnostics.Process.Start(url);
                         }
                     };
-                    appelImpression.ShowOwned(ng._FenetreVente.GetForm());
+                    appelImpression.ShowOwned(owner._FenetreVente.GetForm());
                 }
                 else
                 {
                     // impression normal
                     typedeImpressionTicket = 1;
-                    ng.FinImpressionTicket(metierdebit, metierdebitold, isclone, ref url, "");
+                    owner.FinImpressionTicket(metierdebit, metierdebitold, isclone, ref url, "");
                     if (url != "" && Parametre.CurrentUser.Params.GetBool("ParamsSolPayOpen"))
                     {
                         System.Diagnostics.Process.Start(url);
@@ -96,7 +96,7 @@ namespace Ventes
                 }
                 if (typedeImpressionTicket != 0)
                 {
-                    SGBDM.Action(ng._FenetreVente.GetForm(), delegate (LienSGBDM.ContexteFrontEnd c)
+                    SGBDM.Action(owner._FenetreVente.GetForm(), delegate (LienSGBDM.ContexteFrontEnd c)
                     {
                         switch (typedeImpressionTicket)
                         {
@@ -113,13 +113,13 @@ namespace Ventes
 
             internal void ResetDebit()
             {
-                if (ng._MetierDebit != null)
+                if (owner._MetierDebit != null)
                 {
-                    long? lvnonetva = ng._MetierDebit.GetLigVteNoLigVte();
-                    if (lvnonetva != null)
+                    long? noLigVte = owner._MetierDebit.GetLigVteNoLigVte();
+                    if (noLigVte != null)
                     {
-                        ng.InitNewDebit(null, null, false, "", null);
-                        ng.AfficheDebit();
+                        owner.InitNewDebit(null, null, false, "", null);
+                        owner.AfficheDebit();
                     }
                 }
             }
@@ -130,7 +130,7 @@ namespace Ventes
         private sealed class TicketTypeClosure
         {
             public int typedeImpressionTicket;
-            public OVentesNF525.bg printTicket;
+            public OVentesNF525.FinVenteClosure printTicket;
 
             internal void PrintClientDocument(LienSGBDM.ContexteFrontEnd c)
             {
@@ -154,7 +154,7 @@ namespace Ventes
 
             public OVentesNF525.TicketTypeClosure ticketType;
 
-            internal void OnAppelImpressionClosed(object sender2, EventArgs e2)
+            internal void OnAppelImpressionClosed(object sender, EventArgs e)
             {
                 if (appelImpression.DialogResult == DialogResult.OK || appelImpression.DialogResult == DialogResult.Yes)
                 {
@@ -163,24 +163,24 @@ namespace Ventes
                     {
                         ticketType.typedeImpressionTicket = 1;
                     }
-                    ticketType.printTicket.ng.FinImpressionTicket(ticketType.printTicket.metierdebit, ticketType.printTicket.metierdebitold, ticketType.printTicket.isclone, ref ticketType.printTicket.url, appelImpression.Email, appelImpression.DialogResult == DialogResult.Yes);
+                    ticketType.printTicket.owner.FinImpressionTicket(ticketType.printTicket.metierdebit, ticketType.printTicket.metierdebitold, ticketType.printTicket.isclone, ref ticketType.printTicket.url, appelImpression.Email, appelImpression.DialogResult == DialogResult.Yes);
                 }
                 else
                 {
                     if (ticketType.printTicket.metierdebit.IsOpenTiroir())
                     {
-                        SGBDM.Action(ticketType.printTicket.ng._FenetreVente.GetForm(), delegate (LienSGBDM.ContexteFrontEnd c)
+                        SGBDM.Action(ticketType.printTicket.owner._FenetreVente.GetForm(), delegate (LienSGBDM.ContexteFrontEnd c)
                         {
                             ParamIDirect.OptionIDirect.PortTiroir.OpenTiroir(c);
                         });
                     }
-                    if (ticketType.printTicket.ng._MetierDebit != null)
+                    if (ticketType.printTicket.owner._MetierDebit != null)
                     {
-                        long? lvnonetva = ticketType.printTicket.ng._MetierDebit.GetLigVteNoLigVte();
-                        if (lvnonetva != null)
+                        long? noLigVte = ticketType.printTicket.owner._MetierDebit.GetLigVteNoLigVte();
+                        if (noLigVte != null)
                         {
-                            ticketType.printTicket.ng.InitNewDebit(null, null, false, "", null);
-                            ticketType.printTicket.ng.AfficheDebit();
+                            ticketType.printTicket.owner.InitNewDebit(null, null, false, "", null);
+                            ticketType.printTicket.owner.AfficheDebit();
                         }
                     }
                 }
@@ -203,7 +203,7 @@ namespace Ventes
 
             internal IPrintableFormater BuildFactureFormater(ContexteMetier ctx)
             {
-                MetierFacture metierFacture = MetierFacture.CreateOrFacture(ctx, (this.metierdebit.GetLigVteNoLigVte().Value.ToString()), true, null, null, null, null, null, null, null, null, null, null, null, null);
+                MetierFacture metierFacture = MetierFacture.CreateOrFacture(ctx, this.metierdebit.GetLigVteNoLigVte().Value.ToString(), true, null, null, null, null, null, null, null, null, null, null, null, null);
                 if (metierFacture != null)
                 {
                     bool last = false;
@@ -281,7 +281,7 @@ namespace Ventes
                     {
                         ParamIDirect.OptionIDirect.PortTicket.TicketService(c, ticketService.metierticketservice, ticketService.ticketPrint.printContext.email, ticketService.ticketPrint.printContext.metierdebit, message, dateprevisionnel, u, null, ticketService.ticketPrint.printContext.forcePhysique);
                     }
-                    if ((impressionservice.GetDuplicata()))
+                    if (impressionservice.GetDuplicata())
                     {
                         ParamIDirect.OptionIDirect.PortTicket.TicketService(c, ticketService.metierticketservice, ticketService.ticketPrint.printContext.email, ticketService.ticketPrint.printContext.metierdebit, message, dateprevisionnel, 2, null, ticketService.ticketPrint.printContext.forcePhysique);
                     }
@@ -296,7 +296,7 @@ namespace Ventes
         {
             public VForm Window;
 
-            public ModifGestionService impressionservice;
+            public ModifGestionService gestionService;
 
             public OVentesNF525.TicketServiceClosure ticketService;
 
@@ -304,7 +304,7 @@ namespace Ventes
             {
                 if (Window.DialogResult == DialogResult.OK)
                 {
-                    MetierSuiviService metiersuiviservice = (MetierSuiviService)impressionservice.Metier;
+                    MetierSuiviService metiersuiviservice = (MetierSuiviService)gestionService.Metier;
                     int nombredecopy = ticketService.metierticketservice.InfoService.NombreDeCopy;
                     AutoResetEvent[] autoEvents = new AutoResetEvent[] { new AutoResetEvent(false) };
                     int u;
@@ -315,12 +315,11 @@ namespace Ventes
                             autoEvents[0].Set();
                             for (u = 1; u <= nombredecopy; u++)
                             {
-                                ParamIDirect.OptionIDirect.PortTicket.TicketService(c, ticketService.metierticketservice, ticketService.ticketPrint.printContext.email, ticketService.ticketPrint.printContext.metierdebit, metiersuiviservice.GetTSSuivieNoteClients(), null, u, new long?(metiersuiviservice.GetTSSuivieNoTSSuivis()), ticketService.ticketPrint.printContext.forcePhysique);
+                                ParamIDirect.OptionIDirect.PortTicket.TicketService(c, ticketService.metierticketservice, ticketService.ticketPrint.printContext.email, ticketService.ticketPrint.printContext.metierdebit, metiersuiviservice.GetTSSuivieNoteClients(), null, u, metiersuiviservice.GetTSSuivieNoTSSuivis(), ticketService.ticketPrint.printContext.forcePhysique);
                             }
                         }
                     });
-                    WaitHandle[] waitHandle = autoEvents;
-                    WaitHandle.WaitAll(waitHandle, 60000, true);
+                    WaitHandle.WaitAll(autoEvents, 60000, true);
                 }
             }
         }
@@ -329,7 +328,7 @@ namespace Ventes
         #region Closure 10
         private sealed class TicketDeviceClosure
         {
-            public AutoResetEvent[] autoEvents3;
+            public AutoResetEvent[] autoEvents;
 
             public OVentesNF525.TicketPrintClosure ticketPrint;
 
@@ -366,21 +365,21 @@ namespace Ventes
                         }
                         if (c.UserParams.GetBool("ParamsSiliconSaladUse"))
                         {
-                            List<string> list = new List<string>();
-                            foreach (MetierBon metierBon2 in ticketPrint.printContext.metierdebit.GetBonRetour())
+                            List<string> codes = new List<string>();
+                            foreach (MetierBon bonRetour in ticketPrint.printContext.metierdebit.GetBonRetour())
                             {
                                 lock (ticketPrint._MutexEdition)
                                 {
-                                    list.Add(metierBon2.GetBonCode());
+                                    codes.Add(bonRetour.GetBonCode());
                                 }
                             }
                             try
                             {
-                                new SiliconSaladApi(c.UserParams.GetString("ParamsSiliconSaladAdresseServeur"), c.UserParams.GetString("ParamSiliconSaladLogin"), c.UserParams.GetString("ParamSiliconSaladPW")).Customers(list.ToArray());
+                                new SiliconSaladApi(c.UserParams.GetString("ParamsSiliconSaladAdresseServeur"), c.UserParams.GetString("ParamSiliconSaladLogin"), c.UserParams.GetString("ParamSiliconSaladPW")).Customers(codes.ToArray());
                             }
                             catch (Exception ex)
                             {
-                                c.Logs.Warning("erreur Silicon Salad " + ex.ToString(), Array.Empty<object>());
+                                c.Logs.Warning("erreur Silicon Salad " + ex.ToString());
                             }
                         }
                         foreach (MetierDebit.DetVte detVte in ticketPrint.printContext.metierdebitold.GetDetVtes())
@@ -423,7 +422,7 @@ namespace Ventes
                 }
                 finally
                 {
-                    this.autoEvents3[0].Set();
+                    this.autoEvents[0].Set();
                 }
             }
         }
@@ -461,7 +460,7 @@ namespace Ventes
         #region Closure 13
         private sealed class BonCdClosure
         {
-            public AutoResetEvent[] autoEvents2;
+            public AutoResetEvent[] autoEvents;
 
             public OVentesNF525.ModRegClosure modRegState;
 
@@ -469,7 +468,7 @@ namespace Ventes
             {
                 lock (modRegState.ticketDevice.ticketPrint._MutexEdition)
                 {
-                    autoEvents2[0].Set();
+                    autoEvents[0].Set();
                     ParamIDirect.OptionIDirect.PortTicket.PrintBonCD(c, modRegState.modreg);
                 }
             }
@@ -479,7 +478,7 @@ namespace Ventes
         #region Closure 14
         private sealed class CartePrePayerClosure
         {
-            public AutoResetEvent[] autoEvents2;
+            public AutoResetEvent[] autoEvents;
 
             public OVentesNF525.TicketDeviceClosure ticketDevice;
 
@@ -487,10 +486,10 @@ namespace Ventes
             {
                 lock (ticketDevice.ticketPrint._MutexEdition)
                 {
-                    autoEvents2[0].Set();
+                    autoEvents[0].Set();
                     foreach (long cpid in ticketDevice.ticketPrint.listCpCarte)
                     {
-                        MetierCPCarte cpCarte = MetierCPCarte.LoadFromCPCarte(c, Convert.ToInt64(cpid));
+                        MetierCPCarte cpCarte = MetierCPCarte.LoadFromCPCarte(c, cpid);
                         ParamIDirect.OptionIDirect.PortTicket.TicketCartePrePayer(c, cpCarte, ticketDevice.ticketPrint.printContext.email, ticketDevice.ticketPrint.printContext.metierdebit, ticketDevice.ticketPrint.printContext.forcePhysique);
                     }
                 }
@@ -501,7 +500,7 @@ namespace Ventes
         #region Closure 15
         private sealed class FactureMailClosure
         {
-            public AutoResetEvent[] autoEvents2;
+            public AutoResetEvent[] autoEvents;
 
             public bool modeecole;
 
@@ -511,8 +510,8 @@ namespace Ventes
             {
                 lock (ticketDevice.ticketPrint._MutexEdition)
                 {
-                    autoEvents2[0].Set();
-                    MetierFacture metierFacture = MetierFacture.CreateOrFacture(c, (this.ticketDevice.ticketPrint.printContext.metierdebit.GetLigVteNoLigVte().Value.ToString()), true, null, null, null, null, null, null, null, null, null, null, null, null);
+                    autoEvents[0].Set();
+                    MetierFacture metierFacture = MetierFacture.CreateOrFacture(c, this.ticketDevice.ticketPrint.printContext.metierdebit.GetLigVteNoLigVte().Value.ToString(), true, null, null, null, null, null, null, null, null, null, null, null, null);
                     if (metierFacture != null)
                     {
                         CustomReport[] reports = MetierFacture.GetFacturesReports(c, new string[] { metierFacture.GetFactureNoFacture().ToString() }, ref modeecole, "Demande automatique", null);
@@ -521,12 +520,12 @@ namespace Ventes
                             foreach (CustomReport customReport in reports)
                             {
                                 CustomReportFormater fc = new CustomReportFormater(c.IsolatedMode || c.ModeEcoleCaisse || modeecole, "SPECIMEN");
-                                UMessage umessages = new UMessage();
-                                umessages.BigBody = c.UserParams.LocalComportement.OptionVente.ParamsMessageFacturePDF;
-                                umessages.Subject = LoadResources.LoadPack.StringFormat("Votre Facture de {1} du {0:d}", this.ticketDevice.ticketPrint.printContext.metierdebit.MetierJourneeVente.GetEntVteDateVte(), this.ticketDevice.ticketPrint.printContext.metierdebit.MetierJourneeVente.GetNomMagasin());
-                                umessages.AddRecipient(this.ticketDevice.ticketPrint.printContext.email);
-                                umessages.AddAttachment(RepGestionBase.Utilitaire.IMessage.UMessageAttachment.CreateFromFile(customReport.BuildAndRenderToPDF(c, null, null, null, true, c.IsolatedMode || c.ModeEcoleCaisse || modeecole, "SPECIMEN", new string[] { (metierFacture.GetFactureNoFacture().ToString()) }), umessages.Subject, null, true), ".pdf", RepGestionBase.Utilitaire.IMessage.UMessageAttachmentZipMethod.NoZip, null);
-                                umessages.Send(c, "{{mag}}");
+                                UMessage message = new UMessage();
+                                message.BigBody = c.UserParams.LocalComportement.OptionVente.ParamsMessageFacturePDF;
+                                message.Subject = LoadResources.LoadPack.StringFormat("Votre Facture de {1} du {0:d}", this.ticketDevice.ticketPrint.printContext.metierdebit.MetierJourneeVente.GetEntVteDateVte(), this.ticketDevice.ticketPrint.printContext.metierdebit.MetierJourneeVente.GetNomMagasin());
+                                message.AddRecipient(this.ticketDevice.ticketPrint.printContext.email);
+                                message.AddAttachment(RepGestionBase.Utilitaire.IMessage.UMessageAttachment.CreateFromFile(customReport.BuildAndRenderToPDF(c, null, null, null, true, c.IsolatedMode || c.ModeEcoleCaisse || modeecole, "SPECIMEN", new string[] { metierFacture.GetFactureNoFacture().ToString() }), message.Subject, null, true), ".pdf", RepGestionBase.Utilitaire.IMessage.UMessageAttachmentZipMethod.NoCompression, null);
+                                message.Send(c, "{{mag}}");
                             }
                         }
                     }
@@ -546,7 +545,7 @@ namespace Ventes
 
             internal void Run()
             {
-                this.owner._Run(this.Form, this.Liste);
+                this.owner.GenereListe(this.Form, this.Liste);
             }
 
             internal void CloseForm()
@@ -630,11 +629,11 @@ namespace Ventes
 
             public OVentesNF525.ReservationClosure reservation;
 
-            internal void OnAcompteClosed(object sender2, System.EventArgs e2)
+            internal void OnAcompteClosed(object sender, System.EventArgs e)
             {
                 if (this.gar.DialogResult == System.Windows.Forms.DialogResult.OK)
                 {
-                    cm acompteReglement = new cm();
+                    AcompteReglementClosure acompteReglement = new AcompteReglementClosure();
                     acompteReglement.acompte = this;
                     decimal montant = Math.Round(this.total * this.gar.P100 / 100);
                     if (montant > this.total)
@@ -652,14 +651,14 @@ namespace Ventes
                         acompteReglement.modreg = this.reservation.owner._MetierDebit.AddModReg("era", -montant, null, null, null);
                     }
 
-                    LienSGBDM.SGBDM.Action(this.reservation.owner._FenetreVente.GetForm(), acompteReglement.sf, acompteReglement.sg, null, "");
+                    LienSGBDM.SGBDM.Action(this.reservation.owner._FenetreVente.GetForm(), acompteReglement.SaveAcompte, acompteReglement.OnAcompteSaved, null, "");
                 }
             }
         }
         #endregion
 
         #region Closure 20
-        private sealed partial class cm
+        private sealed partial class AcompteReglementClosure
         {
             public MetierDebit.ModReg modreg;
 
