@@ -542,12 +542,12 @@ public void Debug(string logTxt)
             {
                 if (LastDo.Depth > 0)
                 {
-                    var t = LastDo.Stack[LastDo.Depth - 1];
-                    if (t != null)
+                    var process = LastDo.Stack[LastDo.Depth - 1];
+                    if (process != null)
                     {
-                        var prevStep = new ULogStep(t.Step, t.StepArgs);
-                        t.Step = step;
-                        t.StepArgs = null;
+                        var prevStep = new ULogStep(process.Step, process.StepArgs);
+                        process.Step = step;
+                        process.StepArgs = null;
                         return prevStep;
                     }
                 }
@@ -572,12 +572,12 @@ public void Debug(string logTxt)
             {
                 if (LastDo.Depth > 0)
                 {
-                    var t = LastDo.Stack[LastDo.Depth - 1];
-                    if (t != null)
+                    var process = LastDo.Stack[LastDo.Depth - 1];
+                    if (process != null)
                     {
-                        var prevStep = new ULogStep(t.Step, t.StepArgs);
-                        t.Step = step;
-                        t.StepArgs = arg;
+                        var prevStep = new ULogStep(process.Step, process.StepArgs);
+                        process.Step = step;
+                        process.StepArgs = arg;
                         return prevStep;
                     }
                 }
@@ -601,12 +601,12 @@ public void Debug(string logTxt)
             {
                 if (LastDo.Depth > 0)
                 {
-                    var t = LastDo.Stack[LastDo.Depth - 1];
-                    if (t != null)
+                    var process = LastDo.Stack[LastDo.Depth - 1];
+                    if (process != null)
                     {
-                        var prevStep = new ULogStep(t.Step, t.StepArgs);
-                        t.Step = step;
-                        t.StepArgs = new object[] { arg1, arg2 };
+                        var prevStep = new ULogStep(process.Step, process.StepArgs);
+                        process.Step = step;
+                        process.StepArgs = new object[] { arg1, arg2 };
                         return prevStep;
                     }
                 }
@@ -630,11 +630,11 @@ public void Debug(string logTxt)
             {
                 if (LastDo.Depth > 0)
                 {
-                    var t = LastDo.Stack[LastDo.Depth - 1];
-                    if (t != null)
+                    var process = LastDo.Stack[LastDo.Depth - 1];
+                    if (process != null)
                     {
-                        t.Step = step;
-                        t.StepArgs = args;
+                        process.Step = step;
+                        process.StepArgs = args;
                     }
                 }
             }
