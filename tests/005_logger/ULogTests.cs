@@ -54,8 +54,8 @@ namespace Tests.Logger
             {
                 var inner = log.Do("Article {0}", 7);
                 log.DoStep("{0}/{1}", 1, 3);
-                Assert.Equal("Article {0}", log.TimeSinceLastDo().Name);
-                Assert.Equal("{0}/{1}", log.TimeSinceLastDo().Step);
+                Assert.Equal("Article {0}", log.CurrentProcess().Name);
+                Assert.Equal("{0}/{1}", log.CurrentProcess().Step);
                 Assert.Same(log, ULog.ThreadLog);
 
                 stack = ULog.DrainProcesses().Single(s => s.ThreadId == System.Threading.Thread.CurrentThread.ManagedThreadId);
@@ -63,10 +63,10 @@ namespace Tests.Logger
                 inner.Dispose();
                 inner.Dispose();
                 Assert.Equal(1, stack.Depth);
-                Assert.Equal("Envoi ({0:F0}ko)", log.TimeSinceLastDo().Name);
+                Assert.Equal("Envoi ({0:F0}ko)", log.CurrentProcess().Name);
             }
             Assert.Equal(0, stack.Depth);
-            Assert.Null(log.TimeSinceLastDo());
+            Assert.Null(log.CurrentProcess());
         }
 
         [Fact]

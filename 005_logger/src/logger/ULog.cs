@@ -511,7 +511,7 @@ public void Debug(string logTxt)
             _CtxId = LogSystem.SystemCtxId + generalId;
         }
 
-        public LogProcess TimeSinceLastDo()
+        public LogProcess CurrentProcess()
         {
             var threadId = Thread.CurrentThread.ManagedThreadId;
             var LastDo = _LogProcessStackCache;
