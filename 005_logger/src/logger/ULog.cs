@@ -55,10 +55,10 @@ namespace logger
             get
             {
                 var threadId = Thread.CurrentThread.ManagedThreadId;
-                    LogProcessStack LastDo = _ProcessInfos.GetOrAdd(threadId, key =>
-                    {
-                        return new LogProcessStack(key);
-                    });
+                LogProcessStack LastDo = _ProcessInfos.GetOrAdd(threadId, key =>
+                {
+                    return new LogProcessStack(key);
+                });
                 return LastDo.LastLog ?? AppLog;
             }
         }
@@ -291,9 +291,9 @@ namespace logger
         {
             _Counters[(int)logLevel]++;
             LogSystem.RecordLogEntry(logLevel, this, null, exception);
-}
+        }
 
-public void Debug(string logTxt)
+        public void Debug(string logTxt)
         {
             if (LogSystem._DebugMode || _DebugMode)
             {
