@@ -240,12 +240,12 @@ namespace logger
         {
             get
             {
-               int r = 0;
-                foreach(var i in _Counters)
+                int total = 0;
+                foreach(var count in _Counters)
                 {
-                    r += i;
+                    total += count;
                 }
-                return r;
+                return total;
             }
         }
         public LogLevel MaxLogLevel
@@ -422,8 +422,8 @@ namespace logger
             if (typeLog != LogLevel.DEBUG || LogSystem._DebugMode || _DebugMode)
             {
                 _Counters[(int)typeLog]++;
-                if (arg is object[] objArs)
-                    LogSystem.RecordLogEntry(typeLog, this, LoadPack.StringFormat(logTxt ?? "", objArs), null);
+                if (arg is object[] args)
+                    LogSystem.RecordLogEntry(typeLog, this, LoadPack.StringFormat(logTxt ?? "", args), null);
                 else
                     LogSystem.RecordLogEntry(typeLog, this, LoadPack.StringFormat(logTxt ?? "", arg), null);
             }
