@@ -55,10 +55,10 @@ namespace logger
             get
             {
                 var threadId = Thread.CurrentThread.ManagedThreadId;
-                    LogProcessStack LastDo = _ProcessInfos.GetOrAdd(threadId, key =>
-                    {
-                        return new LogProcessStack(key);
-                    });
+                LogProcessStack LastDo = _ProcessInfos.GetOrAdd(threadId, key =>
+                {
+                    return new LogProcessStack(key);
+                });
                 return LastDo.LastLog ?? AppLog;
             }
         }
@@ -240,12 +240,12 @@ namespace logger
         {
             get
             {
-               int r = 0;
-                foreach(var i in _Counters)
+                int total = 0;
+                foreach(var count in _Counters)
                 {
-                    r += i;
+                    total += count;
                 }
-                return r;
+                return total;
             }
         }
         public LogLevel MaxLogLevel
@@ -291,9 +291,9 @@ namespace logger
         {
             _Counters[(int)logLevel]++;
             LogSystem.RecordLogEntry(logLevel, this, null, exception);
-}
+        }
 
-public void Debug(string logTxt)
+        public void Debug(string logTxt)
         {
             if (LogSystem._DebugMode || _DebugMode)
             {
@@ -422,8 +422,8 @@ public void Debug(string logTxt)
             if (typeLog != LogLevel.DEBUG || LogSystem._DebugMode || _DebugMode)
             {
                 _Counters[(int)typeLog]++;
-                if (arg is object[] objArs)
-                    LogSystem.RecordLogEntry(typeLog, this, LoadPack.StringFormat(logTxt ?? "", objArs), null);
+                if (arg is object[] args)
+                    LogSystem.RecordLogEntry(typeLog, this, LoadPack.StringFormat(logTxt ?? "", args), null);
                 else
                     LogSystem.RecordLogEntry(typeLog, this, LoadPack.StringFormat(logTxt ?? "", arg), null);
             }
@@ -511,7 +511,7 @@ public void Debug(string logTxt)
             _CtxId = LogSystem.SystemCtxId + generalId;
         }
 
-        public LogProcess TimeSinceLastDo()
+        public LogProcess CurrentProcess()
         {
             var threadId = Thread.CurrentThread.ManagedThreadId;
             var LastDo = _LogProcessStackCache;
@@ -542,12 +542,12 @@ public void Debug(string logTxt)
             {
                 if (LastDo.Depth > 0)
                 {
-                    var t = LastDo.Stack[LastDo.Depth - 1];
-                    if (t != null)
+                    var process = LastDo.Stack[LastDo.Depth - 1];
+                    if (process != null)
                     {
-                        var prevStep = new ULogStep(t.Step, t.StepArgs);
-                        t.Step = step;
-                        t.StepArgs = null;
+                        var prevStep = new ULogStep(process.Step, process.StepArgs);
+                        process.Step = step;
+                        process.StepArgs = null;
                         return prevStep;
                     }
                 }
@@ -572,12 +572,12 @@ public void Debug(string logTxt)
             {
                 if (LastDo.Depth > 0)
                 {
-                    var t = LastDo.Stack[LastDo.Depth - 1];
-                    if (t != null)
+                    var process = LastDo.Stack[LastDo.Depth - 1];
+                    if (process != null)
                     {
-                        var prevStep = new ULogStep(t.Step, t.StepArgs);
-                        t.Step = step;
-                        t.StepArgs = arg;
+                        var prevStep = new ULogStep(process.Step, process.StepArgs);
+                        process.Step = step;
+                        process.StepArgs = arg;
                         return prevStep;
                     }
                 }
@@ -601,12 +601,12 @@ public void Debug(string logTxt)
             {
                 if (LastDo.Depth > 0)
                 {
-                    var t = LastDo.Stack[LastDo.Depth - 1];
-                    if (t != null)
+                    var process = LastDo.Stack[LastDo.Depth - 1];
+                    if (process != null)
                     {
-                        var prevStep = new ULogStep(t.Step, t.StepArgs);
-                        t.Step = step;
-                        t.StepArgs = new object[] { arg1, arg2 };
+                        var prevStep = new ULogStep(process.Step, process.StepArgs);
+                        process.Step = step;
+                        process.StepArgs = new object[] { arg1, arg2 };
                         return prevStep;
                     }
                 }
@@ -630,11 +630,11 @@ public void Debug(string logTxt)
             {
                 if (LastDo.Depth > 0)
                 {
-                    var t = LastDo.Stack[LastDo.Depth - 1];
-                    if (t != null)
+                    var process = LastDo.Stack[LastDo.Depth - 1];
+                    if (process != null)
                     {
-                        t.Step = step;
-                        t.StepArgs = args;
+                        process.Step = step;
+                        process.StepArgs = args;
                     }
                 }
             }
