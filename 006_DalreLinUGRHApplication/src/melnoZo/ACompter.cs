@@ -90,7 +90,7 @@ namespace melnoZo
                     cp.Heure = donnieCompter.Heure;
                     cp.IdCapteur = donnieCompter.IdCapteur;
                     cp.IdMachine = donnieCompter.IdMachine;
-                    cp.No_Magasin = donnieCompter.Mo_Magasin;
+                    cp.No_Magasin = donnieCompter.No_Magasin;
                     cp.Passage = donnieCompter.Passage;
                     cp.Quarantaine = TypeQuarantaine.Avant;
                     cp.Sens = donnieCompter.Sens;

@@ -27,7 +27,7 @@ namespace melnoZo.GestionCompter
 		public int Passage;
 		public int IdMachine;
 		public int IdCapteur;
-		public long Mo_Magasin;
+		public long No_Magasin;
 		public DateTime Date = DateTime.MinValue;
 		public DateTime Heure = DateTime.MinValue;
 	}

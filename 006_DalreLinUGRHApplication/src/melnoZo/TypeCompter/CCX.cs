@@ -43,7 +43,7 @@ namespace melnoZo.TypeCompter
             //20 outil + NbCapteur * 4
             DonneeCompter df = new DonneeCompter();
             df.IdMachine = _OptionCompter.IdMachine;
-            df.Mo_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
+            df.No_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
             df.IdCapteur = IdCapteur;
             df.Date = new DateTime(2000 + DonneeReception.Substring(5, 2).ToStringHexa(), DonneeReception.Substring(8, 2).ToStringHexa(), DonneeReception.Substring(11, 2).ToStringHexa());
             df.Heure = new DateTime(df.Date.Year, df.Date.Month, df.Date.Day, DonneeReception.Substring(14, 2).ToStringHexa(), DonneeReception.Substring(17, 2).ToStringHexa(), 0);

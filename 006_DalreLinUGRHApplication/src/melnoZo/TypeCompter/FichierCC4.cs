@@ -47,7 +47,7 @@ namespace melnoZo.TypeCompter
 					Compter.Heure = new DateTime(Compter.Date.Year, Compter.Date.Month, Compter.Date.Day, Convert.ToInt32(hour.Substring(0,2)), Convert.ToInt32(hour.Substring(3,2)), 0, 0);
 					Compter.IdCapteur = i;
 					Compter.IdMachine = _OptionCompter.IdMachine;
-					Compter.Mo_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
+					Compter.No_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
 					Compter.Passage = Convert.ToInt32(Compters[i]);
 					if(_OptionCompter.OptionsCapteurs.Count > i)
 						Compter.Sens = _OptionCompter.OptionsCapteurs[i].Sens;
@@ -121,7 +121,7 @@ namespace melnoZo.TypeCompter
 					Compter.Heure = new DateTime(Compter.Date.Year, Compter.Date.Month, Compter.Date.Day, Convert.ToInt32(hour.Substring(0,2)), Convert.ToInt32(hour.Substring(3,2)), 0, 0);
 					Compter.IdCapteur = i;
 					Compter.IdMachine = _OptionCompter.IdMachine;
-					Compter.Mo_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
+					Compter.No_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
 					Compter.Passage = Convert.ToInt32(Compters[i]);
 					Compter.Sens = norteRo.Metier.MetierCompteurPassage.TSens.Entree_Sortie;
 					lsCompter.Add(Compter);

@@ -29,7 +29,7 @@ namespace melnoZo.TypeCompter
 				Compter.Heure = new DateTime(Compter.Date.Year, Compter.Date.Month, Compter.Date.Day, Convert.ToInt32(hour.Substring(0,2)), Convert.ToInt32(hour.Substring(3,2)), 0, 0);
 				Compter.IdCapteur = Convert.ToInt32(lineSplit[0]);
 				Compter.IdMachine = _OptionCompter.IdMachine;
-				Compter.Mo_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
+				Compter.No_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
 				Compter.Passage = Convert.ToInt32(value);
 				if(_OptionCompter.OptionsCapteurs.Count > 0)
 					Compter.Sens = _OptionCompter.OptionsCapteurs[0].Sens;

@@ -22,7 +22,7 @@ namespace melnoZo.TypeCompter
 				Compter.Heure = new DateTime(Compter.Date.Year, Compter.Date.Month, Compter.Date.Day, Convert.ToInt32(hour.Substring(0,2)), Convert.ToInt32(hour.Substring(2,2)),Convert.ToInt32(hour.Substring(4,2)), 0);
 				Compter.IdCapteur = Convert.ToInt32(IdCapteur);
 				Compter.IdMachine = _OptionCompter.IdMachine;
-				Compter.Mo_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
+				Compter.No_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
 				Compter.Passage = Convert.ToInt32(value);
 				Compter.Sens = InOut=="e"?
 					norteRo.Metier.MetierCompteurPassage.TSens.Entree

@@ -21,7 +21,7 @@ namespace melnoZo.TypeCompter
 				Compter.Heure = new DateTime(Compter.Date.Year, Compter.Date.Month, Compter.Date.Day, Convert.ToInt32(hour.Substring(0,2)), Convert.ToInt32(hour.Substring(3,2)), 0, 0);
 				Compter.IdCapteur = 1;
 				Compter.IdMachine = Convert.ToInt32(lineSplit[2]);
-				Compter.Mo_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
+				Compter.No_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
 				Compter.Passage = Convert.ToInt32(lineSplit[3]);
 				Compter.Sens = norteRo.Metier.MetierCompteurPassage.TSens.Entree;
 				lsCompter.Add(Compter);
@@ -31,7 +31,7 @@ namespace melnoZo.TypeCompter
 				Compter.Heure = new DateTime(Compter.Date.Year, Compter.Date.Month, Compter.Date.Day, Convert.ToInt32(hour.Substring(0,2)), Convert.ToInt32(hour.Substring(3,2)), 0, 0);
 				Compter.IdCapteur = 2;
 				Compter.IdMachine = Convert.ToInt32(lineSplit[2]);
-				Compter.Mo_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
+				Compter.No_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
 				Compter.Passage = Convert.ToInt32(lineSplit[4]);
 				Compter.Sens = norteRo.Metier.MetierCompteurPassage.TSens.Sortie;
 				lsCompter.Add(Compter);

@@ -28,7 +28,7 @@ namespace melnoZo.TypeCompter
 						Compter.Heure = new DateTime(Compter.Date.Year, Compter.Date.Month, Compter.Date.Day, Convert.ToInt32(hour.Substring(0,2)), Convert.ToInt32(hour.Substring(3,2)), 0, 0);
 						Compter.IdCapteur = i-3;
 						Compter.IdMachine = Convert.ToInt32(lineSplit[0]);
-						Compter.Mo_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
+						Compter.No_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
 						Compter.Passage = Convert.ToInt32(value);
 						Compter.Sens = (i&1)==1?norteRo.Metier.MetierCompteurPassage.TSens.Entree:norteRo.Metier.MetierCompteurPassage.TSens.Sortie;
 						if(Compter.Passage != 0)
