@@ -54,11 +54,11 @@ namespace melnoZo
         {
             DateTime MinDate = DateTime.MaxValue;
 
-            foreach (var donnieCompter in listeComplete)
+            foreach (var donneeCompter in listeComplete)
             {
-                if (MinDate > donnieCompter.Heure)
+                if (MinDate > donneeCompter.Heure)
                 {
-                    MinDate = donnieCompter.Heure;
+                    MinDate = donneeCompter.Heure;
                 }
             }
 
@@ -79,21 +79,21 @@ namespace melnoZo
                       });
 
             var Metier = new MetierCompteurPassage();
-            foreach (var donnieCompter in listeComplete)
+            foreach (var donneeCompter in listeComplete)
             {
-                var key = String.Format("{0}-{1}", StringSQL.FormatSQLDateTime(donnieCompter.Heure), donnieCompter.IdCapteur);
+                var key = String.Format("{0}-{1}", StringSQL.FormatSQLDateTime(donneeCompter.Heure), donneeCompter.IdCapteur);
 
-                if ((!dicheure.ContainsKey(key) && donnieCompter.Passage!=0) || (dicheure.ContainsKey(key) && donnieCompter.Passage != dicheure[key]))
+                if ((!dicheure.ContainsKey(key) && donneeCompter.Passage!=0) || (dicheure.ContainsKey(key) && donneeCompter.Passage != dicheure[key]))
                 {
                     MetierCompteurPassage.CompteurPassage cp = Metier.AddCompteurPassage();
-                    cp.Date = donnieCompter.Date;
-                    cp.Heure = donnieCompter.Heure;
-                    cp.IdCapteur = donnieCompter.IdCapteur;
-                    cp.IdMachine = donnieCompter.IdMachine;
-                    cp.No_Magasin = donnieCompter.No_Magasin;
-                    cp.Passage = donnieCompter.Passage;
+                    cp.Date = donneeCompter.Date;
+                    cp.Heure = donneeCompter.Heure;
+                    cp.IdCapteur = donneeCompter.IdCapteur;
+                    cp.IdMachine = donneeCompter.IdMachine;
+                    cp.No_Magasin = donneeCompter.No_Magasin;
+                    cp.Passage = donneeCompter.Passage;
                     cp.Quarantaine = TypeQuarantaine.Avant;
-                    cp.Sens = donnieCompter.Sens;
+                    cp.Sens = donneeCompter.Sens;
                 }
             }
 

@@ -180,19 +180,19 @@ namespace melnoZo
                 //Si le transfert se fait en Ftp
                 if (_OptionCompter.URL.Host != "")
                 {
-                    var fc2 = new FtpClient(_ContexteReplicateur.RepEnvironment.Daemon.Config.Proxy);
-                    fc2.URL = _OptionCompter.URL;
-                    fc2.Login(_ContexteReplicateur.ProgressTraitment);
+                    var fc = new FtpClient(_ContexteReplicateur.RepEnvironment.Daemon.Config.Proxy);
+                    fc.URL = _OptionCompter.URL;
+                    fc.Login(_ContexteReplicateur.ProgressTraitment);
                     try
                     {
                         foreach (var RemoteName in NameList.Keys)
                         {
-                            fc2.DeleteRemoteFile(_ContexteReplicateur.ProgressTraitment, RemoteName);
+                            fc.DeleteRemoteFile(_ContexteReplicateur.ProgressTraitment, RemoteName);
                         }
                     }
                     finally
                     {
-                        fc2.Close();
+                        fc.Close();
                     }
                 }
                 else

@@ -22,9 +22,9 @@ namespace melnoZo
                 {
                     throw new UEG_Exception(16777356, _Configuration.OptionCompter.Nom);
                 }
-                var VaChercher = Activator.CreateInstance(Type.GetType(TypeCompters.Compters.DicDonnee[_Configuration.OptionCompter.Nom].Class, true, true), _Configuration.OptionCompter, ctx) as ACompter;
+                var Compteur = Activator.CreateInstance(Type.GetType(TypeCompters.Compters.DicDonnee[_Configuration.OptionCompter.Nom].Class, true, true), _Configuration.OptionCompter, ctx) as ACompter;
 
-                OutArgs.IsError = VaChercher.Importation();
+                OutArgs.IsError = Compteur.Importation();
             }
             catch (Exception e)
             {

@@ -241,10 +241,10 @@ namespace melnoZo.TypeCompter
                     try
                     {
                         //20 outil + NbCapteur * 4
-                        int Comtpteur = chaine.Substring(0, 4).ToStringHexa();
+                        int Compteur = chaine.Substring(0, 4).ToStringHexa();
                         if (Cpt < 10)
                         {
-                            Message(String.Format("Erreur compteur {0}", Comtpteur));
+                            Message(String.Format("Erreur compteur {0}", Compteur));
                         }
                     }
                     catch
@@ -317,11 +317,11 @@ namespace melnoZo.TypeCompter
                     buffer.RemoveAt(buffer.Count - 1);
                     buffer.RemoveAt(buffer.Count - 1);
 
-                    var tmp = ConvertChaine(buffer);
+                    var chaine = ConvertChaine(buffer);
 
                     try
                     {
-                        return tmp.ToStringHexa();
+                        return chaine.ToStringHexa();
                     }
                     catch
                     {
@@ -376,11 +376,11 @@ namespace melnoZo.TypeCompter
                     buffer.RemoveAt(buffer.Count - 1);
                     buffer.RemoveAt(buffer.Count - 1);
 
-                    var tmp = ConvertChaine(buffer);
+                    var chaine = ConvertChaine(buffer);
 
                     try
                     {
-                        return new DateTime(Convert.ToInt32(tmp.Substring(8, 2)) + 2000, Convert.ToInt32(tmp.Substring(6, 2)), Convert.ToInt32(tmp.Substring(4, 2)), Convert.ToInt32(tmp.Substring(0, 2)), Convert.ToInt32(tmp.Substring(2, 2)), 0);
+                        return new DateTime(Convert.ToInt32(chaine.Substring(8, 2)) + 2000, Convert.ToInt32(chaine.Substring(6, 2)), Convert.ToInt32(chaine.Substring(4, 2)), Convert.ToInt32(chaine.Substring(0, 2)), Convert.ToInt32(chaine.Substring(2, 2)), 0);
                     }
                     catch
                     {
