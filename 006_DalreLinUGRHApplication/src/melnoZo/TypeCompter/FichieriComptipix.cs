@@ -25,7 +25,7 @@ namespace melnoZo.TypeCompter
 						GestionCompter.DonneeCompter Compter = new GestionCompter.DonneeCompter();
 						Compter.Date = new DateTime(Convert.ToInt32(Date.Substring(6,4)), Convert.ToInt32(Date.Substring(3,2)), Convert.ToInt32(Date.Substring(0,2)));
 						Compter.Heure = new DateTime(Compter.Date.Year, Compter.Date.Month, Compter.Date.Day, Convert.ToInt32(hour.Substring(0,2)), Convert.ToInt32(hour.Substring(3,2)), Convert.ToInt32(hour.Substring(6,2)), 0);
-						Compter.IdCapteur = Convert.ToInt32(i-2);
+						Compter.IdCapteur = i-2;
 						Compter.IdMachine = _OptionCompter.IdMachine;
 						Compter.No_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
 						Compter.Passage = Convert.ToInt32(value);
@@ -81,7 +81,7 @@ namespace melnoZo.TypeCompter
 							GestionCompter.DonneeCompter Compter = new GestionCompter.DonneeCompter();
 							Compter.Date = new DateTime(Convert.ToInt32(Date.Substring(6,4)), Convert.ToInt32(Date.Substring(3,2)), Convert.ToInt32(Date.Substring(0,2)));
 							Compter.Heure = new DateTime(Compter.Date.Year, Compter.Date.Month, Compter.Date.Day, Convert.ToInt32(hour.Substring(0,2)), Convert.ToInt32(hour.Substring(3,2)), Convert.ToInt32(hour.Substring(6,2)), 0);
-							Compter.IdCapteur = Convert.ToInt32(i-2);
+							Compter.IdCapteur = i-2;
 							Compter.IdMachine = _OptionCompter.IdMachine;
 							Compter.No_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
 							Compter.Passage = Convert.ToInt32(value);
