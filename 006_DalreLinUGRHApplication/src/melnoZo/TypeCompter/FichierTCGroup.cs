@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 namespace melnoZo.TypeCompter
 {
-	public class FichierTimless : ACompterFichier
+	public class FichierTCGroup : ACompterFichier
 	{
-		public FichierTimless(OptionCompter OptionCompter, RepGestionBase.ContexteReplicateur ContexteReplicateur) : base(OptionCompter, ContexteReplicateur)
+		public FichierTCGroup(OptionCompter OptionCompter, RepGestionBase.ContexteReplicateur ContexteReplicateur) : base(OptionCompter, ContexteReplicateur)
 		{
 		}
 
@@ -14,11 +14,11 @@ namespace melnoZo.TypeCompter
 			List<GestionCompter.DonneeCompter> lsCompter = new List<GestionCompter.DonneeCompter>();
 			while(!_File.EndOfStream)
 			{
-				List<String> lineSplit = ralrifen_Referencier.EDI.LecteurFile.AvSplit(_File.ReadLine(),ralrifen_Referencier.Common.TSeparateur.Pointvirgule);
-				if(lineSplit.Count >= 5)
+				List<String> lineSplit = ralrifen_Referencier.EDI.LecteurFile.AvSplit(_File.ReadLine(),ralrifen_Referencier.Common.TSeparateur.Virgule);
+				if(lineSplit.Count >= 4)
 				{
 					string Date = lineSplit[1], hour = lineSplit[2];
-					for(int i = 3;i <= 4; i++)
+					for(int i = 3;i <= 3; i++)
 					{
 						string value = lineSplit[i];
 						if(value == "")
@@ -28,9 +28,9 @@ namespace melnoZo.TypeCompter
 						Compter.Heure = new DateTime(Compter.Date.Year, Compter.Date.Month, Compter.Date.Day, Convert.ToInt32(hour.Substring(0,2)), Convert.ToInt32(hour.Substring(3,2)), 0, 0);
 						Compter.IdCapteur = i-3;
 						Compter.IdMachine = Convert.ToInt32(lineSplit[0]);
-						Compter.Mo_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
+						Compter.No_Magasin = Convert.ToInt64(_OptionCompter.No_Magasin);
 						Compter.Passage = Convert.ToInt32(value);
-						Compter.Sens = (i&1)==0?norteRo.Metier.MetierCompteurPassage.TSens.Entree:norteRo.Metier.MetierCompteurPassage.TSens.Sortie;
+						Compter.Sens = (i&1)==1?norteRo.Metier.MetierCompteurPassage.TSens.Entree:norteRo.Metier.MetierCompteurPassage.TSens.Sortie;
 						if(Compter.Passage != 0)
 							switch (Compter.Sens)
 							{
@@ -55,4 +55,5 @@ namespace melnoZo.TypeCompter
 		}
 
 	}
+
 }
