@@ -335,7 +335,7 @@ namespace iCatalog.ManageWebsites
             tt.TraitmentProc += delegate (Traitment Source, ProgressStats Stats)
             {
                 ContexteMetier c = new ContexteFrontEnd(Source);
-                c.SQLReader(string.Format("SELECT no_sous_famille FROM sous_famille WHERE code_rfs = '{0}'", FormatString.SqlEscape(codeRFS.ToString()).Trim()), delegate (SQLReaderResult result)
+                c.SQLReader(string.Format("SELECT no_sous_famille FROM sous_famille WHERE code_rfs = '{0}'", FormatString.SqlEscape(codeRFS).Trim()), delegate (SQLReaderResult result)
                 {
                     noRFS = result.DataReader.GetString(0);
                 });
@@ -384,10 +384,10 @@ namespace iCatalog.ManageWebsites
             vNumericUpDownCaisse.ValueInt = Convert.ToInt32(SqlDatas[18]);
             avRechFileTCarte.Choix = SqlDatas[13];
 
-            string s24 = SqlDatas[24];
-            if (s24 != "")
+            string paramsXml = SqlDatas[24];
+            if (paramsXml != "")
             {
-                _CurrentCfg = SerializableXml<PrestaShopXmlConfig>.LoadFromXMLWithError(s24);
+                _CurrentCfg = SerializableXml<PrestaShopXmlConfig>.LoadFromXMLWithError(paramsXml);
                 if (_CurrentCfg == null) _CurrentCfg = new PrestaShopXmlConfig();
             }
             else
@@ -415,8 +415,7 @@ namespace iCatalog.ManageWebsites
 
         private void CheckURL()
         {
-            string s = vTextBoxDomainName.Text;
-            vTextBoxDomainName.Text = s.Trim();
+            vTextBoxDomainName.Text = vTextBoxDomainName.Text.Trim();
         }
 
         protected override RepGestionBase.Replication.Instruction InstructionAdd()
@@ -470,7 +469,7 @@ namespace iCatalog.ManageWebsites
                 // !! ce parametre se retrouve ajouté en fin de champs
                 vTextBoxAPIKey.Text
             );
-            inst.Fields.Add(new RepGestionBase.Replication.Field("site_type", 2));
+            inst.Fields.Add(new RepGestionBase.Replication.Field("site_type", (int)sydaZo.Parametrage.SiteTypes.PrestaShop));
             return inst;
         }
 
