@@ -41,20 +41,20 @@ namespace iCatalog
             this.infoModele1.Dock = DockStyle.Top;
         }
 
-        bool test = false;
+        bool evEventInfoAbonne = false;
 
         public override void ContextControlChanged(Control ContextControl, bool IsVisible)
         {
             if (ContextControl is FicheStock.TabFicheStock)
             {
                 FicheStock.TabFicheStock form = ContextControl as FicheStock.TabFicheStock;
-                if (!test)
+                if (!evEventInfoAbonne)
                 {
                     form.EvEventInfo += (object sender, FicheStock.TabFicheStock.EventInfo e) =>
                     {
                         this.infoModele1.ModifInfo(e.InfoCurrentModele);
                     };
-                    test = true;
+                    evEventInfoAbonne = true;
                 }
 
                 if (IsVisible)
