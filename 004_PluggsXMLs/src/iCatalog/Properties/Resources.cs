@@ -45,8 +45,7 @@ namespace iCatalog.Properties
                 var resource = resourceMan;
                 if (resource == null)
                 {
-                    var resourceManager = new ResourceManager("iCatalog.Properties.Resources", typeof(Resources).Assembly);
-                    resource = resourceMan = resourceManager;
+                    resource = resourceMan = new ResourceManager("iCatalog.Properties.Resources", typeof(Resources).Assembly);
                 }
                 return resource;
             }
