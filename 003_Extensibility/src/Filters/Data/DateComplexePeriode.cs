@@ -140,68 +140,68 @@ namespace Filters.Data
                     break;
 
                 case Extractor.FilterDatePeriodeData.DebutMoisDer:
-                    DateTime ref2 = new DateTime(Aujourdhui.Year, Aujourdhui.Month, 1);
-                    DateReference = ref2.AddMonths(-1);
+                    DateTime premierDuMois = new DateTime(Aujourdhui.Year, Aujourdhui.Month, 1);
+                    DateReference = premierDuMois.AddMonths(-1);
                     break;
 
                 case Extractor.FilterDatePeriodeData.Janvier:
-                    ref2 = new DateTime(Aujourdhui.Year, 1, 1);
-                    DateReference = ref2.AddYears(((Aujourdhui.Month - 1) < 0) ? 1 : 0);
+                    premierDuMois = new DateTime(Aujourdhui.Year, 1, 1);
+                    DateReference = premierDuMois.AddYears(((Aujourdhui.Month - 1) < 0) ? 1 : 0);
                     break;
 
                 case Extractor.FilterDatePeriodeData.Fevrier:
-                    ref2 = new DateTime(Aujourdhui.Year, 2, 1);
-                    DateReference = ref2.AddYears(((Aujourdhui.Month - 2) < 0) ? -1 : 0);
+                    premierDuMois = new DateTime(Aujourdhui.Year, 2, 1);
+                    DateReference = premierDuMois.AddYears(((Aujourdhui.Month - 2) < 0) ? -1 : 0);
                     break;
 
                 case Extractor.FilterDatePeriodeData.Mars:
-                    ref2 = new DateTime(Aujourdhui.Year, 3, 1);
-                    DateReference = ref2.AddYears(((Aujourdhui.Month - 3) < 0) ? -1 : 0);
+                    premierDuMois = new DateTime(Aujourdhui.Year, 3, 1);
+                    DateReference = premierDuMois.AddYears(((Aujourdhui.Month - 3) < 0) ? -1 : 0);
                     break;
 
                 case Extractor.FilterDatePeriodeData.Avril:
-                    ref2 = new DateTime(Aujourdhui.Year, 4, 1);
-                    DateReference = ref2.AddYears(((Aujourdhui.Month - 4) < 0) ? -1 : 0);
+                    premierDuMois = new DateTime(Aujourdhui.Year, 4, 1);
+                    DateReference = premierDuMois.AddYears(((Aujourdhui.Month - 4) < 0) ? -1 : 0);
                     break;
 
                 case Extractor.FilterDatePeriodeData.Mai:
-                    ref2 = new DateTime(Aujourdhui.Year, 5, 1);
-                    DateReference = ref2.AddYears(((Aujourdhui.Month - 5) < 0) ? -1 : 0);
+                    premierDuMois = new DateTime(Aujourdhui.Year, 5, 1);
+                    DateReference = premierDuMois.AddYears(((Aujourdhui.Month - 5) < 0) ? -1 : 0);
                     break;
 
                 case Extractor.FilterDatePeriodeData.Juin:
-                    ref2 = new DateTime(Aujourdhui.Year, 6, 1);
-                    DateReference = ref2.AddYears(((Aujourdhui.Month - 6) < 0) ? -1 : 0);
+                    premierDuMois = new DateTime(Aujourdhui.Year, 6, 1);
+                    DateReference = premierDuMois.AddYears(((Aujourdhui.Month - 6) < 0) ? -1 : 0);
                     break;
 
                 case Extractor.FilterDatePeriodeData.Juillet:
-                    ref2 = new DateTime(Aujourdhui.Year, 7, 1);
-                    DateReference = ref2.AddYears(((Aujourdhui.Month - 7) < 0) ? -1 : 0);
+                    premierDuMois = new DateTime(Aujourdhui.Year, 7, 1);
+                    DateReference = premierDuMois.AddYears(((Aujourdhui.Month - 7) < 0) ? -1 : 0);
                     break;
 
                 case Extractor.FilterDatePeriodeData.Aout:
-                    ref2 = new DateTime(Aujourdhui.Year, 8, 1);
-                    DateReference = ref2.AddYears(((Aujourdhui.Month - 8) < 0) ? -1 : 0);
+                    premierDuMois = new DateTime(Aujourdhui.Year, 8, 1);
+                    DateReference = premierDuMois.AddYears(((Aujourdhui.Month - 8) < 0) ? -1 : 0);
                     break;
 
                 case Extractor.FilterDatePeriodeData.Septembre:
-                    ref2 = new DateTime(Aujourdhui.Year, 9, 1);
-                    DateReference = ref2.AddYears(((Aujourdhui.Month - 9) < 0) ? -1 : 0);
+                    premierDuMois = new DateTime(Aujourdhui.Year, 9, 1);
+                    DateReference = premierDuMois.AddYears(((Aujourdhui.Month - 9) < 0) ? -1 : 0);
                     break;
 
                 case Extractor.FilterDatePeriodeData.Octobre:
-                    ref2 = new DateTime(Aujourdhui.Year, 10, 1);
-                    DateReference = ref2.AddYears(((Aujourdhui.Month - 10) < 0) ? -1 : 0);
+                    premierDuMois = new DateTime(Aujourdhui.Year, 10, 1);
+                    DateReference = premierDuMois.AddYears(((Aujourdhui.Month - 10) < 0) ? -1 : 0);
                     break;
 
                 case Extractor.FilterDatePeriodeData.Novembre:
-                    ref2 = new DateTime(Aujourdhui.Year, 11, 1);
-                    DateReference = ref2.AddYears(((Aujourdhui.Month - 11) < 0) ? -1 : 0);
+                    premierDuMois = new DateTime(Aujourdhui.Year, 11, 1);
+                    DateReference = premierDuMois.AddYears(((Aujourdhui.Month - 11) < 0) ? -1 : 0);
                     break;
 
                 case Extractor.FilterDatePeriodeData.Decembre:
-                    ref2 = new DateTime(Aujourdhui.Year, 12, 1);
-                    DateReference = ref2.AddYears(((Aujourdhui.Month - 12) < 0) ? -1 : 0);
+                    premierDuMois = new DateTime(Aujourdhui.Year, 12, 1);
+                    DateReference = premierDuMois.AddYears(((Aujourdhui.Month - 12) < 0) ? -1 : 0);
                     break;
 
                 default:
@@ -287,8 +287,7 @@ namespace Filters.Data
             if (Mode == Extractor.FilterDatePeriodeData.NoFilter) return "";
 
 
-            string toto = LoadPack.StringLangFormat(renderCulture, "La date de référence est le {0} au matin", DateReference.ToString("d", renderCulture));
-            return toto;
+            return LoadPack.StringLangFormat(renderCulture, "La date de référence est le {0} au matin", DateReference.ToString("d", renderCulture));
         }
 
         /// <summary>
