@@ -72,11 +72,11 @@ namespace Filters.Extractor
         /// </summary>
         public readonly int Order;
 
-        internal TableFromQuery(string t, string a, int o)
+        internal TableFromQuery(string table, string alias, int order)
         {
-            this.Table = t.ToLower();
-            this.Alias = a;
-            this.Order = o;
+            this.Table = table.ToLower();
+            this.Alias = alias;
+            this.Order = order;
         }
 
         public override string ToString()
