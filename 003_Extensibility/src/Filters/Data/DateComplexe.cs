@@ -149,8 +149,6 @@ namespace Filters.Data
                     {
 
                         DateTime lastJour = DateTime.Now.Date;
-                        //On recupére le jour du jugement de safet
-                        int iSafetDay = 4;
                         //On calcul la date des safety de la semaine
                         DateTime safetyCurrentDate =
                         CentrageDateWeek(lastJour.AddDays(-1));
@@ -268,8 +266,6 @@ namespace Filters.Data
                 case FilterDateData.LastDayWeek:
                     {
                         DateTime lastJour = DateTime.Now.Date;
-                        //On recupére le jour du jugement de safet
-                        int iSafetDay = 4;
                         //On calcul la date des safety de la semaine
                         DateTime safetyCurrentDate =
                         CentrageDateWeek(lastJour.AddDays(-1));
