@@ -44,8 +44,7 @@ namespace Filters.Extractor
             }
 
 
-            Filter newfilter = null;
-            newfilter = new Filter();
+            Filter newfilter;
 
             if (CategoryID.StartsWith("DateP."))
             {
