@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using RepGestionBase;
 using RepGestionSQL;
-using RepMetier.Metier.Preferences;
 using RepCommon;
 using RepGestionBase.Replication;
 using TemplateObjet.API;

@@ -12,7 +12,3 @@ namespace norteRo.Metier.Preference
         public bool recalculRF = false;
     }
 }
-
-namespace RepMetier.Metier.Preferences
-{
-}
