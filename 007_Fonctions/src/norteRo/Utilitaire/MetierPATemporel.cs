@@ -134,7 +134,7 @@ namespace norteRo.Utilitaire
                 "\r\nWHERE d.t_maj = 2" +
                 " and e.annulation = false and (e.soustype & 65535) != 65535 and (d.t_typeent = {1} or d.t_soustype = {3}) and d.no_article IN({0})",
                 StringSQL.GenerationIN(noaticles),
-                64, 128, 8396800, 4202496);
+                64, 128, (int)TypeUniversalMvt.EmissionRet, (int)TypeUniversalMvt.ReceptionRet);
             sql.Append(" UNION ALL ");
             sql.AppendFormat("SELECT 3 as type, no_mvtdet as no, d.paht as paht, d.qt_mvt * d.t_sens as qte, e.datevaleur as datevaleur," +
                 " e.keytlr as keytlr, e.no_magasin, d.no_article, 0 as pamp, false as isfacture, e.maj = 2 as iscloture, 0 as no_mvtdetc , 0 as coef_pa, 0 as manuel " +
