@@ -170,8 +170,8 @@ namespace norteRo.Utilitaire
             List<Int64> nonClotureTra = new List<Int64>();
             List<Int64> nonClotureRecep = new List<Int64>();
 
-            Int64 cpt1 = 0;
-            decimal p100 = 0;
+            Int64 cptarticles = 0;
+            decimal progression = 0;
             using (ContexteMetier cmtemp = ContexteMetier.GetNewConnexion())
             {
                 cmtemp.SQLReader(sql.ToString(), data =>
@@ -184,11 +184,11 @@ namespace norteRo.Utilitaire
                     Int64 _no_article = data.DataReader.GetInt64(data.DataReader.GetOrdinal("no_article"));
                     if (_no_article != no_article)
                     {
-                        cpt1++;
-                        if (p100 != Math.Truncate((decimal)cpt1 / noaticles.Count * 1000M))
+                        cptarticles++;
+                        if (progression != Math.Truncate((decimal)cptarticles / noaticles.Count * 1000M))
                         {
-                            p100 = Math.Truncate((decimal)cpt1 / noaticles.Count * 1000M);
-                            ContexteMetier.Logs.DoStep($"Boucle : {boucle} -> {(p100 / 1000):p} ");
+                            progression = Math.Truncate((decimal)cptarticles / noaticles.Count * 1000M);
+                            ContexteMetier.Logs.DoStep($"Boucle : {boucle} -> {(progression / 1000):p} ");
                         }
                         cptmodif += SendModification(ContexteMetier, no_article, no_magasin, detenplus, detmodif, ref qtetotal, ref valeurtotal, ref dernierpa,
                             pampold, ParametrePATemporel, dateexercice, stock, fac, nonClotureTra, nonClotureRecep);
@@ -239,7 +239,7 @@ namespace norteRo.Utilitaire
                         case 1: // Bon de réception
                         case 4: // Bon de transfert émetteur
                         case 6: // Bon de transfert réceptionné
-                            decimal cochenewpa = 0;
+                            decimal newpa = 0;
                             DateTime datevaleur = data.DataReader.GetDateTime(data.DataReader.GetOrdinal("datevaleur"));
                             Int64 no_mvtdetc = data.DataReader.GetInt64(data.DataReader.GetOrdinal("no_mvtdetc"));
                             bool isfacturation = data.DataReader.GetBoolean(data.DataReader.GetOrdinal("isfacture"));
@@ -249,11 +249,11 @@ namespace norteRo.Utilitaire
                             SaisiePrix ps = (SaisiePrix)data.DataReader.GetInt32(data.DataReader.GetOrdinal("manuel"));
                             var politiqueprixcession = (PolitiquePrixCession)data.DataReader.GetInt32(data.DataReader.GetOrdinal("politiqueprixcession"));
 
-                            Infos det = _DefMiseJour(ContexteMetier, detmodif, _qte, paht, no, _type, ref qtetotal, ref valeurtotal, ref dernierpa, ref cochenewpa, no_mvtdetc,
+                            Infos det = _DefMiseJour(ContexteMetier, detmodif, _qte, paht, no, _type, ref qtetotal, ref valeurtotal, ref dernierpa, ref newpa, no_mvtdetc,
                                     isfacturation, iscloture, coef_pa, ps, politiqueprixcession, pcf, datevaleur, datevaleur, soustype );
                             if (det == null)
                             {
-                                detenplus.Add(new Infos(cochenewpa, paht, no, _type, _qte, no_mvtdetc,
+                                detenplus.Add(new Infos(newpa, paht, no, _type, _qte, no_mvtdetc,
                                     isfacturation, iscloture, coef_pa, ps, politiqueprixcession, pcf, datevaleur, datevaleur, soustype));
                             }
                             else if (_qte > 0)
@@ -355,7 +355,7 @@ ORDER BY e.date_ent, e.code_ent
 
             List<Int64> lstmodifdetrec = new List<Int64>();
             List<Int64> lstmodifdetem = new List<Int64>();
-            List<Int64> lstmodifdetemnotc = new List<Int64>();
+            List<Int64> lstmodifdetvte = new List<Int64>();
 
             if (no_article != null && detmodif.Count > 0)
             {
@@ -381,7 +381,7 @@ ORDER BY e.date_ent, e.code_ent
                             break;
                         case 5: // Vente Retour
                             ins.Add(new InsUpdateMagic("detvte", new Field[] { new Field("pamp", det.NewPA) }, det.No));
-                            lstmodifdetemnotc.Add(det.No);
+                            lstmodifdetvte.Add(det.No);
                             break;
                         case 4: // Bon de transfert émetteur
                         case 6: // Bon de transfert réceptionné
@@ -541,7 +541,7 @@ ORDER BY e.datevaleur, e.code_ent
                         });
                         ContexteMetier.Logs.Info(chaine.Substring(0, chaine.Length - 2));
                     }
-                    if (lstmodifdetemnotc.Count > 0)
+                    if (lstmodifdetvte.Count > 0)
                     {
                         string chaine = "";
                         ContexteMetier.SQLReader($@"SELECT distinct code_modele, n1.libelle, n2.libelle, n3.libelle, n4.libelle, lt.libelle, l.no_ligvte, e.date_vte, ma.code_magasin, e.caisse
@@ -557,7 +557,7 @@ LEFT JOIN libtaille as lt USING(no_libtaille)
 LEFT JOIN detvte as d USING(no_article)
 LEFT JOIN ligvte as l USING(no_ligvte)
 LEFT JOIN entvte as e USING(no_entvte)
-WHERE d.no_detvte IN({StringSQL.GenerationIN(lstmodifdetemnotc)})
+WHERE d.no_detvte IN({StringSQL.GenerationIN(lstmodifdetvte)})
 ORDER BY e.date_vte, e.caisse
 ",
                         data =>
@@ -581,15 +581,15 @@ ORDER BY e.date_vte, e.caisse
                 }
             }
 
-            decimal pampold2 = pampold;
+            decimal pampactuel = pampold;
             if (no_article != null)
             {
-                pampold2 = (decimal)ContexteMetier.SQLReader($"SELECT pamp FROM article WHERE no_article = {no_article}");
+                pampactuel = (decimal)ContexteMetier.SQLReader($"SELECT pamp FROM article WHERE no_article = {no_article}");
             }
-            if (no_article != null && pampold2 != pamp)
+            if (no_article != null && pampactuel != pamp)
             {
                 Fields fs = new Fields();
-                if (pampold2 != pamp)
+                if (pampactuel != pamp)
                 {
                     fs.Add(new Field("pamp", pamp));
                     ContexteMetier.SendToReplicateur(
@@ -623,7 +623,7 @@ WHERE a.no_article IN({no_article})
                          }
                          cpt = 6;
                          chaine +=
-                             $"PAMP Fixé à {pamp:0.0000} (mag : {data.DataReader.GetInt32(cpt++)}) à la place de {pampold2:0.0000}";
+                             $"PAMP Fixé à {pamp:0.0000} (mag : {data.DataReader.GetInt32(cpt++)}) à la place de {pampactuel:0.0000}";
                      });
                     ContexteMetier.Logs.Info(chaine);
                 }
@@ -719,7 +719,7 @@ WHERE a.no_article IN({no_article})
             MetierPATemporel mcalculpatemp = new MetierPATemporel();
             int modifprec = 0;
             int modifform = 0;
-            int count = 0;
+            int penalite = 0;
             int boucle = 0;
             do
             {
@@ -737,16 +737,16 @@ WHERE a.no_article IN({no_article})
                     break;
                 if (modifprec <= modifform)
                 {
-                    count += 3;
+                    penalite += 3;
                 }
                 else
                 {
-                    if (count > 0)
-                        count--;
+                    if (penalite > 0)
+                        penalite--;
                 }
-                ctx.Logs.Info(LoadPack.StringFormat("{0} modification(s) effectuée(s) (Pénalité de sortie {1})", modifform, count));
+                ctx.Logs.Info(LoadPack.StringFormat("{0} modification(s) effectuée(s) (Pénalité de sortie {1})", modifform, penalite));
                 modifprec = modifform;
-                if (count >= 15)
+                if (penalite >= 15)
                 {
                     ctx.Logs.Warning(LoadPack.StringFormat("Bouclage infini détecté"));
                     break;
