@@ -401,7 +401,7 @@ namespace sydaZo.PrestaShop.LinkApi
                         if (errorCounter < nbTries)
                         {
                             ctx.Logs.Warning(exc, "erreur lors de l'envoi des informations au serveur, réessai");
-                            ctx.ProgressTraitment.CancelableSleep(QueueIterationCount);
+                            ctx.ProgressTraitment.CancelableSleep(1000);
                         }
                         else
                         {
@@ -830,8 +830,8 @@ namespace sydaZo.PrestaShop.LinkApi
 
                         // Fix qui vérifie que le total des détails = total réglements. S'il manque un réglement (prix payé > tout le reste), on complète par un réglement "remise caisse" 
                         // Mais si on a un réglement en trop (prix payé < tout le reste) alors on crée un détail "Divers" complémentaire
-                        var whereComputeDvte = (decimal)0.00;
-                        var whereComputeDreg = (decimal)0.00;
+                        var totalDetails = 0m;
+                        var totalReglements = 0m;
                         foreach (var detail in details)
                         {
                             var eantype = -1;
@@ -877,20 +877,20 @@ namespace sydaZo.PrestaShop.LinkApi
                             det.Taxe1 = 1 + detail.tax_rate / 100;
                             //on remet le prix d'origine qui est en TTC (puisque c'est un e-commerce)
                             det.PVT = System.Math.Round(detail.total_price_tax_incl, 2);
-                            whereComputeDvte += det.PVT;
+                            totalDetails += det.PVT;
                         }
 
                         if (total_shipping_tax_incl != 0)
                         {
                             var fdp = vte.AddDetail(ctx, configuration.RFS_FraisDePort.No, 1, total_shipping_tax_incl);
                             fdp.Taxe1 = 1 + total_shipping_tax_rate / 100;
-                            whereComputeDvte += fdp.PVT;
+                            totalDetails += fdp.PVT;
                         }
                         if (total_wrapping_tax_incl != 0)
                         {
                             var wrap = vte.AddDetail(ctx, configuration.RFS_Emballage.No, 1, total_wrapping_tax_incl);
                             wrap.Taxe1 = 1 + total_wrapping_tax_rate / 100;
-                            whereComputeDvte += wrap.PVT;
+                            totalDetails += wrap.PVT;
                         }
 
                         // Réglements
@@ -913,7 +913,7 @@ namespace sydaZo.PrestaShop.LinkApi
                             if (pay.otherCurrencyAmount != 0)
                                 mod.SetDevise(pay.otherCurrencyAmount, pay.amount);
 
-                            whereComputeDreg += pay.amount;
+                            totalReglements += pay.amount;
                         }
 
                         //ajout des remises précédentes sur les montants des bons d'achat
@@ -924,7 +924,7 @@ namespace sydaZo.PrestaShop.LinkApi
                                 if (v.code == null || v.code == "")
                                 {
                                     vte.AddModReg(configuration.GetNoReglementFor(ctx, "remise_caisse"), v.amount);
-                                    whereComputeDreg += v.amount;
+                                    totalReglements += v.amount;
                                 }
                                 else
                                 {
@@ -935,7 +935,7 @@ namespace sydaZo.PrestaShop.LinkApi
 
                                     mod.Rg = v.amount;
 
-                                    whereComputeDreg += mod.Rg;
+                                    totalReglements += mod.Rg;
                                 }
                             }
                         }
@@ -943,22 +943,22 @@ namespace sydaZo.PrestaShop.LinkApi
                         if (total_discounts_tax_incl != 0)
                         {
                             vte.AddModReg(configuration.GetNoReglementFor(ctx, "remise_caisse"), total_discounts_tax_incl);
-                            whereComputeDreg += total_discounts_tax_incl;
+                            totalReglements += total_discounts_tax_incl;
                         }
 
-                        whereComputeDvte = System.Math.Round(whereComputeDvte, 2);
-                        whereComputeDreg = System.Math.Round(whereComputeDreg, 2);
-                        if (whereComputeDvte != whereComputeDreg)
+                        totalDetails = System.Math.Round(totalDetails, 2);
+                        totalReglements = System.Math.Round(totalReglements, 2);
+                        if (totalDetails != totalReglements)
                         {
-                            if (whereComputeDreg < whereComputeDvte)
+                            if (totalReglements < totalDetails)
                             {
                                 //un réglement a manqué (arrondi), on le remplace par la valeur du détail puisqu'il est + précis
-                                vte.AddModReg(configuration.GetNoReglementFor(ctx, "remise_caisse"), whereComputeDvte - whereComputeDreg);
+                                vte.AddModReg(configuration.GetNoReglementFor(ctx, "remise_caisse"), totalDetails - totalReglements);
                             }
                             else
                             {
                                 //cas WTF: un réglement est plus gros que l'ensemble des détails de la commande -> on ajoute un détail divers complémentaire pour arriver au même total
-                                vte.AddDetail(ctx, configuration.RFS_Divers.No, 1, whereComputeDreg - whereComputeDvte);
+                                vte.AddDetail(ctx, configuration.RFS_Divers.No, 1, totalReglements - totalDetails);
                             }
                         }
 
@@ -1150,7 +1150,7 @@ namespace sydaZo.PrestaShop.LinkApi
                                                 ExtDataReader.GetString(data, "si" + sub + "code_couleur"));
                     }
 
-                    if (((int)lnkApi.Configuration._SpecificConfig.Options & 1) > 0)
+                    if ((lnkApi.Configuration._SpecificConfig.Options & PrestaShopSyncOptions.PAHT) == PrestaShopSyncOptions.PAHT)
                     {
                         PA = ExtDataReader.GetDecimal(data, "art_paht");
                     }
@@ -1323,8 +1323,8 @@ namespace sydaZo.PrestaShop.LinkApi
                         {
                             var theme = new InfoRefLib("grouptag", parts[4], parts[6], null, true);
                             theme.Deleted = parts[5] != "0";
-                            var t2 = new InfoRefLib("tag", parts[0], FormatString.PremiereChaineNonVide(parts[3], parts[2]), theme, true);
-                            Themes.Add(t2);
+                            var tag = new InfoRefLib("tag", parts[0], FormatString.PremiereChaineNonVide(parts[3], parts[2]), theme, true);
+                            Themes.Add(tag);
                         }
                     }
                 }
@@ -1388,7 +1388,7 @@ namespace sydaZo.PrestaShop.LinkApi
                     xmlOutput.WriteElementString("reference", CodeModele.ToUpper());
                     xmlOutput.WriteElementString("name", Libelle);
 
-                    if ((((int)TypeModele) & (int)TypeModeles.tmSoftwareProduct) > 0)
+                    if ((TypeModele & TypeModeles.tmSoftwareProduct) == TypeModeles.tmSoftwareProduct)
                     {
                         xmlOutput.WriteElementString("type", "service");
                     }
@@ -1434,14 +1434,14 @@ namespace sydaZo.PrestaShop.LinkApi
                     {
                         if (Volume[0] != 0 || Volume[1] != 0 || Volume[2] != 0)
                         {
-                            xmlOutput.WriteElementString("width", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F2}", (decimal)Volume[1] / (decimal)10.0));
-                            xmlOutput.WriteElementString("height", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F2}", (decimal)Volume[2] / (decimal)10.0));
-                            xmlOutput.WriteElementString("depth", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F2}", (decimal)Volume[0] / (decimal)10.0));
+                            xmlOutput.WriteElementString("width", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F2}", Volume[1] / 10m));
+                            xmlOutput.WriteElementString("height", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F2}", Volume[2] / 10m));
+                            xmlOutput.WriteElementString("depth", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F2}", Volume[0] / 10m));
                         }
                     }
                     if (Poids != 0)
                     {
-                        xmlOutput.WriteElementString("weight", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F2}", (decimal)Poids / (decimal)1000.0));
+                        xmlOutput.WriteElementString("weight", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F2}", Poids / 1000m));
                     }
 
                     xmlOutput.WriteStartElement("vat");
@@ -1579,7 +1579,7 @@ namespace sydaZo.PrestaShop.LinkApi
             // on ne met à jour le fichier de synchro que si les "GetSyncInfo" ont modifié la dernière date de MAJ (LM)
             if (serialized != _SyncInfosStr)
             {
-                var inst = new InstructionUpdate("si_site", new Field("checkpoint", serialized.ToString()), Configuration.NoSite.ToString());
+                var inst = new InstructionUpdate("si_site", new Field("checkpoint", serialized), Configuration.NoSite.ToString());
                 inst.DNRAM = true;
 
                 ctx.SendToReplicateur(inst, Constantes.RepPriorities.repPrioHaute, Constantes.JobTypes.jobInformation);
@@ -1970,9 +1970,6 @@ namespace sydaZo.PrestaShop.LinkApi
                                 {
                                     var data = row.DataReader;
 
-                                    var cm = ExtDataReader.GetString(data, "no_critmod");
-                                    var lt = ExtDataReader.GetString(data, "no_libtaille");
-
                                     if (currentStock == null || currentStock.NoCritmod != ExtDataReader.GetString(data, "no_critmod") || currentStock.NoLibTaille != ExtDataReader.GetString(data, "no_libtaille"))
                                     {
                                         if (currentStock != null)
@@ -2078,7 +2075,7 @@ namespace sydaZo.PrestaShop.LinkApi
                     xmlOutput.WriteAttributeString("ean", Ean);
                 }
 
-                if (((int)lnkApi.Configuration._SpecificConfig.Options & 1) > 0 && PA > 0)
+                if ((lnkApi.Configuration._SpecificConfig.Options & PrestaShopSyncOptions.PAHT) == PrestaShopSyncOptions.PAHT && PA > 0)
                 {
                     xmlOutput.WriteElementString("wp", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F5}", PA));
                 }
