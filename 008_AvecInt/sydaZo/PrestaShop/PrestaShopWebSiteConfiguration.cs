@@ -114,7 +114,7 @@ namespace sydaZo.PrestaShop
                     _CodeCaisse      = result.DataReader.GetInt32(4);
                     _NoTypeCarte     = result.DataReader.GetInt64(5);
                     sMethod          = (StockMethod)result.DataReader.GetInt32(6);
-                    bool hasXmlConfig = result.DataReader.GetInt32(7) == 1 ? true : false;
+                    bool hasXmlConfig = result.DataReader.GetInt32(7) == 1;
 
                     if (hasXmlConfig)
                     {
@@ -264,14 +264,14 @@ namespace sydaZo.PrestaShop
             }
 
 
-            string test = dic.ContainsKey(prestaShopModule.Trim().ToLower()) ? prestaShopModule.Trim().ToLower() : "*";
+            string module = dic.ContainsKey(prestaShopModule.Trim().ToLower()) ? prestaShopModule.Trim().ToLower() : "*";
 
-            if (dic.ContainsKey(test))
+            if (dic.ContainsKey(module))
             {
-                if (dic[test].Value == 0)
-                    throw new Exception("Mode de règlement Prestashop '{0}' est résolu en mode de règlement {1} sous Polaris qui n'existe pas : veuillez le corriger dans la section équivalence des modes de règlements de la configuration du site Internet !".StringFormat(prestaShopModule, dic[test].Key));
+                if (dic[module].Value == 0)
+                    throw new Exception("Mode de règlement Prestashop '{0}' est résolu en mode de règlement {1} sous Polaris qui n'existe pas : veuillez le corriger dans la section équivalence des modes de règlements de la configuration du site Internet !".StringFormat(prestaShopModule, dic[module].Key));
 
-                return dic[test].Value;
+                return dic[module].Value;
             }
 
             throw new Exception("Mode de règlement Prestashop '{0}' inconnu : veuillez le renseigner dans la section équivalence des modes de règlements de la configuration du site Internet !".StringFormat(prestaShopModule));

@@ -103,10 +103,10 @@ namespace sydaZo.PrestaShop
             set { _APIKey = value; }
         }
 
-        [XmlElement("preprod-url")]
         /// <summary>
         /// URL of the preprod (if any)
         /// </summary>
+        [XmlElement("preprod-url")]
         public string PreprodURL
         {
             get { return _PreprodURL; }

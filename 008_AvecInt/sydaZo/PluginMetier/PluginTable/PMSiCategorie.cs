@@ -114,8 +114,8 @@ namespace sydaZo.PluginMetier.PluginTable
             if (MagicSiCategorie == null)
                 return;
             Libelle     = Libelle.Trim();
-            string l    = (string)_Parent.GetTables(_Table)[MagicSiCategorie]["smart_url"];
-            if (l == null || l == "" || SmartURLize((string)_Parent.GetTables(_Table)[MagicSiCategorie]["libelle"]) == l)
+            string smartUrl = (string)_Parent.GetTables(_Table)[MagicSiCategorie]["smart_url"];
+            if (smartUrl == null || smartUrl == "" || SmartURLize((string)_Parent.GetTables(_Table)[MagicSiCategorie]["libelle"]) == smartUrl)
                 _Parent.GetTables(_Table)[MagicSiCategorie]["smart_url"] = SmartURLize(Libelle);
             _Parent.GetTables(_Table)[MagicSiCategorie]["libelle"] = Libelle;
         }
@@ -161,7 +161,7 @@ namespace sydaZo.PluginMetier.PluginTable
             }
             ///////////////////////////////////////////////////////////////////////
             public override void EvConstruction( object sender, TRefTable.EventArgsConstruction e )
-            {   TClassTables dsc = new TClassTables( e.Parent, new Ref_SiCategorie(_NumeroCategorie) );
+            {   new TClassTables( e.Parent, new Ref_SiCategorie(_NumeroCategorie) );
             }
             ///////////////////////////////////////////////////////////////////////
         }

@@ -42,9 +42,9 @@ namespace sydaZo.PrestaShop.Cron
 
 				if (webConfiguration.Config.UsePreprod && webConfiguration.Config.PreprodURL != null && webConfiguration.Config.PreprodURL.Trim() != "" && webConfiguration.Config.PreprodURL.Trim() != "http://" && webConfiguration.Config.PreprodURL.Trim() != "https://")
 				{
-					LinkApi.LinkApi casepreprod = new LinkApi.LinkApi(ctx, webConfiguration, true);
-					casepreprod.Sync(ctx, _Configuration.ResyncAll, _Configuration.ExportCatalogue, _Configuration.ExportStockEtPrix, _Configuration.SyncClients, false);
-					ctx.Logs.Info("Synchronisation preprod terminée ({0}ko envoyés, {1}ko reçus)", casepreprod.StatsSent / 1000, casepreprod.StatsReceive / 1000);
+					LinkApi.LinkApi preprodApi = new LinkApi.LinkApi(ctx, webConfiguration, true);
+					preprodApi.Sync(ctx, _Configuration.ResyncAll, _Configuration.ExportCatalogue, _Configuration.ExportStockEtPrix, _Configuration.SyncClients, false);
+					ctx.Logs.Info("Synchronisation preprod terminée ({0}ko envoyés, {1}ko reçus)", preprodApi.StatsSent / 1000, preprodApi.StatsReceive / 1000);
 				}
 
 				OutArgs.IsError = false;
