@@ -39,26 +39,26 @@ namespace upgrade_db
         }
         public static UpgradeDbArgs GetUpgradeArgs(string[] args)
         {
-            UpgradeDbArgs acore_args = new UpgradeDbArgs();
+            UpgradeDbArgs upgradeArgs = new UpgradeDbArgs();
             var argsDico = GetArgs(args);
             if (argsDico.ContainsKey("wait-until"))
             {
                 string[] elem = argsDico["wait-until"].Split('-');
                 if (elem.Length == 6)
                 {
-                    acore_args.WaitUntil = new DateTime(Convert.ToInt32(elem[0]), Convert.ToInt32(elem[1]), Convert.ToInt32(elem[2]), Convert.ToInt32(elem[3]), Convert.ToInt32(elem[4]), Convert.ToInt32(elem[5]));
-                    if (acore_args.WaitUntil.DayOfWeek == DayOfWeek.Friday)
-                        acore_args.WaitUntil = acore_args.WaitUntil.AddDays(1);
-                    if (acore_args.WaitUntil.DayOfWeek == DayOfWeek.Saturday)
-                        acore_args.WaitUntil = acore_args.WaitUntil.AddDays(1);
+                    upgradeArgs.WaitUntil = new DateTime(Convert.ToInt32(elem[0]), Convert.ToInt32(elem[1]), Convert.ToInt32(elem[2]), Convert.ToInt32(elem[3]), Convert.ToInt32(elem[4]), Convert.ToInt32(elem[5]));
+                    if (upgradeArgs.WaitUntil.DayOfWeek == DayOfWeek.Friday)
+                        upgradeArgs.WaitUntil = upgradeArgs.WaitUntil.AddDays(1);
+                    if (upgradeArgs.WaitUntil.DayOfWeek == DayOfWeek.Saturday)
+                        upgradeArgs.WaitUntil = upgradeArgs.WaitUntil.AddDays(1);
                 }
             }
             if (argsDico.ContainsKey("break"))
             {
-                acore_args.Sortie = true;
+                upgradeArgs.Sortie = true;
             }
-            log.Log($"Heure programmée {acore_args.WaitUntil.ToString()}");
-            return acore_args;
+            log.Log($"Heure programmée {upgradeArgs.WaitUntil.ToString()}");
+            return upgradeArgs;
         }
 
         static int Main(string[] args)
@@ -112,9 +112,9 @@ namespace upgrade_db
                     try
                     {
                         var upgrader = new DatabaseUpgrader();
-                        var acore_args = GetUpgradeArgs(args);
-                        var up = upgrader.GetUpgradeParams(acore_args);
-                        if (acore_args.Sortie)
+                        var upgradeArgs = GetUpgradeArgs(args);
+                        var up = upgrader.GetUpgradeParams(upgradeArgs);
+                        if (upgradeArgs.Sortie)
                         {
                             return 0;
                         }
@@ -131,10 +131,10 @@ namespace upgrade_db
                             throw new Exception("Attente annuler");
                         }
 
-                        if (acore_args.WaitUntil > DateTime.Now)
+                        if (upgradeArgs.WaitUntil > DateTime.Now)
                         {
                             log.Log($"*******************************************************************************");
-                            log.Log($"LA MISE A JOUR DE POLARIS/POSTGRES EST PROGRAMMEE POUR LE : " + acore_args.WaitUntil.ToString());
+                            log.Log($"LA MISE A JOUR DE POLARIS/POSTGRES EST PROGRAMMEE POUR LE : " + upgradeArgs.WaitUntil.ToString());
                             log.Log($"IL NE FAUT PAS FERMER CETTE FENETRE");
                             log.Log($"IL NE FAUT PAS ÉTEINDRE L'ORDINATEUR");
                             log.Log($"VOUS POUVEZ CONTINUER A TRAVAILLER ET/OU A SAISIR VOS VENTES");
@@ -143,19 +143,19 @@ namespace upgrade_db
                             TimeSpan waitms;
                             do
                             {
-                                byte isAlreadyRunning = 0;
+                                byte cancelRequested = 0;
                                 using (MemoryMappedViewAccessor accessor = MemoryMappedFile.CreateViewAccessor())
                                 {
-                                    accessor.Read(0, out isAlreadyRunning);
+                                    accessor.Read(0, out cancelRequested);
                                 }
-                                if (isAlreadyRunning == 1)
+                                if (cancelRequested == 1)
                                 {
                                     throw new Exception("Attente annuler");
                                 }
                                 int max_ms = 1000;
-                                waitms = acore_args.WaitUntil - DateTime.Now;
+                                waitms = upgradeArgs.WaitUntil - DateTime.Now;
                                 Thread.Sleep((int)Math.Max(0, Math.Min(max_ms, waitms.TotalMilliseconds)));
-                                waitms = acore_args.WaitUntil - DateTime.Now;
+                                waitms = upgradeArgs.WaitUntil - DateTime.Now;
                             } while (waitms.TotalMilliseconds > 0);
                             using (var accessor = MemoryMappedFile.CreateViewAccessor())
                             {
@@ -165,12 +165,12 @@ namespace upgrade_db
                         }
                         else
                         {
-                            byte isAlreadyRunning = 0;
+                            byte cancelRequested = 0;
                             using (MemoryMappedViewAccessor accessor = MemoryMappedFile.CreateViewAccessor())
                             {
-                                accessor.Read(0, out isAlreadyRunning);
+                                accessor.Read(0, out cancelRequested);
                             }
-                            if (isAlreadyRunning == 1)
+                            if (cancelRequested == 1)
                             {
                                 throw new Exception("Attente annuler");
                             }
@@ -181,7 +181,7 @@ namespace upgrade_db
                                 accessor.Write(1, ref value);
                             }
                         }
-                        upgrader.Process(acore_args, up);
+                        upgrader.Process(upgradeArgs, up);
 
                         log.Log($"*******************************************************************************");
                         log.Log($"La migration du gestionnaire de bases de données a été réalisée avec succès !");

@@ -275,9 +275,9 @@ namespace upgrade_db
             }
 
             List<String> newHostLine = new List<string>();
-            foreach(String olss in OldList_host) {
-                if(!NewList_host.Contains(olss)) {
-                    newHostLine.Add(olss);
+            foreach(String oldLine in OldList_host) {
+                if(!NewList_host.Contains(oldLine)) {
+                    newHostLine.Add(oldLine);
                 }
             }
 
@@ -324,7 +324,7 @@ namespace upgrade_db
             
             try
             {
-                Npgsql.NpgsqlCommand cmd = (Npgsql.NpgsqlCommand)_Connection.CreateCommand();
+                Npgsql.NpgsqlCommand cmd = _Connection.CreateCommand();
                 cmd.CommandText = Query;
 
                 if (cmd.ExecuteNonQuery() != 1)
